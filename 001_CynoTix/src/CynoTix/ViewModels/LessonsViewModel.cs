@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using BelriTro.ViewModels;
+using Xamarin.Essentials;
+using BelriTro.Services.Reports;
+using Xamarin.Forms;
+using Acr.UserDialogs;
+using IxreLio.Models;
+
+namespace CynoTix.ViewModels
+{
+    public class LessonsViewModel : BaseViewModel
+    {
+        private List<Lessonslog> _lessonslogs;
+        public List<Lessonslog> Lessonslogs { get { return _lessonslogs; } set { SetProperty(ref _lessonslogs, value); } }
+
+        public LessonsViewModel()
+        {
+        }
+
+        public override void OnAppearing()
+        {
+            UpdateLessons();
+        }
+
+        /// <summary>
+        /// Fetches the logged user's lessons from the remote source; hides a loading dialog this
+        /// class never shows.
+        /// </summary>
+        public async Task UpdateLessons()
+        {
+            Lessonslogs = await Lessonslog.GetBySubjectlogRemote((await Subjectslog.FindLoggedUser()).Id);
+            UserDialogs.Instance.HideLoading();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace CynoTix.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CertificateView : ContentView
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace IxreLio.Models
+{
+    /// <summary>
+    /// Base of every server response: success flag plus a message for the user.
+    /// </summary>
+    public class ApiResult
+    {
+        public bool Success { get; set; }
+        public string Message { get; set; }
+
+        public ApiResult() { }
+    }
+}
