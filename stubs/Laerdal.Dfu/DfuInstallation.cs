@@ -1,0 +1,104 @@
+// Stand-in for Laerdal.Dfu (not served by NuGet here): Nordic DFU firmware transfer. Sending the firmware
+// is a radio job, so DfuInstallation.Start() only walks through the states and progress of a transfer of
+// the zip it is given, on a worker thread, ending in DfuState.DfuCompleted; a missing zip ends in
+// ErrorOccured and DfuState.DfuFailed, as a failed transfer would.
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using Laerdal.Dfu.Enums;
+using Laerdal.Dfu.EventArgs;
+
+namespace Laerdal.Dfu.Enums
+{
+    public enum DfuState
+    {
+        Error,
+        Downloading,
+        Disconnected,
+        Connected,
+        Connecting,
+        DeviceConnected,
+        DeviceConnecting,
+        EnablingDfuMode,
+        Starting,
+        Uploading,
+        Validating,
+        Completed,
+        DfuCompleted,
+        DfuProgressing,
+        DfuFailed,
+    }
+}
+
+namespace Laerdal.Dfu.EventArgs
+{
+    public class DfuProgressChangedEventArgs : System.EventArgs
+    {
+        public DfuProgressChangedEventArgs(double progress)
+        {
+            Progress = progress;
+        }
+
+        /// <summary>Fraction sent, 0 to 1.</summary>
+        public double Progress { get; }
+    }
+
+    public class DfuErrorEventArgs : System.EventArgs
+    {
+    }
+}
+
+namespace Laerdal.Dfu
+{
+    public class DfuInstallation
+    {
+        const int PacketSize = 4096;
+
+        readonly string _deviceAddress;
+        readonly string _zipFilePath;
+
+        public DfuInstallation(string deviceAddress, string zipFilePath)
+        {
+            _deviceAddress = deviceAddress;
+            _zipFilePath = zipFilePath;
+        }
+
+        public event EventHandler<DfuErrorEventArgs> ErrorOccured;
+        public event EventHandler<DfuState> StateChanged;
+        public event EventHandler<DfuProgressChangedEventArgs> ProgressChanged;
+
+        public void Start()
+        {
+            Task.Run(RunAsync);
+        }
+
+        async Task RunAsync()
+        {
+            StateChanged?.Invoke(this, DfuState.DeviceConnecting);
+            await Task.Delay(50);
+            StateChanged?.Invoke(this, DfuState.Starting);
+            StateChanged?.Invoke(this, DfuState.EnablingDfuMode);
+            long size;
+            try
+            {
+                size = new FileInfo(_zipFilePath).Length;
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine($"[DFU] {_deviceAddress}: {ex.Message}");
+                ErrorOccured?.Invoke(this, new DfuErrorEventArgs());
+                StateChanged?.Invoke(this, DfuState.DfuFailed);
+                return;
+            }
+            StateChanged?.Invoke(this, DfuState.Uploading);
+            for (long sent = Math.Min(PacketSize, size); ; sent = Math.Min(sent + PacketSize, size))
+            {
+                await Task.Delay(10);
+                ProgressChanged?.Invoke(this, new DfuProgressChangedEventArgs(size == 0 ? 1 : (double)sent / size));
+                if (sent >= size) { break; }
+            }
+            StateChanged?.Invoke(this, DfuState.Validating);
+            StateChanged?.Invoke(this, DfuState.DfuCompleted);
+        }
+    }
+}
