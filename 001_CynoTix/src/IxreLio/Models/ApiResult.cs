@@ -10,4 +10,12 @@ namespace IxreLio.Models
 
         public ApiResult() { }
     }
+
+    /// <summary>
+    /// A server response that also carries the created or requested object in Data.
+    /// </summary>
+    public class ApiResult<T> : ApiResult
+    {
+        public T Data { get; set; }
+    }
 }

@@ -20,7 +20,12 @@ namespace CynoTix.Services.Database
         SyncStart,
         SyncProgress,
         SyncEnd,
-        SyncError
+        SyncError,
+        MeasuresLimitsUpdated,
+        SubjectMeasurementsTaskInserted,
+        SubjectAusweisungTaskInserted,
+        WarningUpdated,
+        MeasuresSchedulesUpdated
     }
 
     public class DbEventArg : EventArgs

@@ -188,6 +188,41 @@ namespace BelriTro.Services.Bluetooth.Devices
         }
 
         /// <summary>
+        /// The band has no per-measure command: live streaming (workout 0) sends every measure and
+        /// the listeners keep the one they monitor.
+        /// </summary>
+        public async override Task<bool> MeasureMonitorStartAsync(byte measureId)
+        {
+            return await WorkoutStartAsync();
+        }
+
+        public async override Task<bool> MeasureMonitorStopAsync()
+        {
+            return await WorkoutStopAsync();
+        }
+
+        /// <summary>
+        /// Decodes the band's manufacturer data (the 19-byte DevicesAdvertiseData layout); any other
+        /// length gives null.
+        /// </summary>
+        public override AdvertiseLog ParseAdvertise(byte[] advertiseData)
+        {
+            if (advertiseData == null || advertiseData.Length != 19) return null;
+
+            var data = new DevicesAdvertiseData { ManufacturerSpecificData = advertiseData };
+            return new AdvertiseLog(Device.Id, data.Nick)
+            {
+                Steps = (short)data.Steps,
+                Calories = (short)data.Calories,
+                HeartRate = data.HeartRate,
+                BloodPressureSysolic = data.BloodPressureSysolic,
+                BloodPressureDiastolic = data.BloodPressureDiastolic,
+                BatteryLevel = data.BatteryLevel,
+                Timestamp = DateTime.UtcNow
+            };
+        }
+
+        /// <summary>
         /// Measuring is set before connecting and is cleared on connect failure or exception. A
         /// failed listener start returns false and leaves Measuring true.
         /// </summary>

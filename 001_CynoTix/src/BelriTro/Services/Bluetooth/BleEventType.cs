@@ -1,0 +1,30 @@
+namespace BelriTro.Services.Bluetooth
+{
+    public enum BleEventType
+    {
+        DeviceAdded,
+        DeviceConnection,
+        DeviceDisconnection,
+        DeviceDiscovered,
+        DeviceError,
+        DeviceInitialized,
+        DeviceInitializing,
+        DeviceSyncStart,
+        DeviceSyncProgress,
+        DeviceSyncEnd,
+        DeviceSyncError,
+        MeasureStart,
+        MeasureRead,
+        MeasureEnd,
+        MeasureError,
+        RemoteSyncStart,
+        RemoteSyncProgress,
+        RemoteSyncEnd,
+        RemoteSyncError,
+        ScanStart,
+        ScanEnd,
+        ScanError,
+        ScanTimeout,
+        SosRead
+    }
+}
