@@ -65,7 +65,7 @@ namespace BelriTro.DataSources
                 "&startTime=" + startTime.ToString("s") +
                 "&endTime=" + endTime.ToString("s");
 
-            var rs = await Services.Cloud.CloudController.CloudRequest<Dictionary<byte, MeasureLogDataMaxMin>>(url);
+            var rs = await Services.Cloud.CloudController.CloudRequest<Dictionary<byte, MeasureLogDataMaxMin>>(url, HttpMethod.Get);
             // Each returned measure gets ReadJsonFields called to fill fields the JSON does not
             // map directly; null entries are skipped.
             foreach (var mid in rs.Keys)

@@ -1,12 +1,11 @@
 using Newtonsoft.Json.Linq;
-using IxreLio.Services.Settings;
 using System;
 using System.Linq;
 using System.Net.Mail;
 
 namespace BelriTro.Helpers
 {
-    public class DataFunctions
+    public static class DataFunctions
     {
         public static string RandomString(int length)
         {
@@ -29,7 +28,7 @@ namespace BelriTro.Helpers
         /// Creates the object when null and overwrites an existing field; a null value stores a
         /// JSON null.
         /// </summary>
-        public static JObject AddJsonField(JObject obj, string field, object value)
+        public static JObject AddJsonField(this JObject obj, string field, object value)
         {
             if (obj == null)
             {
@@ -48,7 +47,7 @@ namespace BelriTro.Helpers
             return obj;
         }
 
-        public static T GetJsonFieldValue<T>(JObject obj, string field)
+        public static T GetJsonFieldValue<T>(this JObject obj, string field)
         {
             // A missing field or a JSON null gives default(T).
             if (obj == null || !obj.ContainsKey(field) || obj[field] == null || obj[field].Type == JTokenType.Null)

@@ -1,4 +1,3 @@
-using IxreLio.Services.Settings;
 using System.IO;
 using Xamarin.Essentials;
 using Xamarin.Forms;

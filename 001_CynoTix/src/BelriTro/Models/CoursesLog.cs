@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
 using System.Net.Http;
-using static BelriTro.Models.Globals;
 
 namespace BelriTro.Models
 {

@@ -1,5 +1,4 @@
 using CynoTix.Services.Database;
-using CynoTix.Views.Utils;
 using Microsoft.AspNetCore.SignalR.Client;
 using IxreLio;
 using IxreLio.Models;

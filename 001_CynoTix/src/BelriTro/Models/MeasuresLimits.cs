@@ -1,4 +1,3 @@
-using CynoTix.Views.Subjects;
 using Newtonsoft.Json.Linq;
 using IxreLio.Models;
 using SQLite;
@@ -10,7 +9,6 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using CynoTix.Services.Database;
-using CynoTix.Views.Utils;
 using CynoTix.Services.AppConfig;
 using BelriTro.Services.Cloud;
 

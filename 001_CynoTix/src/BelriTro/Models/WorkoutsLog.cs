@@ -1,9 +1,7 @@
 using BelriTro.Models.Base;
 using BelriTro.Services.Cloud;
-using BelriTro.Services.UserSettings;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using IxreLio.Services.Settings;
 using SQLite;
 using System;
 using System.Collections.Generic;

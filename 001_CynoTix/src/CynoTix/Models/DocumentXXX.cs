@@ -1,9 +1,5 @@
-using BelriTro.Drawing;
 using BelriTro.Models;
-using BelriTro.Models.Background;
 using BelriTro.Models.Base;
-using BelriTro.Models.Kits;
-using BelriTro.Models.Orders;
 using IxreLio.Models;
 using SQLite;
 using System;

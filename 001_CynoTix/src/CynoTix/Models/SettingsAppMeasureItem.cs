@@ -1,4 +1,3 @@
-using IxreLio.Enums;
 using SQLite;
 
 namespace CynoTix.Models

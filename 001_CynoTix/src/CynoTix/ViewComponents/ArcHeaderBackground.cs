@@ -1,7 +1,7 @@
-using CynoTix.Classes;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;
+using Rectangle = Xamarin.Forms.Rectangle;
 using Xamarin.Forms.Xaml;
 
 namespace CynoTix.ViewComponents

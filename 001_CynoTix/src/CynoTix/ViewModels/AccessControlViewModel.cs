@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 using System.Net.Http;
 using BelriTro.ViewModels;
 using BelriTro.Helpers;
-using BelriTro.Services.Cryptography;
 
 namespace CynoTix.ViewModels
 {

@@ -1,4 +1,3 @@
-using CynoTix.Utils;
 using BelriTro.Helpers;
 using BelriTro.ViewModels;
 using Plugin.BLE.Abstractions.EventArgs;

@@ -23,6 +23,8 @@ namespace CynoTix.ViewModels
     /// </summary>
     public class CertificateViewModel : BaseViewModel
     {
+        public const string NavigateClosePopup = nameof(NavigateClosePopup);
+
         Certificateslog _certificateslog;
         public Certificateslog Certificateslog
         {

@@ -17,6 +17,8 @@ namespace CynoTix.ViewModels
     /// </summary>
     class CoursesViewModel : BaseViewModel
     {
+        public const string SchedulersLoaded = nameof(SchedulersLoaded);
+
         Subjectslog _subjectlog;
         public DateTime? SelectedDate;
 

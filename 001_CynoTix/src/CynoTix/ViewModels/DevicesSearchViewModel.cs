@@ -28,6 +28,8 @@ namespace CynoTix.ViewModels
     /// </summary>
     class DevicesSearchViewModel : BaseViewModel
     {
+        public const string NavigateNext = nameof(NavigateNext);
+
         bool _scanning;
         public bool Scanning { get => _scanning; set => SetProperty(ref _scanning, value); }
 

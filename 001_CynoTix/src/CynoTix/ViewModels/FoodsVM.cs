@@ -1,8 +1,6 @@
 using System;
 using CynoTix.Models;
-using CynoTix.Services.Cloud;
 using BelriTro.ViewModels;
-using BelriTro.Directives.Contracts;
 using Xamarin.Essentials;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -10,12 +8,10 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using CynoTix.Views;
 using BelriTro.Helpers;
-using BelriTro.Directives;
 using System.IO;
 using CynoTix.assets.resources;
 using Acr.UserDialogs;
 using IxreLio;
-using IxreLio.Views.Advanced;
 using IxreLio.Models;
 using Newtonsoft.Json;
 using BelriTro.Services.Cloud;
@@ -25,7 +21,6 @@ using System.Linq;
 using System.Drawing;
 using Xamarin.Forms.Shapes;
 using Xamarin.Forms.Maps;
-using IxreLio.Services.HtmlPdfService;
 using Syncfusion.SfSchedule.XForms;
 using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.XForms.ProgressBar;
@@ -127,6 +122,7 @@ namespace CynoTix.ViewModels
                 double count = 1;
                 foreach (Food f in Food.foods)
                 {
+                    if (_undoDownload) break;
                     string localFolder = Globals.ExternalAppFolder + "/" + f.Image;
                     // Progress counts dishes checked, not dishes downloaded, so it still climbs to
                     // 100 when every file already exists.
@@ -181,6 +177,8 @@ namespace CynoTix.ViewModels
         /// A new Command is built on every read of this property.
         /// </summary>
         public ICommand NewMealCommand => new Command(() => { Meal = new Meal(); });
+        private bool _undoDownload;
+        public ICommand UndoDownloadCommand => new Command(() => { _undoDownload = true; });
     }
 
     public class FoodViewModel : BaseViewModel

@@ -7,7 +7,6 @@ using BelriTro.Models;
 using Xamarin.Forms;
 using Xamarin.Essentials;
 using System.Linq;
-using BelriTro.Services.Reports;
 using Xamarin.Forms.PlatformConfiguration;
 using Acr.UserDialogs;
 using System.Windows.Input;
@@ -369,5 +368,6 @@ namespace CynoTix.ViewModels
         /// Both calls run without awaiting, so saving can begin before scanning has stopped.
         /// </summary>
         public ICommand StopCommand => new Command(() => { MeasureStopAsync(); SaveMeasures(); });
+        public ICommand TransformCommand => new Command(() => TransformData());
     }
 }

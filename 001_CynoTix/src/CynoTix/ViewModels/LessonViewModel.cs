@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using BelriTro.ViewModels;
 using Xamarin.Essentials;
-using BelriTro.Services.Reports;
 using Xamarin.Forms;
-using CynoTix.Views.Questionnaires;
 using BelriTro.Models;
-using IxreLio.Views.Advanced;
 using CynoTix.assets.resources;
 using IxreLio.Models;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using BelriTro.ViewModels;
 using Xamarin.Essentials;
-using BelriTro.Services.Reports;
 using Xamarin.Forms;
 using Acr.UserDialogs;
 using IxreLio.Models;

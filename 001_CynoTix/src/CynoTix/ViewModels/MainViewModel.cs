@@ -4,7 +4,6 @@ using BelriTro.Services.Bluetooth;
 using BelriTro.Services.Messaging;
 using BelriTro.ViewModels;
 using CynoTix.assets.resources;
-using CynoTix.Extensions.ServiceExtensions.CallsService;
 using CynoTix.Models.BelriTro;
 using CynoTix.Services.AppConfig;
 using CynoTix.Services.Database;
@@ -21,7 +20,6 @@ using Xamarin.Forms;
 
 using Plugin.LocalNotification;
 using Xamarin.Essentials;
-using CynoTix.Services.Messaging;
 using CynoTix.Services;
 
 using Acr.UserDialogs;
@@ -34,6 +32,8 @@ namespace CynoTix.ViewModels
     /// </summary>
     class MainViewModel : BaseViewModel
     {
+        public const string NavigateSettingsDevice = nameof(NavigateSettingsDevice);
+
         public string SourcePage;
         public Subjectslog LoggedSubjectslog;
 

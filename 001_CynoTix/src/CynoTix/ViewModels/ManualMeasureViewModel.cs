@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Acr.UserDialogs;
 
-using CynoTix.Extensions.ServiceExtensions.CallsService;
 using CynoTix.Views;
 using BelriTro.Services.Messaging;
 using CynoTix.Models.BelriTro;
@@ -25,6 +24,9 @@ namespace CynoTix.ViewModels
     /// </summary>
     class ManualMeasureViewModel : BaseViewModel
     {
+        public const string Saved = nameof(Saved);
+        public const string NavigateBack = nameof(NavigateBack);
+
         static string[] _measures;
 
         private Dictionary<short, double[]> _rangeValues;

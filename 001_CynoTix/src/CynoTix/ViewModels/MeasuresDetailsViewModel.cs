@@ -11,12 +11,10 @@ using BelriTro.Services;
 using BelriTro.Services.Bluetooth;
 using BelriTro.ViewModels;
 using IxreLio.Models;
-using IxreLio.Models.Extended;
 using Xamarin.Forms;
 using static CynoTix.Services.AppConfig.AppConfig;
 using SubjectsLog = IxreLio.Models.Subjectslog;
 using Acr.UserDialogs;
-using BelriTro.ViewModels.Devices;
 
 namespace CynoTix.ViewModels
 {

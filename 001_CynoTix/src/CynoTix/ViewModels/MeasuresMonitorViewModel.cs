@@ -244,7 +244,7 @@ namespace CynoTix.ViewModels
             });
         }
 
-        public async Task StartMonitor(string notificationUserId)
+        public async Task StartMonitor(string notificationUserId = null)
         {
             // Limits are loaded before the device checks, so they refresh even when starting is
             // then refused.

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using CynoTix.Views;
 using BelriTro.Models;
 using BelriTro.ViewModels;
-using BelriTro.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

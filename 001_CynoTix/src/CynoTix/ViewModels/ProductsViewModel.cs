@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using CynoTix.Models;
 using CynoTix.Models.IxreLio;
-using CynoTix.Services.Stores;
 using BelriTro.ViewModels;
 using IxreLio.Models;
 using System.Collections.Generic;
@@ -76,7 +75,7 @@ namespace CynoTix.ViewModels
                 return;
             }
 
-            var siteUrl = await CynoTix.Globals.AppConfig.GetValue<string>("shopweburl");
+            var siteUrl = await Globals.AppConfig.GetValue<string>("shopweburl");
             if (siteUrl == null)
             {
                 UserDialogs.Instance.HideLoading();

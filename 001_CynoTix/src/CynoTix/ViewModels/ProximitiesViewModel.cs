@@ -4,7 +4,6 @@ using System.Windows.Input;
 using CynoTix.Views;
 using BelriTro.Models;
 using BelriTro.ViewModels;
-using BelriTro.Views;
 using Xamarin.Forms;
 
 namespace CynoTix.ViewModels

@@ -4,13 +4,11 @@ using Xamarin.Agora.Full.Forms;
 using BelriTro.Models;
 using Plugin.Media.Abstractions;
 using Xamarin.Essentials;
-using BelriTro.Models.Enums;
 using CynoTix.Helpers;
 using IxreLio.Models;
 using Acr.UserDialogs;
 using BelriTro.Helpers;
 using CynoTix.assets.resources;
-using BelriTro.ViewModels.Args;
 
 namespace CynoTix.ViewModels
 {
@@ -20,6 +18,9 @@ namespace CynoTix.ViewModels
     /// </summary>
     public class RoomViewModel : BaseViewModel
     {
+        public const string PermissionDenied = nameof(PermissionDenied);
+        public const string EndSession = nameof(EndSession);
+
         public Command EndSessionCommand { get; }
         public Command AudioMuteCommand { get; }
         public Command VideoMuteCommand { get; }

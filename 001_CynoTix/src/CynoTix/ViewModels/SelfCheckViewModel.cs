@@ -8,14 +8,11 @@ using BelriTro.ViewModels;
 using BelriTro.Helpers;
 using System.Threading;
 using BelriTro.Models;
-using BelriTro.Models.Response;
-using BelriTro.Controls;
 using System.Windows.Input;
 using CynoTix.Services.Bluetooth;
 using CynoTix.assets.resources;
 using IxreLio.Models;
 using System.Collections.ObjectModel;
-using BelriTro.Models.Enums;
 using BelriTro.Services.Messaging;
 
 namespace CynoTix.ViewModels

@@ -2,7 +2,6 @@ using BelriTro.ViewModels;
 using BelriTro.Models;
 using CynoTix.Views;
 using System.Collections.ObjectModel;
-using BelriTro.Models.Response;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Newtonsoft.Json.Linq;

@@ -27,6 +27,8 @@ namespace CynoTix.ViewModels
     /// </summary>
     internal class SignatureViewModel : BaseViewModel
     {
+        public const string NavigateBack = nameof(NavigateBack);
+
         public SignatureViewModel(SfSignaturePad sfSignaturePad, SignatureRequest signatureRequest)
         {
             this._signaturePad = sfSignaturePad;

@@ -64,8 +64,8 @@ namespace CynoTix.ViewModels
         private async void OnDbEvent(object sender, DbEventArg e)
         {
             // Reloads only when the remote update matches the schedule type shown on this page.
-            if ((e.Type == DbEventType.WarningUpdated && _taskScheduleType == TaskScheduleType.Warning) ||
-                (e.Type == DbEventType.MeasuresSchedulesUpdated && _taskScheduleType == TaskScheduleType.Measure))
+            if ((e.Type == DbEventType.SubjectAusweisungTaskInserted && _taskScheduleType == TaskScheduleType.Warning) ||
+                (e.Type == DbEventType.SubjectMeasurementsTaskInserted && _taskScheduleType == TaskScheduleType.Measure))
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {

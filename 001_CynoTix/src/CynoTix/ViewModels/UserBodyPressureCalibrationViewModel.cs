@@ -257,11 +257,11 @@ namespace CynoTix.ViewModels
 
         private void APDevice_DeviceEvent(object sender, APDeviceEvent e)
         {
-            if (e.Type == APDeviceEventType.CalibError)
+            if (e.Type == APDeviceEventType.CalibrationBPError || e.Type == APDeviceEventType.CalibrationFailed)
             {
                 CalibrationEnd(false);
             } 
-            else if(e.Type == APDeviceEventType.CalibEnd)
+            else if(e.Type == APDeviceEventType.CalibrationBPSuccess || e.Type == APDeviceEventType.CalibrationSuccessfull)
             {
                 CalibrationEnd(true);
             }

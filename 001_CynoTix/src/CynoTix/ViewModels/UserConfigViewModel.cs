@@ -14,10 +14,7 @@ using System.Runtime.CompilerServices;
 using CynoTix.Views;
 using System.Collections.ObjectModel;
 using Newtonsoft.Json;
-using BelriTro.Services.Local;
 using BelriTro.ViewModels;
-using CynoTix.assets.styles;
-using BelriTro.HealthMonitoring;
 using System.Drawing;
 using BelriTro.Services.Cloud;
 using Plugin.Media;
@@ -28,6 +25,10 @@ namespace CynoTix.ViewModels
 {
     class UserConfigViewModel : BaseViewModel
     {
+        public const string UserConfigUndo = nameof(UserConfigUndo);
+        public const string NavigateBack = nameof(NavigateBack);
+        public const string NavigateBack2 = nameof(NavigateBack2);
+
         private Subjectslog _subjectslog;
 
         private string _action;
@@ -511,7 +512,7 @@ namespace CynoTix.ViewModels
                 Birthday = _subjectslog.Birthdate;
                 Doctor = _subjectslog.GetBioParam<string>("Doctor");
                 Email = _subjectslog.Loginpayload.GetJsonFieldValue<string>("Email");
-                ReferenceCompany = _subjectslog.Administrativepayload.GetJsonFieldValue<string>("ReferceCompany");
+                ReferenceCompany = _subjectslog.Administrativepayload.GetJsonFieldValue<string>("ReferenceCompany");
                 DNI = _subjectslog.Id;
                 Telephone = _subjectslog.GetReference(903);
                 // The loaded number is kept so that SaveUserData can detect a change, and

@@ -10,6 +10,15 @@ namespace CynoTix.ViewModels
     /// </summary>
     class UserMenuViewModel : BelriTro.ViewModels.BaseViewModel
     {
+        public const string NavigateBack = nameof(NavigateBack);
+        public const string NavigateConfig = nameof(NavigateConfig);
+        public const string NavigateBio = nameof(NavigateBio);
+        public const string NavigateBpcalibration = nameof(NavigateBpcalibration);
+        public const string NavigatePrivacy = nameof(NavigatePrivacy);
+        public const string NavigateWorkouts = nameof(NavigateWorkouts);
+        public const string NavigateWarnings = nameof(NavigateWarnings);
+        public const string NavigateProgrammedmeasures = nameof(NavigateProgrammedmeasures);
+
         Subjectslog _subjectslog;
         ObservableCollection<string> _menuItems;
         public Subjectslog Subjectslog

@@ -9,7 +9,6 @@ using CynoTix.Services.Bluetooth;
 using Xamarin.Essentials;
 using Acr.UserDialogs;
 using CynoTix.assets.resources;
-using Constants = CynoTix.Services.SignalR.Constants;
 using System.Windows.Input;
 
 namespace CynoTix.ViewModels
@@ -20,6 +19,9 @@ namespace CynoTix.ViewModels
     /// </summary>
     public class VideoCallViewModel : BaseViewModel
     {
+        public const string NavigateBack = nameof(NavigateBack);
+        public const string CallStarted = nameof(CallStarted);
+
         private IAgoraService _agoraService;
         private bool _incoming;
 

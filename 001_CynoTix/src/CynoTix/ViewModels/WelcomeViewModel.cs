@@ -6,13 +6,9 @@ using Xamarin.Forms;
 using BelriTro.ViewModels;
 using Xamarin.Forms.Internals;
 using rs = CynoTix.assets.resources.Languages;
-using CynoTix.Services.Managers.BLE.WinnerHealth;
-using CynoTix.Services.Managers.BLE.Ellisys;
 using System;
 using System.Net.Http;
-using CynoTix.Services.NotificationHandlers;
 using BelriTro.Services.Messaging;
-using BelriTro.Services.Translator;
 using CynoTix.assets.resources;
 using System.Net;
 
@@ -23,6 +19,8 @@ namespace CynoTix.ViewModels
     /// </summary>
     class WelcomeViewModel : BaseViewModel
     {
+        public const string NavigateNext = nameof(NavigateNext);
+
         string _imageLogo;
         public string ImageLogo
         {

@@ -4,7 +4,6 @@ using CynoTix.Services.Bluetooth;
 using SQLite;
 using Xamarin.Forms;
 using BelriTro.Models;
-using BelriTro.Services.AzureFunctions;
 using System.Threading;
 
 namespace CynoTix.ViewModels

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using BelriTro.ViewModels;
 using Xamarin.Forms;
 using BelriTro.Models;
-using BelriTro.Services.AzureFunctions;
 using CynoTix.Services.Bluetooth;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
@@ -15,6 +14,8 @@ namespace CynoTix.ViewModels
 {
     public class WorkoutsRealTimeMonitorViewModel : BaseViewModel
     {
+        public const string Started = nameof(Started);
+
         
         private bool _syncing;
         public bool Syncing

@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 namespace CynoTix.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\AccessControlPage.xaml")]
     public partial class AccessControlPage : ContentPage
     {
         public AccessControlPage()

@@ -1,4 +1,3 @@
-using CynoTix.Interfaces;
 using CynoTix.Models;
 using CynoTix.Services;
 using CynoTix.ViewComponents;

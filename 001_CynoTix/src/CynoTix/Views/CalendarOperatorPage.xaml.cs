@@ -12,17 +12,11 @@ using Acr.UserDialogs;
 
 namespace CynoTix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CalendarOperatorPage : ContentPage
 	{
 		readonly Color _executedColor = Color.FromHex("#3498db");
 		readonly Color _scheduledColor = Color.FromHex("#f1c40f");
 		readonly Color _requestedColor = Color.FromHex("#2ecc71");
-
-		public CalendarOperatorPage()
-        {
-            InitializeComponent ();
-		}
 
 		protected override void OnAppearing()
 		{

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 using Syncfusion.SfSchedule.XForms;
 using static CynoTix.ViewModels.CalendarViewModel;
 using Acr.UserDialogs;
-using CynoTix.Views.Popup;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 using CynoTix.ViewComponents;
@@ -18,6 +17,9 @@ namespace CynoTix.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CalendarPage : ContentPage
     {
+        private SfSchedule schedule;
+        private DatePicker DtpCalendarDate;
+
         /// <summary>
         /// Builds the page in code; the overlay and detail popup are added after the calendar so
         /// they draw above it, and both show only while CurrentCalendarScheduler is set.

@@ -6,7 +6,6 @@ using static Xamarin.Forms.BindableProperty;
 
 namespace CynoTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CalendarPage : ContentPage
     {
         /// <summary>
@@ -101,6 +100,18 @@ namespace CynoTix.Views
             if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
                 return value as IValueConverter;
             return null;
+        }
+
+        /// <summary>
+        /// Appointment template loader of InitializeComponent: each card is built by
+        /// CreateLessonTemplate.
+        /// </summary>
+        private sealed class AppointmentTemplateLoader
+        {
+            internal object[] parentValues;
+            internal CalendarPage root;
+
+            internal object LoadDataTemplate() => root.CreateLessonTemplate().CreateContent();
         }
     }
 }

@@ -14,7 +14,6 @@ using BelriTro.Helpers;
 
 namespace CynoTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CalendarPage : ContentPage
     {
         public CalendarPage()

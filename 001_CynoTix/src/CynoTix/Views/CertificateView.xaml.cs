@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace CynoTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CertificateView : ContentView
     {
-        public CertificateView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Handler takes sender and event args so it can be wired to a content's PropertyChanged
         /// event.

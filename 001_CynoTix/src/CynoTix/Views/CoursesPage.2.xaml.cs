@@ -14,6 +14,9 @@ namespace CynoTix.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CoursesPage : ContentPage
     {
+        private SfSchedule schedule;
+        private DatePicker DtpCalendarDate;
+
         /// <summary>
         /// Builds the page in code. Resources are set before any SetDynamicResource lookup so theme
         /// keys and converters resolve. The overlay and detail panel are added after the calendar,

@@ -5,6 +5,8 @@ namespace CynoTix.Views
 {
   public partial class CoursesPage : ContentPage
   {
+    private object LoadAppointmentTemplate() => new qm().LoadDataTemplate();
+
     private sealed partial class qm
     {
       /// <summary>

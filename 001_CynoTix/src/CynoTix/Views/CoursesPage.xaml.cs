@@ -9,7 +9,6 @@ using BelriTro.Models;
 
 namespace CynoTix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CoursesPage : ContentPage
     {
         public CoursesPage()

@@ -1,4 +1,3 @@
-using CynoTix.Events;
 using CynoTix.Helpers;
 using CynoTix.ViewComponents;
 using CynoTix.ViewModels;
@@ -13,6 +12,9 @@ namespace CynoTix.Views
 {
     public partial class HRVPage : ContentPage
     {
+        private SfChart ChartEcg;
+        private SfChart ChartHrv;
+
         /// <summary>
         /// Builds the page in code; the converter must be created first because the start and
         /// transform bindings reuse it.

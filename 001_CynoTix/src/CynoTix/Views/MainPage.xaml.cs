@@ -1,17 +1,11 @@
 using BelriTro.Helpers;
-using CynoTix.assets.fonts;
 using CynoTix.assets.resources;
 using CynoTix.Services.AppConfig;
-using CynoTix.Services.Camera;
-using CynoTix.Services.Dependency;
 using CynoTix.Services.Device;
-using CynoTix.Services.SignalR;
-using CynoTix.Services.Storage;
 using CynoTix.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using BelriTro.WService;
 using BelriTro.Services;
 using Acr.UserDialogs;
 using IxreLio.Models;

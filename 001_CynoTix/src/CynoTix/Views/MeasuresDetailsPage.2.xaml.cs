@@ -1,5 +1,3 @@
-using CynoTix.Loaders;
-using CynoTix.Management;
 using CynoTix.Models;
 using CynoTix.Resources;
 using CynoTix.ViewComponents;
@@ -9,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 
 namespace CynoTix.Views {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MeasuresDetailsPage : ContentPage
     {
         /// <summary>

@@ -1,6 +1,5 @@
 using CynoTix.ViewModels;
 using Acr.UserDialogs;
-using CynoTix.ViewModels.BaseViewModels;
 using System;
 using System.ComponentModel;
 using Xamarin.Forms;

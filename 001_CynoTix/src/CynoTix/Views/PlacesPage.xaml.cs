@@ -7,7 +7,6 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Maps;
-using BelriTro.DbServices;
 using CynoTix.ViewComponents;
 
 namespace CynoTix.Views

@@ -1,7 +1,6 @@
 using CynoTix.Models;
 using CynoTix.Services;
 using CynoTix.ViewModels;
-using CynoTix.Views.Popups;
 using BelriTro.Helpers;
 using BelriTro.Models;
 using Laerdal.Dfu;

@@ -1,5 +1,4 @@
 using System;
-using CynoTix.Resources.Strings;
 using CynoTix.Resources.Themes;
 using CynoTix.ViewModels;
 using Xamarin.Essentials;

@@ -10,7 +10,6 @@ using BelriTro.Services;
 using CynoTix.ViewModels;
 using CynoTix.Models.BelriTro;
 using Acr.UserDialogs;
-using BelriTro.DataModels;
 using BelriTro.Helpers;
 
 namespace CynoTix.Views

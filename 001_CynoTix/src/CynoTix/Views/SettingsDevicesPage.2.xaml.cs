@@ -9,6 +9,8 @@ namespace CynoTix.Views {
 
     public partial class SettingsDevicesPage : ContentPage {
 
+        private ListView lstDevices;
+
         /// <summary>
         /// Builds the page in code; children added later to main draw on top, so overlays follow
         /// the list.
@@ -202,6 +204,48 @@ namespace CynoTix.Views {
             main.Children.Add(waitFrame);
 
             Content = main;
+        }
+
+        /// <summary>
+        /// Builds one device card: the device's fields, and action buttons bound to the page's view
+        /// model commands with the device as parameter.
+        /// </summary>
+        private sealed class DeviceItemTemplate {
+            internal object[] parentValues;
+            internal SettingsDevicesPage root;
+
+            internal object LoadDataTemplate() {
+                var grid = new Grid { Padding = new Thickness(20), ColumnSpacing = 10 };
+                grid.ColumnDefinitions.Add(new ColumnDefinition());
+                grid.ColumnDefinitions.Add(new ColumnDefinition());
+                var fields = new[] { ("Nome", "Name1"), ("Stato", "ConnectionStatus"), ("Mac", "MacFormatted"), ("Tipo", "DevicesId"),
+                    ("Firmware", "FirmwareId"), ("Lotto prod.", "LotId"), ("Utente", "CurrentSubjectslog.FullName") };
+                var row = 0;
+                foreach (var (caption, path) in fields) {
+                    var captionLabel = new Label { Text = caption };
+                    captionLabel.SetDynamicResource(Label.TextColorProperty, "TertiaryTextColor");
+                    var valueLabel = new Label();
+                    valueLabel.SetBinding(Label.TextProperty, path);
+                    valueLabel.SetDynamicResource(Label.TextColorProperty, "SecondaryTextColor");
+                    grid.Children.Add(captionLabel, 0, row);
+                    grid.Children.Add(valueLabel, 1, row++);
+                }
+                var buttons = new[] { ("Utente", "\uF007", "AssociateUserCommand", Color.FromHex("#9b59b6")), ("Connect", "\uE1CD", "ConnectCommand", Color.FromHex("#27ae60")),
+                    ("Listen", "\uE1CD", "ListenCommand", Color.Orange), ("Firmware update", "\uF353", "FirmwareUpdateCommand", Color.FromHex("#2980b9")),
+                    ("Data Reset", "\uF12D", "DataResetCommand", Color.Orange), ("Remove", "\uF2ED", "DeleteCommand", Color.Red) };
+                var column = 0;
+                foreach (var (text, icon, command, color) in buttons) {
+                    var button = new FAIconLabelButton { LabelText = text, FontAwsomeIcon = icon, IconColor = color, LabelTextColor = Color.Gray };
+                    button.SetBinding(FAIconLabelButton.ButtonCommandParameterProperty, ".");
+                    button.SetBinding(FAIconLabelButton.ButtonCommandProperty, new Binding("BindingContext." + command, source: root.lstDevices));
+                    grid.Children.Add(button, column, row);
+                    row += column;
+                    column = 1 - column;
+                }
+                var frame = new Frame { Padding = new Thickness(0), Margin = new Thickness(10), CornerRadius = 20, HasShadow = false, Content = grid };
+                frame.SetDynamicResource(BackgroundColorProperty, "Elevation1BackgroundColor");
+                return new ViewCell { View = frame };
+            }
         }
     }
 }

@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Windows.Input;
 using IxreLio.Models;
-using IxreLio.ViewModels;
 using TelviRo.ViewComponents;
 using Acr.UserDialogs;
 using CynoTix.ViewModels;

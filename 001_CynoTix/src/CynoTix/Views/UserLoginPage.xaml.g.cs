@@ -11,6 +11,8 @@ namespace CynoTix.Views {
 
     public partial class UserLoginPage : global::Xamarin.Forms.ContentPage {
 
+        private SfCircularProgressBar CalibrationProgressBar;
+
         private void InitializeComponent() {
             UserLoginViewModel vm = new UserLoginViewModel();
             EmbeddedImageConverter embeddedImageConverter = new EmbeddedImageConverter();
@@ -89,9 +91,9 @@ namespace CynoTix.Views {
             frame.SetValue(AbsoluteLayout.LayoutFlagsProperty, AbsoluteLayoutFlags.None);
             frame.SetValue(Frame.CornerRadiusProperty, 10.0f);
             frame.SetDynamicResource(VisualElement.BackgroundColorProperty, "Elevation2BackgroundColor");
-            frame.SetValue(Layout.PaddingProperty, new Thickness(0.0));
+            frame.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0.0));
             frame.SetValue(Frame.HasShadowProperty, false);
-            frame.SetValue(Layout.IsClippedToBoundsProperty, true);
+            frame.SetValue(Xamarin.Forms.Layout.IsClippedToBoundsProperty, true);
             image.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
             image.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
             image.SetBinding(Image.SourceProperty, new Binding("ImageLogo", converter: embeddedImageConverter));
@@ -133,7 +135,7 @@ namespace CynoTix.Views {
             stackLayout4.SetValue(AbsoluteLayout.LayoutBoundsProperty, new Rectangle(0.0, 0.0, 1.0, 1.0));
             stackLayout4.SetValue(AbsoluteLayout.LayoutFlagsProperty, AbsoluteLayoutFlags.All);
             stackLayout4.SetValue(View.MarginProperty, new Thickness(0.0, 94.0, 0.0, 10.0));
-            stackLayout4.SetValue(Layout.PaddingProperty, new Thickness(20.0));
+            stackLayout4.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(20.0));
             stackLayout4.SetValue(View.VerticalOptionsProperty, LayoutOptions.StartAndExpand);
 
             frame1.SetBinding(VisualElement.IsVisibleProperty, new Binding("ResetPassword", converter: negateBoolConverter));
@@ -142,7 +144,7 @@ namespace CynoTix.Views {
             frame1.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
             frame1.SetValue(Frame.CornerRadiusProperty, 10.0f);
             frame1.SetDynamicResource(VisualElement.BackgroundColorProperty, "Elevation2BackgroundColor");
-            frame1.SetValue(Layout.PaddingProperty, new Thickness(15.0));
+            frame1.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(15.0));
             frame1.SetValue(View.MarginProperty, new Thickness(10.0, 5.0, 10.0, 5.0));
             stackLayout2.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
 
@@ -189,7 +191,7 @@ namespace CynoTix.Views {
             frame2.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
             frame2.SetValue(Frame.CornerRadiusProperty, 10.0f);
             frame2.SetDynamicResource(VisualElement.BackgroundColorProperty, "Elevation2BackgroundColor");
-            frame2.SetValue(Layout.PaddingProperty, new Thickness(15.0));
+            frame2.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(15.0));
             frame2.SetValue(View.MarginProperty, new Thickness(10.0, 5.0, 10.0, 5.0));
             stackLayout3.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
             stackLayout3.SetValue(StackLayout.SpacingProperty, 10.0);

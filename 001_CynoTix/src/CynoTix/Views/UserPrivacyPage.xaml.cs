@@ -10,7 +10,7 @@ using IxreLio.Models;
 
 namespace CynoTix.Views
 {
-    [XamlCompilation(compileHow: XamlCompilationOptions.Compile)]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UserPrivacyPage : ContentPage
     {
         /// <summary>

@@ -11,6 +11,11 @@ namespace CynoTix.Views
 {
     public partial class VideoCallPage : ContentPage
     {
+        private Frame frmRemoteVideo;
+        private Frame frmLocalVideo;
+        private AgoraVideoView RemoteVideo;
+        private VideoCallMeasureFrame frmVideoCallMeasure;
+
         /// <summary>
         /// Builds the page in code; the view model is subscribed before becoming BindingContext so
         /// no change is missed.

@@ -1,7 +1,6 @@
 using CynoTix.Services;
 using CynoTix.ViewComponents;
 using CynoTix.ViewModels;
-using BelriTro.Controls;
 using BelriTro.Models;
 using BelriTro.Services.Messaging;
 using System;

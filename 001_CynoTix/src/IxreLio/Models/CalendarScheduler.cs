@@ -35,6 +35,8 @@ namespace IxreLio.Models
 
         public Int32 LessonslogProgressive { get; set; }
         public Int32 LessonslogCount { get; set; }
+        [JsonIgnore]
+        public Lessonslog Lessonslog { get; set; }
 
         public bool ExecutionSigned { get; set; }
         public bool IsPayed { get; set; }

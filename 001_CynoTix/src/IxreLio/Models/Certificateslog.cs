@@ -66,6 +66,18 @@ namespace IxreLio.Models
             }
         }
 
+        internal async Task<bool> UpdateRemote()
+        {
+            try
+            {
+                return await CloudController.CloudRequest<bool>(Globals.ApiUrl + "Certificateslog", HttpMethod.Put, JObject.FromObject(this).ToString());
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
         #endregion
     }
 }

@@ -25,7 +25,7 @@ namespace IxreLio.Models
         public List<LessonslogSchedule> Schedules;
 
 
-        public static async Task<List<Lessonslog>> GetBySubjectlogRemote(string subjectslogid, bool filterAvailable)
+        public static async Task<List<Lessonslog>> GetBySubjectlogRemote(string subjectslogid, bool filterAvailable = false)
         {
             // filterAvailable is sent as "True" or "False", the form bool.ToString gives.
             string url = Globals.ApiUrl + "Lessonslog/BySubjectslog?subjectslogid=" + subjectslogid + "&filterAvailable=" + filterAvailable.ToString();

@@ -23,7 +23,7 @@ namespace IxreLio.Models
         internal static async System.Threading.Tasks.Task<System.Collections.Generic.List<Siteslog>> Autocomplete(string text)
         {
 
-            string url = Models.Globals.ApiUrl + "Siteslog/Find?term=" + text;
+            string url = Globals.ApiUrl + "Siteslog/Find?term=" + text;
 
             try
             {
@@ -44,7 +44,7 @@ namespace IxreLio.Models
         internal static async System.Threading.Tasks.Task<Siteslog> GetByAtCodeRemote(string birthLocalitaCode)
         {
 
-            string url = Models.Globals.ApiUrl + "Siteslog/" + birthLocalitaCode;
+            string url = Globals.ApiUrl + "Siteslog/" + birthLocalitaCode;
 
             try
             {

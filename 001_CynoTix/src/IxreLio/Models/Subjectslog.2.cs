@@ -7,7 +7,6 @@ using SQLite;
 using CynoTix.Services;
 using BelriTro.Models.Base;
 
-using static BelriTro.Helpers.LocalizationHelper;
 using BelriTro.Models;
 using Newtonsoft.Json.Linq;
 using BelriTro.Helpers;
@@ -15,7 +14,6 @@ using BelriTro.Services.Cloud;
 using System.Net.Http;
 using Acr.UserDialogs;
 using CynoTix.Models;
-using CynoTix.Models.CynoTixModels;
 
 namespace IxreLio.Models
 {

@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using IxreLio.Services.Settings;
 using SQLite;
 using System;
 using System.Threading.Tasks;

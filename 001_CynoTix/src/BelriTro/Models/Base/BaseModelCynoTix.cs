@@ -1,4 +1,3 @@
-using IxreLio.Services.Settings;
 using SQLite;
 using System.Threading.Tasks;
 

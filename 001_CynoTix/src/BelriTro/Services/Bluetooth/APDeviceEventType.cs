@@ -1,9 +1,8 @@
 namespace BelriTro.Services.Bluetooth
 {
     /// <summary>
-    /// Events a device driver raises. The calibration results are raised as CalibrationBP* (S7)
-    /// and CalibrationSuccessfull/CalibrationFailed (F) but awaited as CalibEnd/CalibError by the
-    /// calibration view-model; the names are kept as the callers write them.
+    /// Events a device driver raises. The calibration results are CalibrationBP* (S7) and
+    /// CalibrationSuccessfull/CalibrationFailed (F).
     /// </summary>
     public enum APDeviceEventType
     {
@@ -17,8 +16,6 @@ namespace BelriTro.Services.Bluetooth
         CalibrationBPSuccess,
         CalibrationBPError,
         CalibrationSuccessfull,
-        CalibrationFailed,
-        CalibEnd,
-        CalibError
+        CalibrationFailed
     }
 }

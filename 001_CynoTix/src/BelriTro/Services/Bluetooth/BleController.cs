@@ -10,14 +10,11 @@ using SQLite;
 using IxreLio.Models;
 using BelriTro.Models;
 using BelriTro.Services.Messaging;
-using BelriTro.Models.AP;
 using System.Linq;
-using BelriTro.Models.AH;
 using Plugin.LocalNotification;
 using CynoTix.assets.resources;
 using CynoTix.Models.BelriTro;
 using UserDialogs = Acr.UserDialogs.UserDialogs;
-using BelriTro.Services.Ble;
 
 namespace BelriTro.Services.Bluetooth
 {

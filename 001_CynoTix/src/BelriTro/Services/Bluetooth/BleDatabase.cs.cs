@@ -42,7 +42,7 @@ namespace BelriTro.Services.Bluetooth
                     await _connection.CreateTableAsync<MeasuresLog>();
                     await _connection.CreateTableAsync<DevicesLog>();
                     await _connection.CreateTableAsync<DevicesLogDevicesActions>();
-                    await _connection.CreateTableAsync<Devices>();
+                    await _connection.CreateTableAsync<BelriTro.Models.Devices>();
 
                     await _connection.CreateTableAsync<MeasuresLimits>();
                     await _connection.CreateTableAsync<ProximitiesLog>();

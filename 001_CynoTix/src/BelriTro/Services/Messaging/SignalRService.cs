@@ -4,6 +4,7 @@ using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR.Client;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using BelriTro.Helpers;
 using Xamarin.Forms;
@@ -217,14 +218,15 @@ namespace BelriTro.Services.Messaging
                 //Handlers
                 _connectionIxreLio.On<string>("clientEvent", eventArgsString =>
                 {
-                    // Payload deserializes as a JObject and the cast to MeasuresLog assumes every
-                    // clientEvent payload is a measure; any other payload throws inside the
-                    // handler.
+                    // Payload deserializes as a JObject; a measure's payload is turned into a MeasuresLog.
                     var e = JObject.Parse(eventArgsString).ToObject<SignalREventArgs>();
                     
                     //Type
-                    if (e.Payload != null)
+                    if (e.Type == SignalREventType.MeasureRead && e.Payload is JObject measurePayload)
+                    {
+                        e.Payload = measurePayload.ToObject<MeasuresLog>();
                         ((MeasuresLog)e.Payload).ReadJsonFields();
+                    }
 
 
                     //Recall events
@@ -272,7 +274,7 @@ namespace BelriTro.Services.Messaging
                                 if (payloadMS.Background)
                                     BleBackgroundTasks.StartMeasureMonitor(payloadMS, e.DestSubjectslogid, e.SourceSubjectslogid);
                                 else
-                                    Globals.StartMeasureMonitor(AppConfig.MeasureConfig.ById(payloadMS.MeasureId), e.DestSubjectslogid, e.SourceSubjectslogid);
+                                    Globals.StartMeasureMonitor(CynoTix.Services.AppConfig.MeasureConfig.ById(payloadMS.MeasureId), e.DestSubjectslogid, e.SourceSubjectslogid);
                             }
                             else
                             {

@@ -1,5 +1,4 @@
 using CynoTix.Services.Database;
-using CynoTix.Services.Logging;
 using BelriTro.Models.Base;
 using BelriTro.Services.Cloud;
 using BelriTro.Services.Messaging;

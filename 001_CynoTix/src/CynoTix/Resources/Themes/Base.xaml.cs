@@ -3,9 +3,7 @@ using Plugin.Media;
 using ZXing.Mobile;
 using ZXing.Net.Mobile.Forms;
 using Xamarin.Forms.Xaml;
-using CynoTix.Resources.Pages;
 using CynoTix;
-using CynoTix.Resources.Controls;
 namespace CynoTix.Resources.Themes
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -132,7 +132,7 @@ namespace CynoTix.Services.AppConfig
             }
             catch (Exception e)
             {
-                _ = Globals.ManageException(e);
+                Globals.ManageException(e);
             }
         }
 
@@ -290,7 +290,7 @@ namespace CynoTix.Services.AppConfig
             }
             catch (Exception e)
             {
-                _ = Globals.ManageException(e);
+                Globals.ManageException(e);
                 return false;
             }
         }

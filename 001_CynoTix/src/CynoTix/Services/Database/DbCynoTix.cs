@@ -23,9 +23,7 @@ namespace CynoTix.Services.Database
         SyncError,
         MeasuresLimitsUpdated,
         SubjectMeasurementsTaskInserted,
-        SubjectAusweisungTaskInserted,
-        WarningUpdated,
-        MeasuresSchedulesUpdated
+        SubjectAusweisungTaskInserted
     }
 
     public class DbEventArg : EventArgs
@@ -82,7 +80,7 @@ namespace CynoTix.Services.Database
             }
             catch (Exception e)
             {
-                _ = Globals.ManageException(e);
+                Globals.ManageException(e);
                 // A failed init truncates every table instead of rethrowing, so startup continues
                 // with empty data.
                 await ResetDb();
@@ -99,13 +97,13 @@ namespace CynoTix.Services.Database
                 await Truncate("DocumentsLog");
                 await Truncate("Subjectslog");
                 await Truncate("Config");
-                await Truncate("Prescription");
+                await Truncate("Prescriptions");
                 await Truncate("TaskSchedules");
-                await Truncate("OverRangeReset");
+                await Truncate("OverRangeResets");
             }
             catch (Exception e)
             {
-                _ = Globals.ManageException(e);
+                Globals.ManageException(e);
             }
         }
 
@@ -200,7 +198,7 @@ namespace CynoTix.Services.Database
                 Syncing = false;
                 NotificateDbEvent(DbEventType.SyncError);
                 Globals.Logger.Info("Eccezione sync " + e.Message);
-                _ = Globals.ManageException(e);
+                Globals.ManageException(e);
                 return false;
             }
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using BelriTro.Models;
-using BelriTro.Services.Bluetooth.Entities;
 using BelriTro.Services.Nordic;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.BLE.Abstractions.EventArgs;
