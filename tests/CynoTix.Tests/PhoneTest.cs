@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using CynoTix.Host;
+using CynoTix.Server;
+using Xunit;
+
+namespace CynoTix.Tests
+{
+    /// <summary>Xamarin.Forms and the app's Globals are process-wide: the phone tests run one at a time.</summary>
+    [CollectionDefinition("phone", DisableParallelization = true)]
+    public class PhoneCollection { }
+
+    /// <summary>
+    /// A phone (stubs/Host) starting CynoTix.App with empty app data, against a cloud (stubs/Server)
+    /// started in-process on a free loopback port; without a cloud, the app's urls point at a closed port.
+    /// </summary>
+    [Collection("phone")]
+    public abstract class PhoneTest : IDisposable
+    {
+        protected readonly ServerApp Cloud;
+        protected readonly PhoneHost Phone;
+
+        static PhoneTest() => HostPlatform.Init();
+
+        protected PhoneTest(bool withCloud = true)
+        {
+            string data = Directory.CreateTempSubdirectory("cynotix-").FullName;
+            Environment.SetEnvironmentVariable("CYNOTIX_DATA", data);
+            Cloud = withCloud ? ServerApp.Start() : null;
+            var settings = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "hostsettings.json")));
+            settings["apiUrl"] = Cloud?.ApiUrl ?? "http://127.0.0.1:9/api/";
+            settings["signalRUrl"] = Cloud?.SignalRUrl ?? "http://127.0.0.1:9/";
+            HostPlatform.SettingsPath = Path.Combine(data, "hostsettings.json");
+            File.WriteAllText(HostPlatform.SettingsPath, settings.ToJsonString());
+            Phone = new PhoneHost();
+            Phone.Start();
+        }
+
+        /// <summary>The screen as the host prints it.</summary>
+        protected string Screen => Phone.Render();
+
+        /// <summary>Runs a host command and returns the screen after it.</summary>
+        protected string Do(string command)
+        {
+            Phone.Execute(command);
+            return Screen;
+        }
+
+        /// <summary>The number the screen gives the first input element whose line holds text.</summary>
+        protected int N(string text)
+        {
+            string screen = Screen;
+            Match m = Regex.Matches(screen, @"^ \[(\d+)\] (.*)$", RegexOptions.Multiline).FirstOrDefault(x => x.Groups[2].Value.Contains(text));
+            Assert.True(m != null, "no element \"" + text + "\" on\n" + screen);
+            return int.Parse(m.Groups[1].Value);
+        }
+
+        protected string Tap(string text) => Do("tap " + N(text));
+
+        protected string Type(string field, string text) => Do("type " + N(field) + " " + text);
+
+        public void Dispose()
+        {
+            Phone.Dispose();
+            Cloud?.Dispose();
+        }
+    }
+}
