@@ -205,12 +205,14 @@ namespace BelriTro.Services.Bluetooth.Devices
         /// Decodes the band's manufacturer data (the 19-byte DevicesAdvertiseData layout); any other
         /// length gives null.
         /// </summary>
-        public override AdvertiseLog ParseAdvertise(byte[] advertiseData)
+        public override AdvertiseLog ParseAdvertise(byte[] advertiseData) => ParseBandAdvertise(Device.Id, advertiseData);
+
+        internal static AdvertiseLog ParseBandAdvertise(Guid deviceId, byte[] advertiseData)
         {
             if (advertiseData == null || advertiseData.Length != 19) return null;
 
             var data = new DevicesAdvertiseData { ManufacturerSpecificData = advertiseData };
-            return new AdvertiseLog(Device.Id, data.Nick)
+            return new AdvertiseLog(deviceId, data.Nick)
             {
                 Steps = (short)data.Steps,
                 Calories = (short)data.Calories,

@@ -226,21 +226,6 @@ namespace BelriTro.Services.Bluetooth.Devices
         /// The band advertisement layout (DevicesAdvertiseData, 19 bytes); any other length gives
         /// null.
         /// </summary>
-        public override AdvertiseLog ParseAdvertise(byte[] advertiseData)
-        {
-            if (advertiseData == null || advertiseData.Length != 19) return null;
-
-            var data = new DevicesAdvertiseData { ManufacturerSpecificData = advertiseData };
-            return new AdvertiseLog(Device.Id, data.Nick)
-            {
-                Steps = (short)data.Steps,
-                Calories = (short)data.Calories,
-                HeartRate = data.HeartRate,
-                BloodPressureSysolic = data.BloodPressureSysolic,
-                BloodPressureDiastolic = data.BloodPressureDiastolic,
-                BatteryLevel = data.BatteryLevel,
-                Timestamp = DateTime.UtcNow
-            };
-        }
+        public override AdvertiseLog ParseAdvertise(byte[] advertiseData) => APDeviceF.ParseBandAdvertise(Device.Id, advertiseData);
     }
 }
