@@ -147,7 +147,7 @@ namespace CynoTix.ViewModels
                 return new Command(delegate (object item)
                 {
                     this.SaveSignature();
-                }, null);
+                });
             }
         }
 
@@ -158,7 +158,7 @@ namespace CynoTix.ViewModels
                 return new Command(delegate (object item)
                 {
                     this.ClearSignature();
-                }, null);
+                });
             }
         }
 
@@ -169,7 +169,7 @@ namespace CynoTix.ViewModels
                 return new Command(delegate (object item)
                 {
                     this.ViewDocument();
-                }, null);
+                });
             }
         }
 
