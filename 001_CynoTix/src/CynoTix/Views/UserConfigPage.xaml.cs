@@ -35,7 +35,7 @@ namespace CynoTix.Views
             if (e.PropertyName.Equals(nameof(UserConfigViewModel.UserConfigUndo)))
                 Application.Current.MainPage = new WelcomePage();
 
-            else if (e.PropertyName.Equals(nameof(UserConfigViewModel.NavigateBack)))
+            else if (e.PropertyName.Equals(nameof(UserConfigViewModel.NavigateBack)) || e.PropertyName.Equals("NavigateBackSaved"))
                 await Navigation.PopAsync();
 
             else if (e.PropertyName.Equals(nameof(UserConfigViewModel.NavigateBack2)))
