@@ -35,6 +35,8 @@ namespace CynoTix.Tests
             settings["signalRUrl"] = Cloud?.SignalRUrl ?? "http://127.0.0.1:9/";
             HostPlatform.SettingsPath = Path.Combine(data, "hostsettings.json");
             File.WriteAllText(HostPlatform.SettingsPath, settings.ToJsonString());
+            // The app caches its logged user in a static that would outlive the previous test's phone.
+            IxreLio.Models.Subjectslog.ResetLoggedUser();
             Phone = new PhoneHost();
             Phone.Start();
         }
@@ -59,6 +61,29 @@ namespace CynoTix.Tests
         }
 
         protected string Tap(string text) => Do("tap " + N(text));
+
+        /// <summary>Taps the tappable element (a tile) one of whose text lines is text.</summary>
+        protected string TapTile(string text)
+        {
+            Match m = Regex.Match(Screen, @"^ \[(\d+)\] \(tap\) [^\n]*\n(?:   [^\n]*\n)*?   " + Regex.Escape(text) + "$", RegexOptions.Multiline);
+            Assert.True(m.Success, "no tile \"" + text + "\" on\n" + Screen);
+            return Do("tap " + m.Groups[1].Value);
+        }
+
+        /// <summary>Signs the seed's demo user in and goes through the wizard (disclaimer, consents, profile, device search skipped) to the home page.</summary>
+        protected string SignInToHome()
+        {
+            Type("Email o Username", "demo@cynotix.test");
+            Type("(entry) Password", "Demo2026!");
+            Tap("(button) Login");
+            Tap("(button) OK");
+            Do("toggle " + N("(switch)"));
+            Tap("(button) Next");
+            Tap("(button) Salva");
+            string screen = Tap("<icon f04e>");
+            Assert.Contains("== MainPage", screen);
+            return screen;
+        }
 
         protected string Type(string field, string text) => Do("type " + N(field) + " " + text);
 
