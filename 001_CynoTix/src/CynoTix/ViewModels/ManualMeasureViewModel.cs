@@ -80,9 +80,9 @@ namespace CynoTix.ViewModels
 
                 _rangeValues = await MeasuresLimits.GetBasalRangeValues(Subjectslog);
 
-                // Not awaited per measure. Each CreateMeasure is async void, so the remote sync
-                // and the Saved notification can run before the measures are written.
-                CreateMeasures(workout.Id, now);
+                // Awaited, so the measures are written before the remote sync and the Saved
+                // notification.
+                await CreateMeasures(workout.Id, now);
 
                 Globals.Ble.SyncRemote(0);
 
@@ -101,7 +101,7 @@ namespace CynoTix.ViewModels
         /// Empty or invalid fields are skipped without a message. Blood pressure needs both the
         /// systolic and the diastolic value.
         /// </summary>
-        private void CreateMeasures(Guid workoutsLogId, DateTime now)
+        private async System.Threading.Tasks.Task CreateMeasures(Guid workoutsLogId, DateTime now)
         {
             byte m;
             double v1, v2;
@@ -111,7 +111,7 @@ namespace CynoTix.ViewModels
                 m = (byte)Measure.HeartRate;
                 if (double.TryParse(this.HeartRate, out v1))
                 {
-                    this.CreateMeasure(workoutsLogId, m, v1, null, now);
+                    await this.CreateMeasure(workoutsLogId, m, v1, null, now);
                 }
             }
 
@@ -122,7 +122,7 @@ namespace CynoTix.ViewModels
                 // device locale.
                 if (double.TryParse(this.SystolicPressure, out v1) && double.TryParse(this.DiastolicPressure, out v2))
                 {
-                    this.CreateMeasure(workoutsLogId, m, v1, v2, now);
+                    await this.CreateMeasure(workoutsLogId, m, v1, v2, now);
                 }
             }
 
@@ -131,7 +131,7 @@ namespace CynoTix.ViewModels
                 m = (byte)Measure.Temperature;
                 if (double.TryParse(this.Temperature, out v1))
                 {
-                    this.CreateMeasure(workoutsLogId, m, v1, null, now);
+                    await this.CreateMeasure(workoutsLogId, m, v1, null, now);
                 }
             }
 
@@ -140,7 +140,7 @@ namespace CynoTix.ViewModels
                 m = (byte)Measure.SaturationO2;
                 if (double.TryParse(this.Saturation, out v1))
                 {
-                    this.CreateMeasure(workoutsLogId, m, v1, null, now);
+                    await this.CreateMeasure(workoutsLogId, m, v1, null, now);
                 }
             }
 
@@ -149,7 +149,7 @@ namespace CynoTix.ViewModels
                 m = (byte)Measure.Hydration;
                 if (double.TryParse(this.Hydration, out v1))
                 {
-                    this.CreateMeasure(workoutsLogId, m, v1, null, now);
+                    await this.CreateMeasure(workoutsLogId, m, v1, null, now);
                 }
             }
 
@@ -158,12 +158,12 @@ namespace CynoTix.ViewModels
                 m = (byte)Measure.Calories;
                 if (double.TryParse(this.Calories, out v1))
                 {
-                    this.CreateMeasure(workoutsLogId, m, v1, null, now);
+                    await this.CreateMeasure(workoutsLogId, m, v1, null, now);
                 }
             }
         }
 
-        private async void CreateMeasure(Guid workoutsLogId, byte measureId, double value1, double? value2, DateTime dateTimeNow)
+        private async System.Threading.Tasks.Task CreateMeasure(Guid workoutsLogId, byte measureId, double value1, double? value2, DateTime dateTimeNow)
         {
             var measuresLog = new MeasuresLog { WorkoutsLogId = workoutsLogId, MeasuresId = measureId, Value1 = value1, TimeStampId = dateTimeNow, SubjectslogId2 = Subjectslog.Id2 };
             
@@ -181,7 +181,7 @@ namespace CynoTix.ViewModels
             }
 
             // The local save happens after the notification. If SignalR throws, the measure is not
-            // stored, and nothing catches the error in this async void method.
+            // stored, and SaveMeasures catches the error.
             await measuresLog.Create();
         }
 
