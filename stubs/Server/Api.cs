@@ -145,8 +145,7 @@ namespace CynoTix.Server
                 lp["emailtoken"] = Token();
                 u["Updatedate"] = DateTime.UtcNow;
                 s.List("subjects").Add(u);
-                ActivationMail(s, c, u);
-                return Json(Result(NO_ERROR, u));
+                return Json(Result(NO_ERROR, u)); // the app asks for the activation mail next (NewEmailToken)
             });
 
             api.MapPost("/Subjectslog/NewEmailToken", async (HttpContext c) =>
@@ -155,6 +154,7 @@ namespace CynoTix.Server
                 JObject u = s.SubjectByEmail(Str(b?["email"]));
                 if (u == null) return Json(ApiResult(false, "Email address not found."));
                 if (EmailVerified(u)) return Json(ApiResult(false, "Email address already verified."));
+                u["Loginpayload"]["emailtoken"] = Token();
                 ActivationMail(s, c, u);
                 return Json(ApiResult(true));
             });
@@ -446,12 +446,16 @@ namespace CynoTix.Server
             {
                 if (!(await Body(c.Request) is JObject e)) return Results.BadRequest();
                 if (Str(e["Documentslogid"]) == null || Guid.Parse(Str(e["Documentslogid"])) == Guid.Empty) e["Documentslogid"] = Guid.NewGuid();
-                return Json(CalendarResult(s.Upsert("calendar", e, false, "Documentslogid", "DocumentslogProgressive")));
+                // The lessons of one package share its document; their progressive tells them apart.
+                string[] keys = e.Value<int?>("LessonslogProgressive") > 0 ? new[] { "Documentslogid", "DocumentslogProgressive", "LessonslogProgressive" } : new[] { "Documentslogid", "DocumentslogProgressive" };
+                return Json(CalendarResult(s.Upsert("calendar", e, false, keys)));
             });
 
             api.MapGet("/Calendar/Executed", (HttpContext c) =>
             {
-                JObject e = s.Where("calendar", x => Same(x["Documentslogid"], Q(c, "documentslogid")) && Same(x["DocumentslogProgressive"], Q(c, "documentslogProgressive"))).FirstOrDefault();
+                // Of a package's lessons, the one that starts at the scheduled time sent.
+                JObject e = s.Where("calendar", x => Same(x["Documentslogid"], Q(c, "documentslogid")) && Same(x["DocumentslogProgressive"], Q(c, "documentslogProgressive")))
+                    .OrderByDescending(x => EntryStart(x) == QDate(c, "scheduledLessonDateTime")).FirstOrDefault();
                 if (e == null) return Json(new JObject { { "Success", false }, { "Message", "Schedule not found." }, { "CalendarScheduler", null } });
                 DateTime executed = QDate(c, "executedLessonDateTime") ?? DateTime.UtcNow;
                 e["ExecutionStartDate"] = executed;
@@ -509,8 +513,8 @@ namespace CynoTix.Server
             });
 
             api.MapGet("/Lessonslog/BySubjectslog", (HttpContext c) =>
-                Json(Array(s.Where("lessons", l => Same(l["Subjectslogid"], Q(c, "subjectslogid"))
-                    && (!string.Equals(Q(c, "filterAvailable"), "true", StringComparison.OrdinalIgnoreCase) || l.Value<int>("LessonsToDoCount") > 0)))));
+                Json(Array(s.Where("lessons", l => Same(l["Subjectslogid"], Q(c, "subjectslogid"))).Select(l => WithSchedules(s, l))
+                    .Where(l => !string.Equals(Q(c, "filterAvailable"), "true", StringComparison.OrdinalIgnoreCase) || l.Value<int>("LessonsToDoCount") > 0))));
 
             // ---------------- 2.8 Reference data ----------------
             api.MapGet("/Countrieslog", () => Json(s.List("countries")));
@@ -680,6 +684,34 @@ namespace CynoTix.Server
                     result.Add(session);
                 }
             return result;
+        }
+
+        /// <summary>
+        /// A lesson package with one schedule row per lesson (the package's calendar entry of that
+        /// progressive, or an empty row while unbooked) and its booked and still-to-book counts.
+        /// </summary>
+        static JObject WithSchedules(Store s, JObject package)
+        {
+            var copy = (JObject)package.DeepClone();
+            var rows = new JArray();
+            int booked = 0;
+            for (int p = 1; p <= package.Value<int>("LessonsCount"); p++)
+            {
+                JObject e = s.Where("calendar", x => Same(x["Documentslogid"], Str(package["Documentslogid"])) && Same(x["DocumentslogProgressive"], Str(package["Progressive"]))
+                    && Same(x["LessonslogProgressive"], p.ToString()) && EntryStart(x) != null).FirstOrDefault();
+                if (e != null) booked++;
+                rows.Add(new JObject
+                {
+                    { "Progressive", p },
+                    { "RequestedDate", e?["RequestedStartDate"] }, { "RequestedOperatorsName1", e?["RequestedOperatorsName1"] }, { "RequestedOperatorsName2", e?["RequestedOperatorsName2"] },
+                    { "ScheduledDate", e?["ScheduledStartDate"] }, { "ScheduledOperatorsName1", e?["ScheduledOperatorsName1"] }, { "ScheduledOperatorsName2", e?["ScheduledOperatorsName2"] },
+                    { "ExecutionDate", e?["ExecutionStartDate"] }, { "ExecutionOperatorsName1", e?["ExecutionOperatorsName1"] }, { "ExecutionOperatorsName2", e?["ExecutionOperatorsName2"] },
+                });
+            }
+            copy["Schedules"] = rows;
+            copy["LessonsScheduledCount"] = booked;
+            copy["LessonsToDoCount"] = rows.Count - booked;
+            return copy;
         }
 
         /// <summary>The subject's calendar entry for that course session (start null: any session).</summary>

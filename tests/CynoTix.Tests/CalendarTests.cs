@@ -1,0 +1,184 @@
+using System;
+using System.Linq;
+using CynoTix.Host;
+using Newtonsoft.Json.Linq;
+using Syncfusion.SfSchedule.XForms;
+using Xamarin.CommunityToolkit.Extensions;
+using Xamarin.Forms;
+using Xunit;
+
+namespace CynoTix.Tests
+{
+    /// <summary>
+    /// Calendar, courses and lessons (jobs 31, 33, 34) as the demo user, from the home page's tiles.
+    /// The schedule's cells are not on the text screen: its day and its appointments are reached
+    /// through the schedule stand-in's navigation and long press, as a finger would.
+    /// </summary>
+    public class CalendarTests : PhoneTest
+    {
+        const string DemoId = "RSSMRA80A01H501U";
+        const string Package = "d0a80001-0000-4000-8000-000000000001";
+        const string Walk = "c0a80001-0000-4000-8000-000000000002";
+
+        // The next day of the seed's "Camminata di gruppo" (Sun, Tue, Thu, Sat at 09:30, 2 places).
+        static readonly DateTime WalkDay = Enumerable.Range(1, 7).Select(d => DateTime.Today.AddDays(d))
+            .First(d => d.DayOfWeek == DayOfWeek.Sunday || d.DayOfWeek == DayOfWeek.Tuesday || d.DayOfWeek == DayOfWeek.Thursday || d.DayOfWeek == DayOfWeek.Saturday);
+        static readonly DateTime WalkStart = WalkDay.AddHours(9.5);
+        static readonly DateTime LessonStart = WalkDay.AddHours(15);
+
+        /// <summary>Where the calendar page shows a time the cloud sends: in London time, as the page converts it.</summary>
+        static DateTime Shown(DateTime cloudTime) => TimeZoneInfo.ConvertTime(cloudTime, TimeZoneInfo.FindSystemTimeZoneById("Europe/London"));
+
+        /// <summary>Does to the schedule of the page in view what a finger would, then waits for the app.</summary>
+        string OnSchedule(Action<SfSchedule> act)
+        {
+            HostPlatform.Loop.Invoke(() => act(Find<SfSchedule>(Phone.CurrentPage)));
+            Phone.WaitIdle();
+            return Screen;
+        }
+
+        static T Find<T>(Element element) where T : Element =>
+            element as T ?? ((IElementController)element).LogicalChildren.Select(Find<T>).FirstOrDefault(x => x != null);
+
+        /// <summary>A lesson of the seed's package booked by the operator for the demo user.</summary>
+        JObject BookLesson(int progressive, DateTime start)
+        {
+            var lesson = new JObject
+            {
+                { "Documentslogid", Package }, { "DocumentslogProgressive", 1 }, { "Ontologiesid", 1606 },
+                { "Subjectslogid", DemoId }, { "SubjectslogName1", "MARIO" }, { "SubjectslogName2", "ROSSI" },
+                { "ScheduledStartDate", start }, { "ScheduledStopDate", start.AddHours(1) },
+                { "ProductsName1", "Lezioni di riabilitazione" }, { "LessonslogProgressive", progressive }, { "LessonslogCount", 10 },
+                { "ScheduledOperatorsCode", "VRDLRA75B41F205Y" }, { "ScheduledOperatorsName1", "LAURA" }, { "ScheduledOperatorsName2", "VERDI" },
+            };
+            Cloud.Store.List("calendar").Add(lesson);
+            return lesson;
+        }
+
+        /// <summary>A place taken in the walk session of WalkDay by subject.</summary>
+        JObject TakePlace(string subject)
+        {
+            var place = new JObject
+            {
+                { "CourseDocumentslogid", Walk }, { "CourseProgressive", 1 }, { "Documentslogid", Guid.NewGuid() }, { "DocumentslogProgressive", 1 },
+                { "Ontologiesid", 1608 }, { "ProductsName1", "Camminata di gruppo" }, { "Subjectslogid", subject },
+                { "ScheduledStartDate", WalkStart }, { "ScheduledStopDate", WalkStart.AddMinutes(90) },
+            };
+            Cloud.Store.List("calendar").Add(place);
+            return place;
+        }
+
+        JObject[] PlacesOf(string subject) =>
+            Cloud.Store.List("calendar").OfType<JObject>().Where(e => (string)e["CourseDocumentslogid"] == Walk && (string)e["Subjectslogid"] == subject).ToArray();
+
+        string OpenWalk()
+        {
+            SignInToHome();
+            Assert.Contains("== CoursesPage", TapTile("COURSES"));
+            OnSchedule(s => s.NavigateTo(WalkDay));
+            return OnSchedule(s => s.LongPressCell(WalkStart.AddMinutes(30)));
+        }
+
+        [Fact]
+        public void MyCalendarOpensTheDaysLessonAndMarksItExecuted()
+        {
+            JObject lesson = BookLesson(2, LessonStart);
+            SignInToHome();
+            Assert.Contains("== CalendarPage", TapTile("CALENDAR"));
+
+            Assert.Contains("(button) " + WalkDay.ToString("dd/MM/yyyy"), OnSchedule(s => s.NavigateTo(WalkDay)));
+            string screen = OnSchedule(s => s.LongPressCell(Shown(LessonStart).AddMinutes(30)));
+            Assert.Contains(" Lezione\n", screen);
+            Assert.Contains("Lezioni di riabilitazione", screen);
+            Assert.Contains(Shown(LessonStart).ToString("dd/MM/yyyy HH:mm"), screen);
+
+            screen = Tap("(button) Imposta eseguita");
+            Assert.Equal("Esecuzione impostata", ToastExtensions.LastToast);
+            Assert.DoesNotContain("Imposta eseguita", screen);
+            Assert.NotNull((DateTime?)lesson["ExecutionStartDate"]);
+            Assert.Equal("VRDLRA75B41F205Y", (string)lesson["ExecutionOperatorsCode"]);
+        }
+
+        [Fact]
+        public void EnrolsInACourseOfTheDay()
+        {
+            string screen = OpenWalk();
+            Assert.Contains("Camminata di gruppo", screen);
+            Assert.Contains("Non sei iscritto al corso", screen);
+
+            Tap("(button) Iscriviti");
+            screen = Do("yes");
+            Assert.Contains("All right! You are enrolled in the course", screen);
+            Do("ok");
+
+            Assert.Single(PlacesOf(DemoId));
+            Assert.DoesNotContain("(button) Iscriviti", Screen);
+        }
+
+        [Fact]
+        public void MyLessonPackagesShowTheirLessonsAndHowManyAreLeft()
+        {
+            BookLesson(2, LessonStart);
+            SignInToHome();
+
+            string screen = TapTile("LESSONS");
+            Assert.Contains("== LessonsPage", screen);
+            Assert.Contains("Lezioni di riabilitazione", screen);
+            Assert.Contains("Lezioni rimanenti: \n 8\n", screen);
+            Assert.Contains("15/01/2026 10:00\n LAURA VERDI\n Eseguita\n", screen);
+            Assert.Contains(LessonStart.ToString("dd/MM/yyyy HH:mm") + "\n LAURA VERDI\n Confermata\n", screen);
+        }
+
+        [Fact]
+        public void ACourseFilledMeanwhileRefusesTheEnrolmentWithTheCloudsMessage()
+        {
+            OpenWalk();
+            TakePlace("VRDLRA75B41F205Y");
+            TakePlace("SPPRTT00A01H501X");
+
+            Tap("(button) Iscriviti");
+            string screen = Do("yes");
+            Assert.Contains("The course is full.", screen);
+            Do("ok");
+            Assert.Empty(PlacesOf(DemoId));
+        }
+
+        [Fact]
+        public void LeavingACourseFromItsTimetableFreesThePlace()
+        {
+            TakePlace(DemoId);
+            string screen = OpenWalk();
+            Assert.Contains("Sei iscritto al corso", screen);
+
+            Tap("(button) Disiscriviti");
+            screen = Do("yes");
+            Assert.Contains("All right! You have been disenrolled from the course", screen);
+            Do("ok");
+            Assert.Empty(PlacesOf(DemoId));
+        }
+
+        [Fact]
+        public void DroppingFromTheCalendarLeavesAFreeCourseAndFreesALesson()
+        {
+            TakePlace(DemoId);
+            BookLesson(2, LessonStart);
+            SignInToHome();
+            TapTile("CALENDAR");
+            OnSchedule(s => s.NavigateTo(WalkDay));
+
+            string screen = OnSchedule(s => s.LongPressCell(Shown(WalkStart).AddMinutes(30)));
+            Assert.Contains(" Corso\n", screen);
+            Tap("(button) Elimina");
+            Assert.Contains("All right! You have been disenrolled from the course", Do("yes"));
+            Do("ok");
+            Assert.Empty(PlacesOf(DemoId));
+
+            Assert.Contains(" Lezione\n", OnSchedule(s => s.LongPressCell(Shown(LessonStart).AddMinutes(30))));
+            Assert.Contains("All right! You have been disenrolled from the course", Tap("(button) Elimina"));
+            Do("ok");
+            JObject stored = Cloud.Store.List("calendar").OfType<JObject>().Single(e => (string)e["Documentslogid"] == Package && (int)e["LessonslogProgressive"] == 2);
+            Assert.Null((DateTime?)stored["ScheduledStartDate"]);
+            Assert.DoesNotContain("(button) Elimina", OnSchedule(s => s.LongPressCell(Shown(LessonStart).AddMinutes(30))));
+        }
+    }
+}
