@@ -49,9 +49,11 @@ namespace CynoTix.Host
 
         MainLoop Loop => HostPlatform.Loop;
 
-        /// <summary>Stops answering dialogs and following pages (a test's next PhoneHost takes over).</summary>
+        /// <summary>The phone is done: open dialogs are cancelled, the app's timers stop, dialogs and pages are no longer followed (a test's next PhoneHost takes over).</summary>
         public void Dispose()
         {
+            EndInput();
+            HostPlatformServices.StopTimers();
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
@@ -139,6 +141,8 @@ namespace CynoTix.Host
                     foreach (Page page in come)
                     {
                         Send(page.SendAppearing);
+                        // A phone lays a page out on the screen as it shows it.
+                        Send(() => page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize)));
                         PageAppeared?.Invoke(page);
                     }
                 } while (_refreshAgain);

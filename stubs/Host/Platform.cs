@@ -220,6 +220,9 @@ namespace CynoTix.Host
             Timer timer = null;
             timer = new Timer(_ => _loop.Enqueue(() =>
             {
+                lock (Timers)
+                    if (!Timers.Contains(timer))
+                        return;
                 if (callback())
                     timer.Change(interval, Timeout.InfiniteTimeSpan);
                 else
@@ -232,6 +235,17 @@ namespace CynoTix.Host
             lock (Timers)
                 Timers.Add(timer);
             timer.Change(interval, Timeout.InfiniteTimeSpan);
+        }
+
+        /// <summary>The app's process ends (a test's next phone starts a new app): its timers stop.</summary>
+        internal static void StopTimers()
+        {
+            lock (Timers)
+            {
+                foreach (Timer timer in Timers)
+                    timer.Dispose();
+                Timers.Clear();
+            }
         }
 
         public void QuitApplication() => HostPlatform.QuitRequested = true;
