@@ -13,16 +13,6 @@ namespace CynoTix.Tests
     {
         const string Demo = "demo@cynotix.test";
 
-        // Runs before PhoneTest's constructor starts the App: a new phone has no logged user, but the
-        // app caches it in a static (Subjectslog._loggedUser) that outlives an earlier test's App.
-        readonly bool _noLoggedUser = NoLoggedUser();
-
-        static bool NoLoggedUser()
-        {
-            IxreLio.Models.Subjectslog.ResetLoggedUser();
-            return true;
-        }
-
         string FillRegistration(string email, string dni, string code)
         {
             Tap("Not registered");

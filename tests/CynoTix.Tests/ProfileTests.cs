@@ -10,16 +10,6 @@ namespace CynoTix.Tests
     {
         const string Demo = "RSSMRA80A01H501U";
 
-        // The app keeps its logged user in a static cache that outlives the previous test's phone:
-        // cleared before the phone starts, as a new app process would have it.
-        public ProfileTests() : base(NoCachedUser()) { }
-
-        static bool NoCachedUser()
-        {
-            IxreLio.Models.Subjectslog.ResetLoggedUser();
-            return true;
-        }
-
         JObject Subject => Cloud.Store.Subject(Demo);
 
         JToken Consents => Cloud.Store.Map("userPrivacy")[Demo]?["2901"];
@@ -42,10 +32,6 @@ namespace CynoTix.Tests
             Do("toggle " + N("(switch)"));
             return Tap("(button) Next");
         }
-
-        /// <summary>The number of the tappable element whose text lines hold text.</summary>
-        int Tile(string text) =>
-            int.Parse(Regex.Match(Screen, @"^ \[(\d+)\] \(tap\) [^\n]*\n(?:   [^\n]*\n)*?   " + Regex.Escape(text) + "$", RegexOptions.Multiline).Groups[1].Value);
 
         string SmsCode() => Regex.Match(Cloud.Store.Outbox.Last(m => m.Contains("SMS to")), @"code: (\d+)").Groups[1].Value;
 
@@ -93,7 +79,7 @@ namespace CynoTix.Tests
             AcceptPrivacy();
             Tap("(button) Salva");
             Tap("(button) <icon f04e>"); // skip the device search
-            Do("tap " + Tile("MEASUREMENTS"));
+            TapTile("MEASUREMENTS");
             Tap("(button) <icon f013>"); // the user's settings
             return Tap("(item)");
         }
