@@ -34,7 +34,7 @@ namespace CynoTix.ViewModels
         public void OnAppearing(Subjectslog subjectslog)
         {
             OnAppearing();
-            _subjectslog = subjectslog;
+            Subjectslog = subjectslog;
             List<string> items;
             // Volatile subjects get a fixed menu: the measurement entries always appear, whatever
             // the device service setting.

@@ -46,8 +46,7 @@ namespace BelriTro.Services.Logger
             if (!_isActive)
                 return;
 
-            // Writing goes to the public logs directory, while GetLogFile reads from the external
-            // one; both must resolve to the same place for GetLogText to see what Log wrote.
+            // Writing goes to the public logs directory, the one GetLogFile reads.
             string path = DirectoryHelper.CreatePublicDirectory("logs");
             _filePath = path + "/" + level + ".log";
 
@@ -117,7 +116,7 @@ namespace BelriTro.Services.Logger
 
         public string GetLogFile(string level)
         {
-            string path = DirectoryHelper.CreateExternalDirectory("logs");
+            string path = DirectoryHelper.CreatePublicDirectory("logs");
             return path + "/" + level + ".log";
         }
         public string GetErrorText()

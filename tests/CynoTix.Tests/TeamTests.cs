@@ -1,0 +1,157 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.SignalR.Client;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json.Linq;
+using Xamarin.Agora.Full.Forms;
+using Xunit;
+
+namespace CynoTix.Tests
+{
+    /// <summary>Team, video calls and medical passport (jobs 28, 29, 43) and the rules they rest on.</summary>
+    public class TeamTests : PhoneTest
+    {
+        const string Demo = "RSSMRA80A01H501U", Doctor = "VRDLRA75B41F205Y";
+        const string Online = "<icon e35c>", Offline = "<icon e137>";
+
+        /// <summary>Signs the seed's doctor in through the same wizard as the demo user, to the home page.</summary>
+        string SignInAsDoctor()
+        {
+            Type("Email o Username", "doctor@cynotix.test");
+            Type("(entry) Password", "Doctor2026!");
+            Tap("(button) Login");
+            Tap("(button) OK");
+            Do("toggle " + N("(switch)"));
+            Tap("(button) Next");
+            Tap("(button) Salva");
+            string screen = Tap("<icon f04e>");
+            Assert.Contains("== MainPage", screen);
+            return screen;
+        }
+
+        /// <summary>A plain SignalR client on the cloud's hub, standing for the other side's phone.</summary>
+        async Task<HubConnection> Other(string user, string notificationUser = "")
+        {
+            var hub = new HubConnectionBuilder()
+                .WithUrl(Cloud.SignalRUrl + "eventslogHub?user=" + user + "&subjectsLogId=" + user + "&notificationUser=" + notificationUser)
+                .AddNewtonsoftJsonProtocol().Build();
+            await hub.StartAsync();
+            return hub;
+        }
+
+        /// <summary>The screen once it holds text (the cloud and the hub answer off the main loop).</summary>
+        string ScreenWith(string text)
+        {
+            string screen = Screen;
+            for (int i = 0; i < 50 && !screen.Contains(text); i++)
+                screen = Do("wait 0.1");
+            return screen;
+        }
+
+        [Fact]
+        public void Job28_TheDoctorSeesTheirPatientsLastMeasuresAndOnlineStateAndOpensAPatientsMeasures()
+        {
+            Cloud.Store.List("measuresLogs").Add(new JObject
+            {
+                { "SubjectslogId2", "6f1c2a34-5b6d-4e7f-8a9b-0c1d2e3f4a5b" }, { "MeasuresId", 4 }, { "TimeStampId", DateTime.UtcNow.ToString("s") },
+                { "Value1", 77 }, { "Value2", 0 }, { "OverRange", false }, { "Updatedate", DateTime.UtcNow.ToString("s") }
+            });
+            HubConnection patient = Other(Demo, Doctor).GetAwaiter().GetResult();
+            SignInAsDoctor();
+
+            TapTile("TEAM");
+            string screen = ScreenWith(Online);
+            Assert.Contains("MARIO ROSSI (", screen);
+            Assert.DoesNotContain("LAURA VERDI", screen);
+            Assert.Contains("   77\n", screen);
+
+            screen = TapTile("MARIO ROSSI (" + (DateTime.Now.Year - 1980) + ")");
+            Assert.Contains("== MeasuresPage", screen);
+            Assert.Contains(" MARIO ROSSI\n", screen);
+            patient.DisposeAsync().AsTask().Wait();
+        }
+
+        [Fact]
+        public void TeamRowFollowsThePatientConnectingAndDisconnecting()
+        {
+            SignInAsDoctor();
+            TapTile("TEAM");
+            Assert.Contains(Offline, ScreenWith(Offline));
+
+            HubConnection patient = Other(Demo, Doctor).GetAwaiter().GetResult();
+            Assert.Contains(Online, ScreenWith(Online));
+            patient.StopAsync().Wait();
+            Assert.DoesNotContain(Online, ScreenWith(Offline));
+        }
+
+        [Fact]
+        public void Job29_TheUserVideoCallsTheirDoctorAndEndsTheCall()
+        {
+            HubConnection doctor = Other(Doctor).GetAwaiter().GetResult();
+            JObject incoming = null;
+            doctor.On<string>("actionEvent", json => incoming = JObject.Parse(json));
+            SignInToHome();
+
+            string screen = Tap("<icon f0f0>");
+            Assert.Contains("== VideoCallPage", screen);
+            Assert.Contains("LAURA VERDI", screen);
+            var call = Assert.Single(Cloud.Store.VideoCalls.Values);
+            Assert.Equal(Doctor, (string)call["DestId"]);
+            Assert.Equal(Demo, (string)call["SourceId"]);
+            for (int i = 0; i < 50 && incoming == null; i++) Do("wait 0.1");
+            Assert.Equal((string)call["CallId"], (string)incoming?["Payload"]?["CallId"]);
+            var session = (AgoraSession)AgoraService.Current;
+            Assert.Equal((string)call["Channel"], session.Channel);
+
+            Tap("<icon f3dd>");
+            Assert.Contains("== MainPage", ScreenWith("== MainPage"));
+            Assert.Empty(Cloud.Store.VideoCalls);
+            Assert.False(session.InSession);
+            doctor.DisposeAsync().AsTask().Wait();
+        }
+
+        /// <summary>The call buttons follow the contract's call services and their expiry.</summary>
+        [Fact]
+        public void CallButtonsShowOnlyForUnexpiredCallServices()
+        {
+            var services = (JArray)Cloud.Store.List("contracts").OfType<JObject>().Single()["Config"]["services"];
+            services.OfType<JObject>().Single(x => (string)x["Id"] == "call_medic")["EndDate"] = DateTime.Now.AddDays(-1).ToString("s");
+            services.Add(new JObject { { "Id", "call_support" }, { "Name1", "Assistenza" }, { "Config", new JObject { { "Icon", "" } } } });
+
+            string screen = SignInToHome();
+            Assert.DoesNotContain("<icon f0f0>", screen);
+            Assert.Contains("<icon f108>", screen);
+            Assert.Contains("<icon f095>", screen);
+        }
+
+        /// <summary>A call the other side starts reaches the callee's phone, whose answer reaches the caller.</summary>
+        [Fact]
+        public void AnIncomingCallOpensTheCallPageAndAcceptingItTellsTheCaller()
+        {
+            SignInToHome();
+            HubConnection doctor = Other(Doctor).GetAwaiter().GetResult();
+            JObject accepted = null;
+            doctor.On<string>("actionEvent", json => accepted = JObject.Parse(json));
+            JObject call = doctor.InvokeAsync<JObject>("StartVideoCall", 0, Demo, 1, Doctor).GetAwaiter().GetResult();
+
+            string screen = ScreenWith("== VideoCallPage");
+            Assert.Contains("LAURA VERDI", screen);
+            Tap("<icon f095>");
+            for (int i = 0; i < 50 && accepted == null; i++) Do("wait 0.1");
+            Assert.Equal((string)call["CallId"], (string)accepted?["Payload"]?["CallId"]);
+            doctor.DisposeAsync().AsTask().Wait();
+        }
+
+        [Fact]
+        public void Job43_MedicalPassportEntriesAreKeptAfterBackAndShownOnReopening()
+        {
+            SignInToHome();
+            string allergies = System.Text.RegularExpressions.Regex.Match(TapTile("MEDICAL PASSPORT"), @"Allergies\n +\[(\d+)\] \(editor\)").Groups[1].Value;
+            Do("type " + allergies + " Penicillina");
+            Assert.Contains("== MainPage", Tap("<icon f053>"));
+
+            Assert.Contains("Allergies\n     [" + allergies + "] (editor) \"Penicillina\"", TapTile("MEDICAL PASSPORT"));
+        }
+    }
+}
