@@ -27,6 +27,11 @@ namespace CynoTix.Views
             ((DevicesSearchViewModel)BindingContext).OnAppearing();
         }
 
+        protected override void OnDisappearing()
+        {
+            ((DevicesSearchViewModel)BindingContext).OnDisappearing();
+        }
+
 
         /// <summary>
         /// Clearing the selection lets the same row be tapped again; without it ListView raises no
