@@ -54,6 +54,10 @@ namespace CynoTix.Server
 
         static bool Same(JToken a, string b) => Store.Same(a, b);
 
+        // A doctor's patients: the subjects whose Doctor is the doctor, the doctor (their own Doctor) left out.
+        static IEnumerable<JObject> Patients(Store s, string doctor) =>
+            s.Where("subjects", u => Same(u["BioPayload"]?["Doctor"], doctor) && !Same(u["Id"], doctor));
+
         static string BaseUrl(HttpContext c) => c.Request.Scheme + "://" + c.Request.Host + "/";
 
         static string Token() => Guid.NewGuid().ToString("N");
@@ -270,10 +274,10 @@ namespace CynoTix.Server
             });
 
             api.MapGet("/Subjectslog/GetByDoctor", (HttpContext c) =>
-                Json(Array(s.Where("subjects", u => Same(u["BioPayload"]?["Doctor"], Q(c, "subjectslogid"))).Select(WithoutPassword))));
+                Json(Array(Patients(s, Q(c, "subjectslogid")).Select(WithoutPassword))));
 
             api.MapGet("/Subjectslog/GetByDoctorWithMeasures", (HttpContext c) =>
-                Json(new JArray(s.Where("subjects", u => Same(u["BioPayload"]?["Doctor"], Q(c, "subjectslogid"))).Select(u =>
+                Json(new JArray(Patients(s, Q(c, "subjectslogid")).Select(u =>
                 {
                     string id2 = Str(u["Id2"]);
                     JArray last = Array(s.Where("measuresLogs", m => Same(m["SubjectslogId2"], id2))
@@ -416,14 +420,17 @@ namespace CynoTix.Server
                 var details = contracts.SelectMany(d => (d["DocumentsDetailsLogs"] as JArray ?? new JArray()).OfType<JObject>()
                     .Select(x => (Doc: d, Stop: Store.Date(x["Objectslogpayload"]?["StopDate"])))).OrderBy(x => x.Stop).ToList();
                 double unpaid = contracts.Sum(d => d.Value<double?>("TotalAmount").GetValueOrDefault() - d.Value<double?>("TotalAmountPayed").GetValueOrDefault());
-                bool granted = certificate > when && details.Count > 0 && details.Last().Stop > when && unpaid <= 0;
+                // A contract may sell a number of entries ("AccessCount"); each entry granted uses one.
+                long? remaining = contracts.Select(d => d.Value<long?>("AccessCount")).FirstOrDefault(x => x != null)
+                    - s.Where("accessEvents", e => Same(e["Subjectslogid"], id) && (int)e["AccessResultOntologiesid"] == 2701).Count();
+                bool granted = certificate > when && details.Count > 0 && details.Last().Stop > when && unpaid <= 0 && (remaining == null || remaining > 0);
                 var access = new JObject
                 {
                     { "Eventdate", when }, { "Nodeslogid", short.TryParse(Q(c, "nodeslogid"), out short n) ? n : (short?)null },
                     { "BadgelogHexId", null }, { "Subjectslogid", id }, { "SubjectslogName1", u["Name1"] }, { "SubjectslogName2", u["Name2"] },
                     { "LastContractName1", details.Count > 0 ? details.Last().Doc["Name1"] : null },
                     { "LastContractStopDate", details.Count > 0 ? details.Last().Stop : null },
-                    { "CertificateStopDate", certificate }, { "UnpayedAmount", unpaid }, { "RemainingAccessCount", null },
+                    { "CertificateStopDate", certificate }, { "UnpayedAmount", unpaid }, { "RemainingAccessCount", remaining },
                     { "AccessResultOntologiesid", granted ? 2701 : 2702 },
                 };
                 s.List("accessEvents").Add(access);

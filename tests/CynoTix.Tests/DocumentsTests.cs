@@ -1,0 +1,144 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Collections.Generic;
+using BelriTro.Models;
+using CynoTix.Host;
+using Newtonsoft.Json.Linq;
+using Xamarin.Forms;
+using Xunit;
+
+namespace CynoTix.Tests
+{
+    /// <summary>
+    /// Personal documents, sports affiliations and entering a site by its QR (jobs 36, 37, 44) as the demo
+    /// user, from the home page's tiles. The camera, file picker and scanner stand-ins read CYNOTIX_PHOTO,
+    /// CYNOTIX_PICK_FILE and CYNOTIX_SCAN.
+    /// </summary>
+    public class DocumentsTests : PhoneTest, IDisposable
+    {
+        const string DemoId = "RSSMRA80A01H501U";
+
+        void IDisposable.Dispose()
+        {
+            foreach (string name in new[] { "CYNOTIX_PHOTO", "CYNOTIX_PICK_FILE", "CYNOTIX_SCAN" })
+                Environment.SetEnvironmentVariable(name, null);
+            Dispose();
+        }
+
+        static string TempFile(string name)
+        {
+            string path = Path.Combine(Directory.CreateTempSubdirectory("cynotix-file-").FullName, name);
+            File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
+            return path;
+        }
+
+        [Fact]
+        public void Documents_lists_the_last_twenty_local_documents_and_takes_a_new_one_from_camera_or_file()
+        {
+            SignInToHome();
+            var conn = Globals.Db.GetConnection().Result;
+            for (int i = 1; i <= 21; i++)
+                conn.InsertAsync(new DocumentsLog { Id = Guid.NewGuid(), Name1 = "Doc " + i, CreationDate = new DateTime(2026, 1, i) }).Wait();
+
+            string list = TapTile("DOCUMENTS");
+            Assert.Contains("== DocumentsPage", list);
+            Assert.True(list.IndexOf("Doc 21") < list.IndexOf("Doc 2\n"), list);
+            Assert.DoesNotContain("Doc 1\n", list);
+
+            Environment.SetEnvironmentVariable("CYNOTIX_PHOTO", TempFile("photo.jpg"));
+            Tap("<icon f067>");
+            string photo = Tap("<icon f030>");
+            string picture = photo.Split('\n').Select(l => l.Trim()).Single(l => l.StartsWith("picture_") && l.EndsWith(".jpg"));
+            Assert.Single(Directory.GetFiles(Globals.ExternalAppFolder, picture, SearchOption.AllDirectories));
+
+            Environment.SetEnvironmentVariable("CYNOTIX_PICK_FILE", TempFile("referto.pdf"));
+            Tap("<icon f2ed>");
+            Assert.Contains("referto.pdf", Tap("<icon f07c>"));
+            Assert.DoesNotContain("Scatta una foto", Tap("(button) Annulla"));
+        }
+
+        [Fact]
+        public void Affiliations_lists_the_users_memberships_with_card_number_and_dates()
+        {
+            SignInToHome();
+            string screen = TapTile("AFFILIATIONS");
+            Assert.Contains("== AffiliationsPage", screen);
+            foreach (string shown in new[] { "Federazione demo", "01/01/2026", "31/12/2026", "0001" })
+                Assert.Contains(shown, screen);
+        }
+
+        /// <summary>
+        /// The access checks as the page shows them (the text screen has no colours): each visible check
+        /// label, "+" for the first (success colour) label of its pair, "-" for the second (danger colour).
+        /// </summary>
+        string Checks()
+        {
+            Phone.WaitIdle();
+            return HostPlatform.Loop.Invoke(() =>
+            {
+                var checks = Labels(Phone.CurrentPage).Where(l => new[] { "Contratto", "Certificato", "Pagamenti", "Accessi" }.Contains(l.Text)).ToList();
+                return string.Join(" ", checks.Where(l => l.IsVisible)
+                    .Select(l => l.Text + (checks.First(x => x.Text == l.Text) == l ? "+" : "-")));
+            });
+        }
+
+        static IEnumerable<Label> Labels(Element e) =>
+            (e is Label l ? new[] { l } : Enumerable.Empty<Label>()).Concat(((IElementController)e).LogicalChildren.SelectMany(Labels));
+
+        JObject Contract => (JObject)Cloud.Store.List("documents")[0];
+
+        /// <summary>The demo user paid, with a contract and a medical certificate running for a year and one entry bought.</summary>
+        void MakeDemoUserPaid()
+        {
+            Contract["TotalAmountPayed"] = Contract["TotalAmount"];
+            Contract["AccessCount"] = 1;
+            Contract["DocumentsDetailsLogs"][0]["Objectslogpayload"]["StopDate"] = DateTime.Now.AddYears(1);
+            Cloud.Store.List("certificates").Add(new JObject { { "Subjectslogid", DemoId }, { "StopDate", DateTime.Now.AddYears(1) } });
+        }
+
+        string Scan(string code)
+        {
+            Environment.SetEnvironmentVariable("CYNOTIX_SCAN", code);
+            return Tap("(button) Scan");
+        }
+
+        [Fact]
+        public void Access_a_paid_user_enters_once_with_every_check_passed_and_is_refused_when_no_entry_is_left()
+        {
+            MakeDemoUserPaid();
+            SignInToHome();
+            Assert.Contains("== AccessControlPage", TapTile("LOGIN MODE"));
+
+            Assert.Contains("Access permitted", Scan("0-12"));
+            Assert.Equal("Certificato+ Pagamenti+ Contratto+ Accessi+", Checks());
+            Assert.Contains("Access not permitted", Scan("0-12"));
+            Assert.Equal("Certificato+ Pagamenti+ Contratto+ Accessi-", Checks());
+        }
+
+        [Fact]
+        public void Access_is_refused_for_each_failing_check_and_for_a_code_that_is_no_site()
+        {
+            MakeDemoUserPaid();
+            Contract["AccessCount"] = null;
+            SignInToHome();
+            TapTile("LOGIN MODE");
+
+            Contract["TotalAmountPayed"] = 0.0;
+            Assert.Contains("Access not permitted", Scan("0-12"));
+            Assert.Equal("Certificato+ Pagamenti- Contratto+ Accessi+", Checks());
+
+            Contract["TotalAmountPayed"] = Contract["TotalAmount"];
+            Contract["DocumentsDetailsLogs"][0]["Objectslogpayload"]["StopDate"] = DateTime.Now.AddDays(-1);
+            Assert.Contains("Access not permitted", Scan("0-12"));
+            Assert.Equal("Certificato+ Pagamenti+ Contratto- Accessi+", Checks());
+
+            Contract["DocumentsDetailsLogs"][0]["Objectslogpayload"]["StopDate"] = DateTime.Now.AddYears(1);
+            Cloud.Store.List("certificates").Clear();
+            Assert.Contains("Access not permitted", Scan("0-12"));
+            Assert.Equal("Certificato- Pagamenti+ Contratto+ Accessi+", Checks());
+
+            Assert.Contains("Error during control Invalid qr code", Scan("12"));
+        }
+    }
+}
