@@ -23,24 +23,10 @@ namespace CynoTix.Tests
             SimulatedPeripherals.Load(S7Json());
         }
 
-        /// <summary>Polls the screen until it holds text (the scan and the band answer in the background).</summary>
-        string WaitFor(string text, int seconds = 15)
-        {
-            for (int i = 0; i < seconds * 4 && !Screen.Contains(text); i++) Do("wait 0.25");
-            Assert.Contains(text, Screen);
-            return Screen;
-        }
-
         /// <summary>Signs the demo user in up to the wizard's device search and taps the band once it is found.</summary>
         string PairInWizard()
         {
-            Type("Email o Username", "demo@cynotix.test");
-            Type("(entry) Password", "Demo2026!");
-            Tap("(button) Login");
-            Tap("(button) OK");
-            Do("toggle " + N("(switch)"));
-            Tap("(button) Next");
-            Assert.Contains("== DevicesSearchPage", Tap("(button) Salva"));
+            SignInToDeviceSearch();
             string screen = WaitFor("c1a2-b3c4-d5e6");
             return Do("tap " + Regex.Match(screen, @"\[(\d+)\] \(item\)\n\s+S7\n").Groups[1].Value);
         }

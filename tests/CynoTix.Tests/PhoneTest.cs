@@ -70,16 +70,32 @@ namespace CynoTix.Tests
             return Do("tap " + m.Groups[1].Value);
         }
 
-        /// <summary>Signs the seed's demo user in and goes through the wizard (disclaimer, consents, profile, device search skipped) to the home page.</summary>
-        protected string SignInToHome()
+        /// <summary>Polls the screen until it holds text (the cloud, the hub and the radio answer in the background).</summary>
+        protected string WaitFor(string text, int seconds = 15)
         {
-            Type("Email o Username", "demo@cynotix.test");
-            Type("(entry) Password", "Demo2026!");
+            for (int i = 0; i < seconds * 4 && !Screen.Contains(text); i++) Do("wait 0.25");
+            Assert.Contains(text, Screen);
+            return Screen;
+        }
+
+        /// <summary>Signs a seed user in and goes through the wizard (disclaimer, consents, profile) to the device search.</summary>
+        protected string SignInToDeviceSearch(string email = "demo@cynotix.test", string password = "Demo2026!")
+        {
+            Type("Email o Username", email);
+            Type("(entry) Password", password);
             Tap("(button) Login");
             Tap("(button) OK");
             Do("toggle " + N("(switch)"));
             Tap("(button) Next");
-            Tap("(button) Salva");
+            string screen = Tap("(button) Salva");
+            Assert.Contains("== DevicesSearchPage", screen);
+            return screen;
+        }
+
+        /// <summary>Signs a seed user (the demo user unless told) in through the wizard, device search skipped, to the home page.</summary>
+        protected string SignInToHome(string email = "demo@cynotix.test", string password = "Demo2026!")
+        {
+            SignInToDeviceSearch(email, password);
             string screen = Tap("<icon f04e>");
             Assert.Contains("== MainPage", screen);
             return screen;

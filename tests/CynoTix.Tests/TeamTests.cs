@@ -15,21 +15,6 @@ namespace CynoTix.Tests
         const string Demo = "RSSMRA80A01H501U", Doctor = "VRDLRA75B41F205Y";
         const string Online = "<icon e35c>", Offline = "<icon e137>";
 
-        /// <summary>Signs the seed's doctor in through the same wizard as the demo user, to the home page.</summary>
-        string SignInAsDoctor()
-        {
-            Type("Email o Username", "doctor@cynotix.test");
-            Type("(entry) Password", "Doctor2026!");
-            Tap("(button) Login");
-            Tap("(button) OK");
-            Do("toggle " + N("(switch)"));
-            Tap("(button) Next");
-            Tap("(button) Salva");
-            string screen = Tap("<icon f04e>");
-            Assert.Contains("== MainPage", screen);
-            return screen;
-        }
-
         /// <summary>A plain SignalR client on the cloud's hub, standing for the other side's phone.</summary>
         async Task<HubConnection> Other(string user, string notificationUser = "")
         {
@@ -38,15 +23,6 @@ namespace CynoTix.Tests
                 .AddNewtonsoftJsonProtocol().Build();
             await hub.StartAsync();
             return hub;
-        }
-
-        /// <summary>The screen once it holds text (the cloud and the hub answer off the main loop).</summary>
-        string ScreenWith(string text)
-        {
-            string screen = Screen;
-            for (int i = 0; i < 50 && !screen.Contains(text); i++)
-                screen = Do("wait 0.1");
-            return screen;
         }
 
         [Fact]
@@ -58,10 +34,10 @@ namespace CynoTix.Tests
                 { "Value1", 77 }, { "Value2", 0 }, { "OverRange", false }, { "Updatedate", DateTime.UtcNow.ToString("s") }
             });
             HubConnection patient = Other(Demo, Doctor).GetAwaiter().GetResult();
-            SignInAsDoctor();
+            SignInToHome("doctor@cynotix.test", "Doctor2026!");
 
             TapTile("TEAM");
-            string screen = ScreenWith(Online);
+            string screen = WaitFor(Online);
             Assert.Contains("MARIO ROSSI (", screen);
             Assert.DoesNotContain("LAURA VERDI", screen);
             Assert.Contains("   77\n", screen);
@@ -75,14 +51,14 @@ namespace CynoTix.Tests
         [Fact]
         public void TeamRowFollowsThePatientConnectingAndDisconnecting()
         {
-            SignInAsDoctor();
+            SignInToHome("doctor@cynotix.test", "Doctor2026!");
             TapTile("TEAM");
-            Assert.Contains(Offline, ScreenWith(Offline));
+            Assert.Contains(Offline, WaitFor(Offline));
 
             HubConnection patient = Other(Demo, Doctor).GetAwaiter().GetResult();
-            Assert.Contains(Online, ScreenWith(Online));
+            Assert.Contains(Online, WaitFor(Online));
             patient.StopAsync().Wait();
-            Assert.DoesNotContain(Online, ScreenWith(Offline));
+            Assert.DoesNotContain(Online, WaitFor(Offline));
         }
 
         [Fact]
@@ -105,7 +81,7 @@ namespace CynoTix.Tests
             Assert.Equal((string)call["Channel"], session.Channel);
 
             Tap("<icon f3dd>");
-            Assert.Contains("== MainPage", ScreenWith("== MainPage"));
+            Assert.Contains("== MainPage", WaitFor("== MainPage"));
             Assert.Empty(Cloud.Store.VideoCalls);
             Assert.False(session.InSession);
             doctor.DisposeAsync().AsTask().Wait();
@@ -135,7 +111,7 @@ namespace CynoTix.Tests
             doctor.On<string>("actionEvent", json => accepted = JObject.Parse(json));
             JObject call = doctor.InvokeAsync<JObject>("StartVideoCall", 0, Demo, 1, Doctor).GetAwaiter().GetResult();
 
-            string screen = ScreenWith("== VideoCallPage");
+            string screen = WaitFor("== VideoCallPage");
             Assert.Contains("LAURA VERDI", screen);
             Tap("<icon f095>");
             for (int i = 0; i < 50 && accepted == null; i++) Do("wait 0.1");
