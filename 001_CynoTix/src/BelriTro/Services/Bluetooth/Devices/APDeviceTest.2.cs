@@ -154,37 +154,26 @@ namespace BelriTro.Services.Bluetooth.Devices
             return await WriteCommandAsync(DataFunctions.ConcatBytes(new byte[] { 0x02, workoutsId, parmId }, value));
         }
 
-        public override async Task SendWorkoutParmsBPAsync(byte workoutsId, int period, int timeout, byte retryCount, int retryPeriod)
+        /// <summary>A measure's four timing parameters (period, timeout, retry count, retry period) have consecutive ids from firstParmId.</summary>
+        private async Task SendTimingParmsAsync(byte workoutsId, byte firstParmId, int period, int timeout, byte retryCount, int retryPeriod)
         {
-            await SendWorkoutParmsAsync(workoutsId, 0x0D, DataFunctions.Int2BytesLE(period));
-            await SendWorkoutParmsAsync(workoutsId, 0x0E, DataFunctions.Int2BytesLE(timeout));
-            await SendWorkoutParmsAsync(workoutsId, 0x0F, new byte[1] { retryCount });
-            await SendWorkoutParmsAsync(workoutsId, 0x10, DataFunctions.Int2BytesLE(retryPeriod));
+            await SendWorkoutParmsAsync(workoutsId, firstParmId, DataFunctions.Int2BytesLE(period));
+            await SendWorkoutParmsAsync(workoutsId, (byte)(firstParmId + 1), DataFunctions.Int2BytesLE(timeout));
+            await SendWorkoutParmsAsync(workoutsId, (byte)(firstParmId + 2), new byte[1] { retryCount });
+            await SendWorkoutParmsAsync(workoutsId, (byte)(firstParmId + 3), DataFunctions.Int2BytesLE(retryPeriod));
         }
+
+        public override async Task SendWorkoutParmsBPAsync(byte workoutsId, int period, int timeout, byte retryCount, int retryPeriod)
+            => await SendTimingParmsAsync(workoutsId, 0x0D, period, timeout, retryCount, retryPeriod);
 
         public override async Task SendWorkoutParmsHRAsync(byte workoutsId, int period, int timeout, byte retryCount, int retryPeriod)
-        {
-            await SendWorkoutParmsAsync(workoutsId, 0x09, DataFunctions.Int2BytesLE(period));
-            await SendWorkoutParmsAsync(workoutsId, 0x0A, DataFunctions.Int2BytesLE(timeout));
-            await SendWorkoutParmsAsync(workoutsId, 0x0B, new byte[1] { retryCount });
-            await SendWorkoutParmsAsync(workoutsId, 0x0C, DataFunctions.Int2BytesLE(retryPeriod));
-        }
+            => await SendTimingParmsAsync(workoutsId, 0x09, period, timeout, retryCount, retryPeriod);
 
         public override async Task SendWorkoutParmsBTAsync(byte workoutsId, int period, int timeout, byte retryCount, int retryPeriod)
-        {
-            await SendWorkoutParmsAsync(workoutsId, 0x13, DataFunctions.Int2BytesLE(period));
-            await SendWorkoutParmsAsync(workoutsId, 0x14, DataFunctions.Int2BytesLE(timeout));
-            await SendWorkoutParmsAsync(workoutsId, 0x15, new byte[1] { retryCount });
-            await SendWorkoutParmsAsync(workoutsId, 0x16, DataFunctions.Int2BytesLE(retryPeriod));
-        }
+            => await SendTimingParmsAsync(workoutsId, 0x13, period, timeout, retryCount, retryPeriod);
 
         public override async Task SendWorkoutParmsSPO2Async(byte workoutsId, int period, int timeout, byte retryCount, int retryPeriod)
-        {
-            await SendWorkoutParmsAsync(workoutsId, 0x17, DataFunctions.Int2BytesLE(period));
-            await SendWorkoutParmsAsync(workoutsId, 0x18, DataFunctions.Int2BytesLE(timeout));
-            await SendWorkoutParmsAsync(workoutsId, 0x19, new byte[1] { retryCount });
-            await SendWorkoutParmsAsync(workoutsId, 0x1A, DataFunctions.Int2BytesLE(retryPeriod));
-        }
+            => await SendTimingParmsAsync(workoutsId, 0x17, period, timeout, retryCount, retryPeriod);
 
         protected override async Task ManageSyncException(Exception ex)
         {
