@@ -46,10 +46,10 @@ namespace CynoTix.Tests
             var lesson = new JObject
             {
                 { "Documentslogid", Package }, { "DocumentslogProgressive", 1 }, { "Ontologiesid", 1606 },
-                { "Subjectslogid", DemoId }, { "SubjectslogName1", "MARIO" }, { "SubjectslogName2", "ROSSI" },
+                { "Subjectslogid", DemoId }, { "SubjectslogName1", "ROSSI" }, { "SubjectslogName2", "MARIO" },
                 { "ScheduledStartDate", start }, { "ScheduledStopDate", start.AddHours(1) },
                 { "ProductsName1", "Lezioni di riabilitazione" }, { "LessonslogProgressive", progressive }, { "LessonslogCount", 10 },
-                { "ScheduledOperatorsCode", "VRDLRA75B41F205Y" }, { "ScheduledOperatorsName1", "LAURA" }, { "ScheduledOperatorsName2", "VERDI" },
+                { "ScheduledOperatorsCode", "VRDLRA75B41F205Y" }, { "ScheduledOperatorsName1", "VERDI" }, { "ScheduledOperatorsName2", "LAURA" },
             };
             Cloud.Store.List("calendar").Add(lesson);
             return lesson;
@@ -125,8 +125,8 @@ namespace CynoTix.Tests
             Assert.Contains("== LessonsPage", screen);
             Assert.Contains("Lezioni di riabilitazione", screen);
             Assert.Contains("Lezioni rimanenti: \n 8\n", screen);
-            Assert.Contains("15/01/2026 10:00\n LAURA VERDI\n Eseguita\n", screen);
-            Assert.Contains(LessonStart.ToString("dd/MM/yyyy HH:mm") + "\n LAURA VERDI\n Confermata\n", screen);
+            Assert.Contains("15/01/2026 10:00\n VERDI LAURA\n Eseguita\n", screen);
+            Assert.Contains(LessonStart.ToString("dd/MM/yyyy HH:mm") + "\n VERDI LAURA\n Confermata\n", screen);
         }
 
         [Fact]

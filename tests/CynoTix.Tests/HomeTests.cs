@@ -89,7 +89,7 @@ namespace CynoTix.Tests
             Assert.Contains("[NavigationPage > MainPage]", screen);
             foreach (string tile in new[] { "MEASUREMENTS", "DEVICE", "DOCUMENTS", "CALENDAR", "NOTES", "NEWS", "POLLS", "SETTINGS", "MISURE", "NOTE", "IMPOSTAZIONI" })
                 Assert.Contains("   " + tile + "\n", screen);
-            Assert.DoesNotContain("CERTIF", screen); // services_title_certificates
+            Assert.Contains("CERTIF", screen); // services_title_certificates, valid
             Assert.DoesNotContain("-- alert", screen);
             // The start-up actions ran to their end: their last call sent the app's info after the contract and version checks.
             JObject info = Assert.Single(Cloud.Store.List("appsinfo").OfType<JObject>());

@@ -17,6 +17,9 @@ namespace CynoTix.Tests
     {
         const string DemoId2 = "6f1c2a34-5b6d-4e7f-8a9b-0c1d2e3f4a5b";
 
+        /// <summary>These tests count the readings they make: the seed's calorie readings are left out.</summary>
+        public MeasuresTests() => Cloud.Store.List("measuresLogs").Clear();
+
         /// <summary>The demo user's basal heart-rate limits (MeasuresLimits template: 50 .. 200 - age).</summary>
         static readonly double[] HRLimits = { 50, 200 - (DateTime.Now.Year - 1980) };
 
@@ -59,7 +62,7 @@ namespace CynoTix.Tests
             string screen = OpenMeasures();
 
             Assert.Equal(new[] { "FREQUENZA CARDIACA", "PRESSIONE", "SATURAZIONE", "TEMPERATURA", "PASSI" },
-                screen.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && l == l.ToUpper() && char.IsLetter(l[0]) && l != "MEASUREMENTS" && l != "MARIO ROSSI"));
+                screen.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && l == l.ToUpper() && char.IsLetter(l[0]) && l != "MEASUREMENTS" && l != "ROSSI MARIO"));
             Assert.Equal("<icon f21e>\n88\nbpm\n" + today.AddMinutes(2).ToString("dd MMM HH:mm") + "\n<icon f107>\n70\n<icon f106>\n165",
                 Tile(screen, "FREQUENZA CARDIACA"));
             Assert.True((bool)HostPlatform.Loop.Invoke(() => TileOf("heartrate").GetValue(LastMeasureValueFrame.OverRangeProperty)));

@@ -69,7 +69,7 @@ namespace CynoTix.Tests
         {
             string screen = OpenSettings("Users");
             Assert.Contains("== UsersPage", screen);
-            Assert.NotNull(Item(screen, "MARIO ROSSI"));
+            Assert.NotNull(Item(screen, "ROSSI MARIO"));
 
             Assert.Contains("== UserConfigPage", Tap("(button) <icon f067>"));
             Type("(entry) Cognome", "BIANCHI");
@@ -116,7 +116,7 @@ namespace CynoTix.Tests
         [Fact]
         public void Job8_TheBiometricProfileIsSavedOnThePhoneAndTheCloudOnBack()
         {
-            OpenSettings("Users", "MARIO ROSSI");
+            OpenSettings("Users", "ROSSI MARIO");
             string screen = TapItem("Biometric data");
             Assert.Contains("== UserBioPage", screen);
             Type("Weight", "72.5");
@@ -132,7 +132,7 @@ namespace CynoTix.Tests
             Assert.Equal("VRDLRA75B41F205Y", (string)bio["Doctor"]); // the rest of the payload is kept
 
             Tap(Back); // the users list reads the phone's store again
-            TapItem("MARIO ROSSI");
+            TapItem("ROSSI MARIO");
             screen = TapItem("Biometric data");
             Assert.Contains("Walking step: \"75\"", screen);
             Assert.Contains("Weight: \"72.5\"", screen);
@@ -146,7 +146,7 @@ namespace CynoTix.Tests
             Assert.Contains("Contratto demo CynoTix [scad. 31/12/2027]", screen);
             Assert.Contains("<icon f058>", Item(screen, "Misure")); // enabled
             Assert.Contains("1.0", Item(screen, "Misure"));
-            Assert.Null(Item(screen, "Certificati")); // the expired service is not in the config
+            Assert.Null(Item(screen, "Scadenze")); // the expired service is not in the config
             Assert.Contains("<icon f058>", Item(screen, "Misurazione heart rate"));
             Assert.Contains("<icon f111>", Item(screen, "Misurazione glyceamia")); // expired measure: not enabled
         }

@@ -38,13 +38,13 @@ namespace CynoTix.Tests
 
             TapTile("TEAM");
             string screen = WaitFor(Online);
-            Assert.Contains("MARIO ROSSI (", screen);
-            Assert.DoesNotContain("LAURA VERDI", screen);
+            Assert.Contains("ROSSI MARIO (", screen);
+            Assert.DoesNotContain("VERDI LAURA", screen);
             Assert.Contains("   77\n", screen);
 
-            screen = TapTile("MARIO ROSSI (" + (DateTime.Now.Year - 1980) + ")");
+            screen = TapTile("ROSSI MARIO (" + (DateTime.Now.Year - 1980) + ")");
             Assert.Contains("== MeasuresPage", screen);
-            Assert.Contains(" MARIO ROSSI\n", screen);
+            Assert.Contains(" ROSSI MARIO\n", screen);
             patient.DisposeAsync().AsTask().Wait();
         }
 
@@ -71,7 +71,7 @@ namespace CynoTix.Tests
 
             string screen = Tap("<icon f0f0>");
             Assert.Contains("== VideoCallPage", screen);
-            Assert.Contains("LAURA VERDI", screen);
+            Assert.Contains("VERDI LAURA", screen);
             var call = Assert.Single(Cloud.Store.VideoCalls.Values);
             Assert.Equal(Doctor, (string)call["DestId"]);
             Assert.Equal(Demo, (string)call["SourceId"]);
@@ -112,7 +112,7 @@ namespace CynoTix.Tests
             JObject call = doctor.InvokeAsync<JObject>("StartVideoCall", 0, Demo, 1, Doctor).GetAwaiter().GetResult();
 
             string screen = WaitFor("== VideoCallPage");
-            Assert.Contains("LAURA VERDI", screen);
+            Assert.Contains("VERDI LAURA", screen);
             Tap("<icon f095>");
             for (int i = 0; i < 50 && accepted == null; i++) Do("wait 0.1");
             Assert.Equal((string)call["CallId"], (string)accepted?["Payload"]?["CallId"]);
