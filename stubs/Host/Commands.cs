@@ -1,7 +1,11 @@
 // Stand-in for the Android head's activity and the person holding the phone: starts the app,
 // sends Appearing/Disappearing as pages come and go (MainPage, push, pop, modal), answers the
 // dialogs of Page.DisplayAlert/DisplayActionSheet/DisplayPromptAsync, and runs the text commands:
-// show, tap N, type N TEXT, pick N INDEX, toggle N, date N yyyy-MM-dd, back, wait SECONDS, quit.
+// show, tap N [HH:mm], hold N [HH:mm], type N TEXT, pick N INDEX, toggle N, date N yyyy-MM-dd,
+// time N HH:mm, range N FROM TO, draw N X,Y X,Y..., back, wait SECONDS, quit. "hold" is a long press
+// (a TouchEffect view, a schedule's appointment or, with a time, its cell of the day shown); "tap"
+// with a time taps a schedule's cell; "date" also turns a schedule to a day; "type" and "pick" also
+// fill an autocomplete and pick one of its suggestions; "draw" is one pen stroke on a signature pad.
 using System;
 using System.Collections.Generic;
 using Stopwatch = System.Diagnostics.Stopwatch;
@@ -10,6 +14,12 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Input;
+using Syncfusion.SfAutoComplete.XForms;
+using Syncfusion.SfRangeSlider.XForms;
+using Syncfusion.SfSchedule.XForms;
+using Syncfusion.XForms.SignaturePad;
+using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -370,12 +380,16 @@ namespace CynoTix.Host
                         message = Loop.Invoke(Back);
                         break;
                     case "tap":
+                    case "hold":
                     case "type":
                     case "pick":
                     case "toggle":
                     case "date":
+                    case "time":
+                    case "range":
+                    case "draw":
                         if (parts.Length < 2 || !int.TryParse(parts[1], out int number))
-                            return "usage: " + verb + " N" + (verb == "tap" || verb == "toggle" ? "" : " VALUE");
+                            return "usage: " + verb + " N" + (verb == "tap" || verb == "hold" ? " [HH:mm]" : verb == "toggle" ? "" : " VALUE");
                         // The numbers are those of the last Render; a caller that did not look gets the page as it is now.
                         if (!_rendered)
                             Render();
@@ -386,7 +400,7 @@ namespace CynoTix.Host
                         message = Loop.Invoke(() => Act(verb, item, value));
                         break;
                     default:
-                        return "commands: show, tap N, type N TEXT, pick N INDEX, toggle N, date N yyyy-MM-dd, back, wait SECONDS, quit";
+                        return "commands: show, tap N [HH:mm], hold N [HH:mm], type N TEXT, pick N INDEX, toggle N, date N yyyy-MM-dd, time N HH:mm, range N FROM TO, draw N X,Y X,Y..., back, wait SECONDS, quit";
                 }
             }
             catch (TimeoutException e)
@@ -422,10 +436,15 @@ namespace CynoTix.Host
             switch (verb)
             {
                 case "tap":
+                    if (value.Length > 0)
+                        return element is SfSchedule tapped && Cell(tapped, value, out DateTime tapAt) ? Run(() => tapped.TapCell(tapAt)) : "usage: tap N HH:mm (a time cell of a schedule)";
                     return Tap(item);
+                case "hold":
+                    return Hold(item, value);
                 case "type":
                     switch (element)
                     {
+                        case SfAutoComplete auto: auto.Text = value; return "";
                         case InputView input when !input.IsReadOnly:
                             // As a person does: focus the field, type, leave it.
                             var controller = (IVisualElementController)input;
@@ -437,6 +456,14 @@ namespace CynoTix.Host
                     }
                     return "element " + item.Number + " takes no text";
                 case "pick":
+                    if (element is SfAutoComplete suggestions)
+                    {
+                        var items = suggestions.DataSource?.Cast<object>().ToList() ?? new List<object>();
+                        if (!int.TryParse(value, out int chosen) || chosen < 0 || chosen >= items.Count)
+                            return "index out of range 0.." + (items.Count - 1);
+                        suggestions.SelectedItem = items[chosen];
+                        return "";
+                    }
                     if (!(element is Picker picker))
                         return "element " + item.Number + " is not a picker";
                     if (!int.TryParse(value, out int index) || index < -1 || index >= picker.Items.Count)
@@ -453,14 +480,86 @@ namespace CynoTix.Host
                     }
                     return "element " + item.Number + " is not a switch";
                 case "date":
-                    if (!(element is DatePicker date))
+                    if (!(element is DatePicker) && !(element is SfSchedule))
                         return "element " + item.Number + " is not a date";
                     if (!DateTime.TryParseExact(value, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime day))
                         return "usage: date N yyyy-MM-dd";
-                    date.Date = day;
+                    if (element is SfSchedule schedule)
+                        schedule.NavigateTo(day);
+                    else
+                        ((DatePicker)element).Date = day;
+                    return "";
+                case "time":
+                    if (!(element is TimePicker time))
+                        return "element " + item.Number + " is not a time";
+                    if (!TimeSpan.TryParseExact(value, @"h\:mm", CultureInfo.InvariantCulture, out TimeSpan at))
+                        return "usage: time N HH:mm";
+                    time.Time = at;
+                    return "";
+                case "range":
+                    if (!(element is SfRangeSlider range))
+                        return "element " + item.Number + " is not a range slider";
+                    string[] ends = value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (ends.Length != 2 || !double.TryParse(ends[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double from)
+                        || !double.TryParse(ends[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double to) || from > to)
+                        return "usage: range N FROM TO (FROM <= TO)";
+                    if (from < range.Minimum || to > range.Maximum)
+                        return "the range goes from " + range.Minimum + " to " + range.Maximum;
+                    // As the thumbs are dragged: the start, then the end.
+                    range.RangeStart = from;
+                    range.RangeEnd = to;
+                    return "";
+                case "draw":
+                    if (!(element is SfSignaturePad pad))
+                        return "element " + item.Number + " is not a signature pad";
+                    var points = new List<Point>();
+                    foreach (string pair in value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        string[] xy = pair.Split(',');
+                        if (xy.Length != 2 || !double.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double x)
+                            || !double.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double y))
+                            return "usage: draw N X,Y X,Y ... (one stroke)";
+                        points.Add(new Point(x, y));
+                    }
+                    if (points.Count == 0)
+                        return "usage: draw N X,Y X,Y ... (one stroke)";
+                    pad.AddStroke(points);
                     return "";
             }
             return "";
+        }
+
+        static string Run(Action action)
+        {
+            action();
+            return "";
+        }
+
+        // The cell at HH:mm of the day a schedule shows.
+        static bool Cell(SfSchedule schedule, string value, out DateTime at)
+        {
+            bool ok = TimeSpan.TryParseExact(value, @"h\:mm", CultureInfo.InvariantCulture, out TimeSpan time);
+            at = schedule.MoveToDate.Date + time;
+            return ok;
+        }
+
+        // A long press: a view's TouchEffect long-press command, a schedule's appointment, or with a time a schedule's cell.
+        static string Hold(ScreenItem item, string value)
+        {
+            switch (item.Element)
+            {
+                case SfSchedule schedule:
+                    return Cell(schedule, value, out DateTime at) ? Run(() => schedule.LongPressCell(at)) : "usage: hold N HH:mm (a time cell of the schedule)";
+                case ScheduleAppointment appointment when item.Owner is SfSchedule owner:
+                    owner.LongPressCell(appointment.StartTime, appointment);
+                    return "";
+                case View view when view.GetValue(TouchEffect.LongPressCommandProperty) is ICommand command:
+                    object parameter = view.GetValue(TouchEffect.LongPressCommandParameterProperty);
+                    if (command.CanExecute(parameter))
+                        command.Execute(parameter);
+                    return "";
+            }
+            return "element " + item.Number + " does nothing when held";
         }
 
         static string Tap(ScreenItem item)
@@ -498,6 +597,9 @@ namespace CynoTix.Host
                     }
                     else
                         items.SelectedItem = item.Item;
+                    return "";
+                case ScheduleAppointment appointment when item.Owner is SfSchedule schedule:
+                    schedule.TapCell(appointment.StartTime, appointment);
                     return "";
                 case Page tab when tab.Parent is TabbedPage tabs:
                     tabs.CurrentPage = tab;

@@ -1,6 +1,7 @@
 // Stand-in for the Android head (the phone): starts CynoTix.App on a Forms platform of its own and
-// shows the pages as text. Commands, one a line on stdin (typed or piped): show, tap N,
-// type N TEXT, pick N INDEX, toggle N, date N yyyy-MM-dd, back, wait SECONDS, quit.
+// shows the pages as text. Commands, one a line on stdin (typed or piped): show, tap N [HH:mm],
+// hold N [HH:mm], type N TEXT, pick N INDEX, toggle N, date N yyyy-MM-dd, time N HH:mm,
+// range N FROM TO, draw N X,Y X,Y..., back, wait SECONDS, quit (see Commands.cs).
 // A dialog takes the next line as its answer. The app's data live in $CYNOTIX_DATA.
 using System;
 

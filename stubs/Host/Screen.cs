@@ -3,9 +3,16 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
+using Syncfusion.SfAutoComplete.XForms;
+using Syncfusion.SfChart.XForms;
+using Syncfusion.SfRangeSlider.XForms;
+using Syncfusion.SfSchedule.XForms;
+using Syncfusion.XForms.SignaturePad;
+using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 
 namespace CynoTix.Host
@@ -114,10 +121,12 @@ namespace CynoTix.Host
             if (element is VisualElement visual && !visual.IsVisible)
                 return;
 
-            if (element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            // A TouchEffect long-press command takes "hold N".
+            if (element is View view && (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || view.GetValue(TouchEffect.LongPressCommandProperty) != null))
             {
                 string text = element is Label tapLabel ? LabelText(tapLabel) : "";
-                Line(depth, Number(view), "(tap) " + text + Flag(view.IsEnabled));
+                Line(depth, Number(view), (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? "(tap) " : "")
+                    + (view.GetValue(TouchEffect.LongPressCommandProperty) != null ? "(hold) " : "") + text + Flag(view.IsEnabled));
                 if (element is Label)
                     return;
                 depth++;
@@ -164,7 +173,7 @@ namespace CynoTix.Host
                     Line(depth, Number(date), "(date) " + date.Date.ToString("yyyy-MM-dd") + Flag(date.IsEnabled));
                     return;
                 case TimePicker time:
-                    Line(depth, 0, "(time) " + time.Time);
+                    Line(depth, Number(time), "(time) " + time.Time.ToString(@"hh\:mm") + Flag(time.IsEnabled));
                     return;
                 case Slider slider:
                     Line(depth, 0, "(slider) " + slider.Value);
@@ -182,6 +191,24 @@ namespace CynoTix.Host
                 case WebView web:
                     Line(depth, 0, "(web) " + (web.Source is UrlWebViewSource url ? url.Url : "html"));
                     return;
+                case SfRangeSlider range:
+                    Line(depth, Number(range), "(range) " + Figure(range.RangeStart) + " - " + Figure(range.RangeEnd)
+                        + " {" + Figure(range.Minimum) + ".." + Figure(range.Maximum) + "}" + Flag(range.IsEnabled));
+                    return;
+                case SfAutoComplete auto:
+                    var suggestions = auto.DataSource?.Cast<object>().ToList() ?? new List<object>();
+                    Line(depth, Number(auto), "(autocomplete) \"" + auto.Text + "\"" + (auto.SelectedItem == null ? "" : " [" + auto.SelectedItem + "]")
+                        + " {" + string.Join(", ", suggestions.Select((x, i) => i + "=" + x)) + "}" + Flag(auto.IsEnabled));
+                    return;
+                case SfSignaturePad pad:
+                    Line(depth, Number(pad), "(signature) " + pad.StrokeCount + " strokes" + Flag(pad.IsEnabled));
+                    return;
+                case SfSchedule schedule:
+                    WalkSchedule(schedule, depth);
+                    return;
+                case SfChart chart:
+                    WalkChart(chart, depth);
+                    return;
                 case ListView list:
                     WalkList(list, depth);
                     return;
@@ -192,6 +219,63 @@ namespace CynoTix.Host
 
             foreach (Element child in ((IElementController)element).LogicalChildren)
                 Walk(child, depth);
+        }
+
+        static string Figure(double value) => value.ToString("0.##", CultureInfo.InvariantCulture);
+
+        // The visible day (date N, tap/hold N HH:mm a time cell) and its appointments (tap N, hold N).
+        void WalkSchedule(SfSchedule schedule, int depth)
+        {
+            DateTime day = schedule.MoveToDate.Date;
+            Line(depth, Number(schedule), "(schedule) " + day.ToString("yyyy-MM-dd") + Flag(schedule.IsEnabled));
+            foreach (ScheduleAppointment a in schedule.DataSource?.OfType<ScheduleAppointment>() ?? Enumerable.Empty<ScheduleAppointment>())
+                if (a.StartTime < day.AddDays(1) && a.EndTime > day)
+                    Line(depth, Number(a, it => it.Owner = schedule), "(appointment) " + a.StartTime.ToString("HH:mm") + "-" + a.EndTime.ToString("HH:mm") + " " + a.Subject);
+        }
+
+        const int FewPoints = 8;
+
+        // The chart's name, each series' points (x and y; the last few of a long one) and the axis' strip lines and annotations.
+        void WalkChart(SfChart chart, int depth)
+        {
+            Line(depth, 0, "(chart)" + (string.IsNullOrEmpty(chart.StyleId) ? "" : " " + chart.StyleId));
+            foreach (ChartSeries series in chart.Series)
+            {
+                var cartesian = series as CartesianSeries;
+                var points = (series.ItemsSource?.Cast<object>() ?? Enumerable.Empty<object>())
+                    .Select(p => (x: Value(p, cartesian?.XBindingPath), y: Value(p, cartesian?.YBindingPath))).ToList();
+                // Many series are a day of empty slots with a few readings: the readings are listed.
+                var shown = points.Where(p => !(p.y is double y && y == 0)).ToList();
+                Line(depth + 1, 0, "(series) " + series.GetType().Name + " " + cartesian?.YBindingPath + ": " + points.Count + " points"
+                    + (shown.Count < points.Count ? ", " + shown.Count + " not zero" : "") + (shown.Count > FewPoints ? ", the last " + FewPoints + ":" : ""));
+                foreach (var (x, y) in shown.Skip(Math.Max(0, shown.Count - FewPoints)))
+                    Line(depth + 2, 0, Text(x) + "  " + Text(y));
+            }
+            if (chart.SecondaryAxis is NumericalAxis axis)
+                foreach (NumericalStripLine strip in axis.StripLines)
+                    Line(depth + 1, 0, "(strip line) " + Figure(strip.Start));
+            foreach (ChartAnnotation annotation in chart.ChartAnnotations)
+            {
+                if (annotation is RectangleAnnotation rect)
+                    Line(depth + 1, 0, "(annotation) " + Text(rect.X1) + ".." + Text(rect.X2) + ", " + Figure(rect.Y1) + ".." + Figure(rect.Y2) + ": " + rect.Text?.Replace("\r\n", " "));
+                else if (annotation is ViewAnnotation view)
+                    Line(depth + 1, 0, "(annotation) " + Text(view.X1) + ", " + Figure(view.Y1) + ": " + (view.View is Label label ? LabelText(label) : view.View?.GetType().Name));
+            }
+        }
+
+        static object Value(object item, string path) =>
+            item == null || string.IsNullOrEmpty(path) ? item : item.GetType().GetProperty(path)?.GetValue(item);
+
+        static string Text(object value)
+        {
+            switch (value)
+            {
+                case DateTime time: return time.ToString(time.Second != 0 ? "yyyy-MM-dd HH:mm:ss" : "yyyy-MM-dd HH:mm");
+                case double d: return Figure(d);
+                case float f: return Figure(f);
+                case IFormattable number: return number.ToString(null, CultureInfo.InvariantCulture);
+                default: return value?.ToString() ?? "-";
+            }
         }
 
         static string Field(string placeholder, string text, bool password)

@@ -1,7 +1,8 @@
 // Stand-in for Syncfusion.SfSchedule.XForms (not served by NuGet here): a day schedule view that
 // keeps its appointments and visible date (nothing is drawn). Taps and long presses need a person,
-// so the host drives them with TapCell/LongPressCell; NavigateTo and MoveToDate change the visible
-// day and raise VisibleDatesChangedEvent.
+// so the host drives them with TapCell/LongPressCell (its "tap N" and "hold N" commands on a time
+// cell or an appointment); NavigateTo and MoveToDate change the visible day and raise
+// VisibleDatesChangedEvent.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -64,16 +65,16 @@ namespace Syncfusion.SfSchedule.XForms
             VisibleDatesChangedEvent?.Invoke(this, new VisibleDatesChangedEventArgs(new List<DateTime> { day }));
         }
 
-        // Host hook: a tap on the cell at dateTime (on the appointment there, if any).
-        public void TapCell(DateTime dateTime)
+        // Host hook: a tap on the cell at dateTime (on the given appointment, else the one there, if any).
+        public void TapCell(DateTime dateTime, ScheduleAppointment appointment = null)
         {
-            CellTapped?.Invoke(this, new CellTappedEventArgs(dateTime, AppointmentAt(dateTime)));
+            CellTapped?.Invoke(this, new CellTappedEventArgs(dateTime, appointment ?? AppointmentAt(dateTime)));
         }
 
-        // Host hook: a long press on the cell at dateTime (on the appointment there, if any).
-        public void LongPressCell(DateTime dateTime)
+        // Host hook: a long press on the cell at dateTime (on the given appointment, else the one there, if any).
+        public void LongPressCell(DateTime dateTime, ScheduleAppointment appointment = null)
         {
-            CellLongPressed?.Invoke(this, new CellTappedEventArgs(dateTime, AppointmentAt(dateTime)));
+            CellLongPressed?.Invoke(this, new CellTappedEventArgs(dateTime, appointment ?? AppointmentAt(dateTime)));
         }
 
         ScheduleAppointment AppointmentAt(DateTime dateTime)

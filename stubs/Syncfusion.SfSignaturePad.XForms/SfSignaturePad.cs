@@ -1,5 +1,5 @@
 // Stand-in for Syncfusion.SfSignaturePad.XForms (not served by NuGet here): a signature pad that
-// keeps the drawn strokes. Drawing needs a person: the host adds strokes with AddStroke. Save()
+// keeps the drawn strokes. Drawing needs a person: the host adds strokes with AddStroke (its "draw N" command). Save()
 // renders the strokes' bounding box as a greyscale PNG (black on white) into ImageSource, or sets
 // ImageSource to null when nothing is drawn.
 using System;
@@ -19,6 +19,9 @@ namespace Syncfusion.XForms.SignaturePad
         readonly List<Point[]> _strokes = new List<Point[]>();
 
         public ImageSource ImageSource { get; private set; }
+
+        // Host hook: how many strokes are drawn (the host's screen shows it).
+        public int StrokeCount => _strokes.Count;
 
         // Host hook: one pen stroke through the given points, in pad coordinates.
         public void AddStroke(IEnumerable<Point> points)

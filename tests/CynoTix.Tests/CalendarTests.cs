@@ -1,18 +1,14 @@
 using System;
 using System.Linq;
-using CynoTix.Host;
 using Newtonsoft.Json.Linq;
-using Syncfusion.SfSchedule.XForms;
 using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.Forms;
 using Xunit;
 
 namespace CynoTix.Tests
 {
     /// <summary>
     /// Calendar, courses and lessons (jobs 31, 33, 34) as the demo user, from the home page's tiles.
-    /// The schedule's cells are not on the text screen: its day and its appointments are reached
-    /// through the schedule stand-in's navigation and long press, as a finger would.
+    /// The schedule is turned to a day with "date N" and its appointments are held with "hold N".
     /// </summary>
     public class CalendarTests : PhoneTest
     {
@@ -29,16 +25,10 @@ namespace CynoTix.Tests
         /// <summary>Where the calendar page shows a time the cloud sends: in London time, as the page converts it.</summary>
         static DateTime Shown(DateTime cloudTime) => TimeZoneInfo.ConvertTime(cloudTime, TimeZoneInfo.FindSystemTimeZoneById("Europe/London"));
 
-        /// <summary>Does to the schedule of the page in view what a finger would, then waits for the app.</summary>
-        string OnSchedule(Action<SfSchedule> act)
-        {
-            HostPlatform.Loop.Invoke(() => act(Find<SfSchedule>(Phone.CurrentPage)));
-            Phone.WaitIdle();
-            return Screen;
-        }
+        string ShowDay(DateTime day) => Do("date " + N("(schedule)") + " " + day.ToString("yyyy-MM-dd"));
 
-        static T Find<T>(Element element) where T : Element =>
-            element as T ?? ((IElementController)element).LogicalChildren.Select(Find<T>).FirstOrDefault(x => x != null);
+        /// <summary>Holds (long-presses) the schedule's appointment that starts at start.</summary>
+        string Hold(DateTime start) => Do("hold " + N("(appointment) " + start.ToString("HH:mm")));
 
         /// <summary>A lesson of the seed's package booked by the operator for the demo user.</summary>
         JObject BookLesson(int progressive, DateTime start)
@@ -75,8 +65,8 @@ namespace CynoTix.Tests
         {
             SignInToHome();
             Assert.Contains("== CoursesPage", TapTile("COURSES"));
-            OnSchedule(s => s.NavigateTo(WalkDay));
-            return OnSchedule(s => s.LongPressCell(WalkStart.AddMinutes(30)));
+            ShowDay(WalkDay);
+            return Hold(WalkStart);
         }
 
         [Fact]
@@ -86,8 +76,8 @@ namespace CynoTix.Tests
             SignInToHome();
             Assert.Contains("== CalendarPage", TapTile("CALENDAR"));
 
-            Assert.Contains("(button) " + WalkDay.ToString("dd/MM/yyyy"), OnSchedule(s => s.NavigateTo(WalkDay)));
-            string screen = OnSchedule(s => s.LongPressCell(Shown(LessonStart).AddMinutes(30)));
+            Assert.Contains("(button) " + WalkDay.ToString("dd/MM/yyyy"), ShowDay(WalkDay));
+            string screen = Hold(Shown(LessonStart));
             Assert.Contains(" Lezione\n", screen);
             Assert.Contains("Lezioni di riabilitazione", screen);
             Assert.Contains(Shown(LessonStart).ToString("dd/MM/yyyy HH:mm"), screen);
@@ -164,21 +154,21 @@ namespace CynoTix.Tests
             BookLesson(2, LessonStart);
             SignInToHome();
             TapTile("CALENDAR");
-            OnSchedule(s => s.NavigateTo(WalkDay));
+            ShowDay(WalkDay);
 
-            string screen = OnSchedule(s => s.LongPressCell(Shown(WalkStart).AddMinutes(30)));
+            string screen = Hold(Shown(WalkStart));
             Assert.Contains(" Corso\n", screen);
             Tap("(button) Elimina");
             Assert.Contains("All right! You have been disenrolled from the course", Do("yes"));
             Do("ok");
             Assert.Empty(PlacesOf(DemoId));
 
-            Assert.Contains(" Lezione\n", OnSchedule(s => s.LongPressCell(Shown(LessonStart).AddMinutes(30))));
+            Assert.Contains(" Lezione\n", Hold(Shown(LessonStart)));
             Assert.Contains("All right! You have been disenrolled from the course", Tap("(button) Elimina"));
             Do("ok");
             JObject stored = Cloud.Store.List("calendar").OfType<JObject>().Single(e => (string)e["Documentslogid"] == Package && (int)e["LessonslogProgressive"] == 2);
             Assert.Null((DateTime?)stored["ScheduledStartDate"]);
-            Assert.DoesNotContain("(button) Elimina", OnSchedule(s => s.LongPressCell(Shown(LessonStart).AddMinutes(30))));
+            Assert.DoesNotContain("(appointment) " + Shown(LessonStart).ToString("HH:mm"), Screen);
         }
     }
 }
