@@ -6,7 +6,6 @@ using BelriTro.Models;
 using CynoTix.Host;
 using CynoTix.ViewComponents;
 using Newtonsoft.Json.Linq;
-using Syncfusion.SfChart.XForms;
 using Xamarin.Forms;
 using Xunit;
 
@@ -95,6 +94,25 @@ namespace CynoTix.Tests
         }
 
         [Fact]
+        public void Job21_TheDaysHeartRateChartShowsTheManualReadings()
+        {
+            OpenMeasures();
+            while (DateTime.Now.Minute % 15 == 14 && DateTime.Now.Second >= 40) Do("wait 1"); // all three in one quarter-hour
+            foreach (string hr in new[] { "72", "110", "90" })
+            {
+                Tap("(button) +");
+                Do("type " + (N("SBP") - 1) + " " + hr);
+                Tap("(button) Salva");
+            }
+            string screen = TapTile("FREQUENZA CARDIACA");
+
+            // The day's chart has a column per quarter-hour (stamped a second before it): the three readings make one, at their mean.
+            Assert.Contains("min 72\n max 110\n", screen);
+            Assert.Matches(@"\(chart\) SfChart\n   \(series\) ColumnSeries Value1: 96 points, 1 not zero\n     [-\d]+ [\d:]+  90\.67\n"
+                + @"   \(strip line\) 50\n   \(strip line\) " + HRLimits[1] + "\n", screen);
+        }
+
+        [Fact]
         public void Job21_ThePreviousDaysChartHoldsThatDaysValuesWithTheLimitBands()
         {
             DateTime yesterday = DateTime.Now.Date.AddDays(-1);
@@ -112,15 +130,11 @@ namespace CynoTix.Tests
             Assert.Contains("(button) " + yesterday.ToString("dd/MM/yyyy"), screen);
             Assert.Contains("min 80", screen);
             Assert.Contains("max 120", screen);
-            var (points, bands) = HostPlatform.Loop.Invoke(() =>
-            {
-                SfChart chart = Phone.CurrentPage.FindByName<SfChart>("SfChart");
-                var series = chart.Series.Single();
-                return (series.ItemsSource.Cast<MeasuresLog>().Where(m => m.Value1 > 0).Select(m => m.TimeStampId.AddMinutes(1).ToString("dd HH") + "=" + m.Value1).ToList(),
-                    ((NumericalAxis)chart.SecondaryAxis).StripLines.Select(s => s.Start).ToList());
-            });
-            Assert.Equal(new[] { yesterday.AddHours(10).ToString("dd HH") + "=85", yesterday.AddHours(18).ToString("dd HH") + "=120" }, points);
-            Assert.Equal(HRLimits, bands);
+            // Each quarter-hour's column is stamped a second before it.
+            Assert.Contains("(chart) SfChart\n   (series) ColumnSeries Value1: 96 points, 2 not zero\n"
+                + "     " + yesterday.AddHours(10).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss") + "  85\n"
+                + "     " + yesterday.AddHours(18).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss") + "  120\n"
+                + "   (strip line) " + HRLimits[0] + "\n   (strip line) " + HRLimits[1] + "\n", screen);
         }
     
         [Fact]

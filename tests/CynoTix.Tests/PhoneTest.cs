@@ -62,13 +62,15 @@ namespace CynoTix.Tests
 
         protected string Tap(string text) => Do("tap " + N(text));
 
-        /// <summary>Taps the tappable element (a tile) one of whose text lines is text.</summary>
-        protected string TapTile(string text)
+        /// <summary>The number of the tappable (or holdable) element (a tile) one of whose text lines is text.</summary>
+        protected int Tile(string text)
         {
-            Match m = Regex.Match(Screen, @"^ \[(\d+)\] \(tap\) [^\n]*\n(?:   [^\n]*\n)*?   " + Regex.Escape(text) + "$", RegexOptions.Multiline);
+            Match m = Regex.Match(Screen, @"^ \[(\d+)\] \((?:tap|hold)\) [^\n]*\n(?:   [^\n]*\n)*?   " + Regex.Escape(text) + "$", RegexOptions.Multiline);
             Assert.True(m.Success, "no tile \"" + text + "\" on\n" + Screen);
-            return Do("tap " + m.Groups[1].Value);
+            return int.Parse(m.Groups[1].Value);
         }
+
+        protected string TapTile(string text) => Do("tap " + Tile(text));
 
         /// <summary>Polls the screen until it holds text (the cloud, the hub and the radio answer in the background).</summary>
         protected string WaitFor(string text, int seconds = 15)

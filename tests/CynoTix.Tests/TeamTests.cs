@@ -49,6 +49,25 @@ namespace CynoTix.Tests
         }
 
         [Fact]
+        public void Job28_HoldingAPatientOpensTheMenuWhoseVideoCallCallsThePatient()
+        {
+            HubConnection patient = Other(Demo, Doctor).GetAwaiter().GetResult();
+            SignInToHome("doctor@cynotix.test", "Doctor2026!");
+            TapTile("TEAM");
+            WaitFor(Online);
+
+            string screen = Do("hold " + Tile("MARIO ROSSI (" + (DateTime.Now.Year - 1980) + ")"));
+            string videoCall = System.Text.RegularExpressions.Regex.Match(screen, @"\[(\d+)\] \(item\)\n +Avvia video chiamata").Groups[1].Value;
+            Do("tap " + videoCall);
+
+            Assert.Contains("== VideoCallPage", WaitFor("== VideoCallPage"));
+            var call = Assert.Single(Cloud.Store.VideoCalls.Values);
+            Assert.Equal(Demo, (string)call["DestId"]);
+            Assert.Equal(Doctor, (string)call["SourceId"]);
+            patient.DisposeAsync().AsTask().Wait();
+        }
+
+        [Fact]
         public void TeamRowFollowsThePatientConnectingAndDisconnecting()
         {
             SignInToHome("doctor@cynotix.test", "Doctor2026!");
