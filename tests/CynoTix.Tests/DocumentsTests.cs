@@ -4,6 +4,7 @@ using System.Linq;
 using System.Collections.Generic;
 using BelriTro.Models;
 using CynoTix.Host;
+using Microsoft.AspNetCore.SignalR;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Xunit;
@@ -31,6 +32,28 @@ namespace CynoTix.Tests
             string path = Path.Combine(Directory.CreateTempSubdirectory("cynotix-file-").FullName, name);
             File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
             return path;
+        }
+
+        /// <summary>Job 38: the cloud asks the user to sign; a stroke drawn on the pad is what Conferma uploads.</summary>
+        [Fact]
+        public void Signature_request_is_signed_on_the_pad_and_uploaded()
+        {
+            SignInToHome();
+            var hub = (IHubContext<CynoTix.Server.EventsHub>)Cloud.App.Services.GetService(typeof(IHubContext<CynoTix.Server.EventsHub>));
+            hub.Clients.Group("user:" + DemoId).SendAsync("requestSignature", new JObject
+            {
+                { "Documentslogid", Guid.NewGuid() }, { "Progressive", 1 }, { "Subjectslogid", DemoId }, { "Messages", new JArray("Contratto di prova") }
+            }).Wait();
+            WaitFor("Contratto di prova");
+
+            Tap("(button) Conferma");
+            Assert.Empty(Cloud.Store.List("signatureResponses"));
+            Do("draw " + N("(signature)") + " 0,0 40,20 80,0");
+            Tap("(button) Conferma");
+
+            JObject response = Assert.Single(Cloud.Store.List("signatureResponses").OfType<JObject>());
+            Assert.Single((JArray)response["Files"]);
+            Assert.Contains("== MainPage", Screen);
         }
 
         [Fact]

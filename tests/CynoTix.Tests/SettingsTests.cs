@@ -252,5 +252,23 @@ namespace CynoTix.Tests
             Assert.Equal(100, rows.Count);
             Assert.DoesNotContain(rows, m => m.Value1 == 1000);
         }
+
+        /// <summary>Job 10: a workout's alarm thresholds, set on its range sliders, are kept on back and sent to the cloud.</summary>
+        [Fact]
+        public void AWorkoutsThresholdsSetOnItsRangeSlidersAreSavedOnBack()
+        {
+            SignInToHome();
+            TapTile("MEASUREMENTS");
+            string menu = Tap("(button) <icon f013>");
+            Do("tap " + Regex.Match(menu, @"\[(\d+)\] \(item\)\n +Workouts\n").Groups[1].Value);
+            Tap("(item)"); // Access mode
+
+            Do("range " + N("(range) 50 - ") + " 60 140");
+            Assert.Contains("== SettingsAppWorkoutsPage", Tap(Back));
+
+            var limit = Cloud.Store.List("measuresLimits").OfType<JObject>().Single(l => (int)l["MeasuresId"] == 4);
+            Assert.Equal(new[] { 60.0, 140.0 }, new[] { (double)limit["MinValue"], (double)limit["MaxValue"] });
+            Assert.Contains("(range) 60 - 140 {40..220}", Tap("(item)"));
+        }
     }
 }
