@@ -103,5 +103,21 @@ namespace CynoTix.Tests
 
             Assert.Contains("== DevicesSearchPage", screen);
         }
+
+        /// <summary>Job 11: with a band paired, a scheduled measurement's time set on its time picker is kept when the page is left.</summary>
+        [Fact]
+        public void AScheduledMeasurementsTimeIsKeptOnBack()
+        {
+            PairInWizard();
+            WaitFor("== MainPage");
+            TapTile("MEASUREMENTS");
+            string menu = Tap("(button) <icon f013>");
+            string item = Regex.Match(menu, @"\[(\d+)\] \(item\)\n +Scheduled Measurements\n").Groups[1].Value;
+            Do("tap " + item);
+            string screen = Tap("<icon f067>");
+            Do("time " + Regex.Match(screen, @"\[(\d+)\] \(time\)").Groups[1].Value + " 08:30");
+            Tap("<icon f053>");
+            Assert.Contains("(time) 08:30", Do("tap " + item));
+        }
     }
 }
