@@ -1,5 +1,5 @@
 // Stand-in for Syncfusion.SfChart.XForms (not served by NuGet here): a chart view that holds its
-// axes, series and annotations (nothing is drawn). Axes, series and label styles are
+// axes, series and annotations (nothing is drawn; the host's screen prints them). Axes, series and label styles are
 // BindableObjects that take the chart's BindingContext, so XAML and {Binding} work on them.
 using System;
 using System.Collections;

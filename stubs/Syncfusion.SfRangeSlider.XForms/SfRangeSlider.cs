@@ -1,6 +1,6 @@
 // Stand-in for Syncfusion.SfRangeSlider.XForms (not served by NuGet here): a range slider view that
 // keeps its range (nothing is drawn). Dragging the thumbs needs a person: the host sets RangeStart
-// and RangeEnd.
+// and RangeEnd ("range N FROM TO").
 using Xamarin.Forms;
 
 namespace Syncfusion.SfRangeSlider.XForms

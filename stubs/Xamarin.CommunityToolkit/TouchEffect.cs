@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.CommunityToolkit TouchEffect (no touch screen here): the attached command
 // properties are kept on the view, and a set Command/CommandParameter is mirrored into a
 // TapGestureRecognizer of the view so a tap (the host's "tap N") runs it. The long-press command
-// stays readable with view.GetValue(TouchEffect.LongPressCommandProperty).
+// stays readable with view.GetValue(TouchEffect.LongPressCommandProperty); the host's "hold N" runs it.
 using System.Windows.Input;
 using Xamarin.Forms;
 
