@@ -170,5 +170,23 @@ namespace CynoTix.Tests
             Assert.Null((DateTime?)stored["ScheduledStartDate"]);
             Assert.DoesNotContain("(appointment) " + Shown(LessonStart).ToString("HH:mm"), Screen);
         }
+
+        /// <summary>
+        /// Job 32 as far as its page goes: the operator's client search suggests their client, picked from it,
+        /// and holding a free time cell opens a new booking (its row of Undo and OK).
+        /// </summary>
+        [Fact]
+        public void TheOperatorPicksAClientAndHoldsAFreeCellToStartABooking()
+        {
+            var services = (JArray)Cloud.Store.List("contracts").OfType<JObject>().Single()["Config"]["services"];
+            services.Add(new JObject { { "Id", "calendar_operator" }, { "Name1", "Agenda operatore" }, { "Config", new JObject { { "Icon", "" }, { "Action", "view" }, { "Object", "CalendarOperatorPage" } } } });
+            SignInToHome("doctor@cynotix.test", "Doctor2026!");
+            TapTile("AGENDA OPERATORE");
+
+            int search = N("(autocomplete)");
+            Assert.Contains("(autocomplete) \"ROS\" {0=IxreLio.Models.SubjectslogAutocompleteItem}", Do("type " + search + " ROS"));
+            Assert.DoesNotContain("(button) OK", Do("pick " + search + " 0"));
+            Assert.Contains("(button) OK", Do("hold " + N("(schedule)") + " 10:00"));
+        }
     }
 }
