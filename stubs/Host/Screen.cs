@@ -228,7 +228,7 @@ namespace CynoTix.Host
         {
             DateTime day = schedule.MoveToDate.Date;
             Line(depth, Number(schedule), "(schedule) " + day.ToString("yyyy-MM-dd") + Flag(schedule.IsEnabled));
-            foreach (ScheduleAppointment a in schedule.DataSource?.OfType<ScheduleAppointment>() ?? Enumerable.Empty<ScheduleAppointment>())
+            foreach (ScheduleAppointment a in (schedule.DataSource?.OfType<ScheduleAppointment>() ?? Enumerable.Empty<ScheduleAppointment>()).OrderBy(a => a.StartTime))
                 if (a.StartTime < day.AddDays(1) && a.EndTime > day)
                     Line(depth, Number(a, it => it.Owner = schedule), "(appointment) " + a.StartTime.ToString("HH:mm") + "-" + a.EndTime.ToString("HH:mm") + " " + a.Subject);
         }
