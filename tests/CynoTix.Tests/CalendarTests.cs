@@ -178,8 +178,6 @@ namespace CynoTix.Tests
         [Fact]
         public void TheOperatorPicksAClientAndHoldsAFreeCellToStartABooking()
         {
-            var services = (JArray)Cloud.Store.List("contracts").OfType<JObject>().Single()["Config"]["services"];
-            services.Add(new JObject { { "Id", "calendar_operator" }, { "Name1", "Agenda operatore" }, { "Config", new JObject { { "Icon", "" }, { "Action", "view" }, { "Object", "CalendarOperatorPage" } } } });
             SignInToHome("doctor@cynotix.test", "Doctor2026!");
             TapTile("AGENDA OPERATORE");
 

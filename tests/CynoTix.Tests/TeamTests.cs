@@ -56,7 +56,7 @@ namespace CynoTix.Tests
             TapTile("TEAM");
             WaitFor(Online);
 
-            string screen = Do("hold " + Tile("MARIO ROSSI (" + (DateTime.Now.Year - 1980) + ")"));
+            string screen = Do("hold " + Tile("ROSSI MARIO (" + (DateTime.Now.Year - 1980) + ")"));
             string videoCall = System.Text.RegularExpressions.Regex.Match(screen, @"\[(\d+)\] \(item\)\n +Avvia video chiamata").Groups[1].Value;
             Do("tap " + videoCall);
 
