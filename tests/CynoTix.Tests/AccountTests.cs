@@ -77,6 +77,18 @@ namespace CynoTix.Tests
         }
 
         [Fact]
+        public void ConsentsGivenOnceAreNotAskedAgainAtTheNextSignIn()
+        {
+            SignInToHome();
+            TapTile("SETTINGS");
+            Do("tap " + Regex.Match(Screen, @"\[(\d+)\] \(item\)\n   Forced logout").Groups[1].Value);
+            Assert.Contains("== UserLoginPage", Do("yes"));
+
+            SignIn(Demo, "Demo2026!");
+            Assert.Contains("== DevicesSearchPage", Tap("(button) OK"));
+        }
+
+        [Fact]
         public void SignInRefusesAWrongPasswordAndAnUnverifiedAddress()
         {
             Assert.Contains("Incorrect email or password", SignIn(Demo, "wrong"));

@@ -73,6 +73,25 @@ namespace CynoTix.Tests
             Assert.Equal("3331112222", Phone903);
         }
 
+        [Fact]
+        public void TheSmsCodeGoesToTheNumberWithItsPlus()
+        {
+            AcceptPrivacy();
+            Type("(entry) Telephone", "+393331112222");
+            Assert.Contains("Access code", Tap("(button) Salva"));
+            Assert.Contains("SMS to +393331112222 ", Cloud.Store.Outbox.Last());
+        }
+
+        [Fact]
+        public void AnInvalidEmailIsRefusedOnSaving()
+        {
+            AcceptPrivacy();
+            Type("(entry) E-mail", "demo.cynotix.test");
+            Assert.Contains("Data error", Tap("(button) Salva"));
+            Assert.Contains("== UserConfigPage", Do("OK"));
+            Assert.Equal("demo@cynotix.test", Subject["Loginpayload"]["Email"].ToString());
+        }
+
         /// <summary>Through the wizard to the home page, then the profile page from the user menu.</summary>
         string OpenProfileFromUserMenu()
         {

@@ -420,6 +420,7 @@ namespace CynoTix.ViewModels
             return ValidateFirstname() &
             ValidateLastname() &
             ValidateTelephone() &
+            ValidateEmail() &
             ValidateGender() &
             ValidateBirthCountry() &
             ValidateBirthSite() &

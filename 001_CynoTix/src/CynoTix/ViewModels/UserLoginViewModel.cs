@@ -170,13 +170,14 @@ namespace CynoTix.ViewModels
                 await loginResult.Subjectslog.Create();
                 await Appsinfolog.Update();
                 // Anonymous subjects skip the privacy download. For everyone else a failed
-                // download aborts the login.
+                // download aborts the login, and the consents downloaded are stored with the user.
                 if (!loginResult.Subjectslog.IsAnonymous)
                 {
                     if (!await loginResult.Subjectslog.DownloadPrivacy())
                     {
                         throw new Exception(assets.resources.Languages.privacy_download_error);
                     }
+                    await loginResult.Subjectslog.Update();
                 }
                 //Connessione al server SignalR
                 if (!await Globals.AppConfig.GetValue<bool>("noSignalR"))

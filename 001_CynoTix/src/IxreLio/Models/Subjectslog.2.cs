@@ -485,9 +485,7 @@ namespace IxreLio.Models
         {
             try
             {
-                // Only spaces in Id are escaped. Other reserved characters go into the query
-                // string as they are.
-                var result = await CloudController.CloudRequest<string>(Globals.ApiUrl + "Subjectslogs/MedicalPassport?id=" + this.Id.Replace(" ", "%20"), HttpMethod.Get, null);
+                var result = await CloudController.CloudRequest<string>(Globals.ApiUrl + "Subjectslogs/MedicalPassport?id=" + Uri.EscapeDataString(this.Id), HttpMethod.Get, null);
                 return result;
             }
             catch (Exception ex)
@@ -503,7 +501,7 @@ namespace IxreLio.Models
             {
                 // Loginpayload must hold a "Contract" value. A null Loginpayload throws and is
                 // reported as false.
-                string pathFile = await CloudController.CloudRequest<string>(Globals.ApiUrl + "AppconfigLog/Appregister?subjectsLogId=" + Id + "&code=" + Loginpayload.Value<string>("Contract"), HttpMethod.Get, null);
+                string pathFile = await CloudController.CloudRequest<string>(Globals.ApiUrl + "AppconfigLog/Appregister?subjectsLogId=" + Id + "&code=" + Uri.EscapeDataString(Loginpayload.Value<string>("Contract")), HttpMethod.Get, null);
 
                 if (string.IsNullOrEmpty(pathFile)) return false;
                 // An empty path means no contract was found, so no config is parsed.
@@ -565,7 +563,7 @@ namespace IxreLio.Models
         {
             try
             {
-                var result = await CloudController.CloudRequest<bool>(Globals.ApiUrl + "Subjectslog/SendNewSMSCode?id=" + this.Id + "&newPhone=" + phone, HttpMethod.Get, null);
+                var result = await CloudController.CloudRequest<bool>(Globals.ApiUrl + "Subjectslog/SendNewSMSCode?id=" + this.Id + "&newPhone=" + Uri.EscapeDataString(phone), HttpMethod.Get, null);
 
                 return result;
             }
@@ -597,7 +595,7 @@ namespace IxreLio.Models
         {
             try
             {
-                var result = await CloudController.CloudRequest<bool>(Globals.ApiUrl + "Subjectslog/PasswordRecovery?email=" + email, HttpMethod.Get, null);
+                var result = await CloudController.CloudRequest<bool>(Globals.ApiUrl + "Subjectslog/PasswordRecovery?email=" + Uri.EscapeDataString(email), HttpMethod.Get, null);
                 return result;
             }
             catch (Exception ex)
