@@ -458,12 +458,41 @@ namespace CynoTix.Server
                 return Json(CalendarResult(s.Upsert("calendar", e, false, keys)));
             });
 
+            api.MapPost("/Calendar", async (HttpContext c) =>
+            {
+                // An operator books the next free lesson of the client's package at the time sent.
+                if (!(await Body(c.Request) is JObject e)) return Results.BadRequest();
+                JObject package = s.Where("lessons", l => Same(l["Documentslogid"], Str(e["Documentslogid"])) && Same(l["Progressive"], Str(e["DocumentslogProgressive"]))).FirstOrDefault();
+                DateTime? start = Store.Date(e["ScheduledStartDate"]);
+                if (package == null || !Same(package["Subjectslogid"], Str(e["Subjectslogid"]))) return Json(CalendarError("The package is not the client's."));
+                if (start == null) return Json(CalendarError("No start date."));
+                int progressive = ((JArray)WithSchedules(s, package)["Schedules"]).OfType<JObject>()
+                    .Where(r => r["RequestedDate"].Type == JTokenType.Null && r["ScheduledDate"].Type == JTokenType.Null && r["ExecutionDate"].Type == JTokenType.Null)
+                    .Select(r => r.Value<int>("Progressive")).FirstOrDefault();
+                if (progressive == 0) return Json(CalendarError("No lessons left in the package."));
+                JObject client = s.Subject(Str(e["Subjectslogid"])), requested = s.Subject(Str(e["RequestedOperatorsCode"])), scheduled = s.Subject(Str(e["ScheduledOperatorsCode"]));
+                e["Ontologiesid"] = package["Objectlogid"];
+                e["ProductsName1"] = package["ObjectsName1"];
+                e["LessonslogProgressive"] = progressive;
+                e["LessonslogCount"] = package["LessonsCount"];
+                e["SubjectslogName1"] = client?["Name1"];
+                e["SubjectslogName2"] = client?["Name2"];
+                e["ScheduledStopDate"] = Store.Date(e["ScheduledStopDate"]) ?? start.Value.AddHours(1);
+                if (Store.Date(e["RequestedStartDate"]) != null) e["RequestedStopDate"] = Store.Date(e["RequestedStopDate"]) ?? Store.Date(e["RequestedStartDate"]).Value.AddHours(1);
+                e["RequestedOperatorsName1"] = requested?["Name1"];
+                e["RequestedOperatorsName2"] = requested?["Name2"];
+                e["ScheduledOperatorsName1"] = scheduled?["Name1"];
+                e["ScheduledOperatorsName2"] = scheduled?["Name2"];
+                Console.WriteLine("  lesson " + progressive + " of " + Str(package["ObjectsName1"]) + " booked for " + Store.FullName(client) + " at " + start.Value.ToString("s"));
+                return Json(CalendarResult(s.Upsert("calendar", e, false, "Documentslogid", "DocumentslogProgressive", "LessonslogProgressive")));
+            });
+
             api.MapGet("/Calendar/Executed", (HttpContext c) =>
             {
                 // Of a package's lessons, the one that starts at the scheduled time sent.
                 JObject e = s.Where("calendar", x => Same(x["Documentslogid"], Q(c, "documentslogid")) && Same(x["DocumentslogProgressive"], Q(c, "documentslogProgressive")))
-                    .OrderByDescending(x => EntryStart(x) == QDate(c, "scheduledLessonDateTime")).FirstOrDefault();
-                if (e == null) return Json(new JObject { { "Success", false }, { "Message", "Schedule not found." }, { "CalendarScheduler", null } });
+                    .FirstOrDefault(x => EntryStart(x) == QDate(c, "scheduledLessonDateTime"));
+                if (e == null) return Json(CalendarError("Schedule not found."));
                 DateTime executed = QDate(c, "executedLessonDateTime") ?? DateTime.UtcNow;
                 e["ExecutionStartDate"] = executed;
                 e["ExecutionStopDate"] = executed + ((Store.Date(e["ScheduledStopDate"]) - Store.Date(e["ScheduledStartDate"])) ?? TimeSpan.FromHours(1));
@@ -665,6 +694,8 @@ namespace CynoTix.Server
         }
 
         static JObject CalendarResult(JObject e) => new JObject { { "Success", true }, { "Message", null }, { "CalendarScheduler", e } };
+
+        static JObject CalendarError(string message) => new JObject { { "Success", false }, { "Message", message }, { "CalendarScheduler", null } };
 
         static DateTime? EntryStart(JObject e) =>
             Store.Date(e["ExecutionStartDate"]) ?? Store.Date(e["ScheduledStartDate"]) ?? Store.Date(e["RequestedStartDate"]);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using CynoTix.Host;
 using Newtonsoft.Json.Linq;
+using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.SfSchedule.XForms;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
@@ -97,6 +98,52 @@ namespace CynoTix.Tests
             Assert.DoesNotContain("Imposta eseguita", screen);
             Assert.NotNull((DateTime?)lesson["ExecutionStartDate"]);
             Assert.Equal("VRDLRA75B41F205Y", (string)lesson["ExecutionOperatorsCode"]);
+        }
+
+        /// <summary>
+        /// The operator books a lesson of the patient's package: hold a time cell, search the
+        /// patient (typed and picked through the autocomplete stand-in), pick the package, OK.
+        /// </summary>
+        [Fact]
+        public void TheOperatorBooksALessonOfThePatientsPackage()
+        {
+            SignInToHome("doctor@cynotix.test", "Doctor2026!");
+            Assert.Contains("== CalendarOperatorPage", TapTile("AGENDA OPERATORE"));
+            OnSchedule(s => s.NavigateTo(WalkDay));
+            OnSchedule(s => s.LongPressCell(LessonStart));
+            Assert.Contains("(date) " + WalkDay.ToString("yyyy-MM-dd"), Screen);
+            Assert.Contains("(time) 15:00:00", Screen);
+
+            Assert.Contains("Please enter", Tap("(button) OK"));
+            OnSchedule(s => Find<SfAutoComplete>(Phone.CurrentPage).Text = "ros");
+            OnSchedule(s => Find<SfAutoComplete>(Phone.CurrentPage).SelectedItem = Find<SfAutoComplete>(Phone.CurrentPage).DataSource.Cast<object>().Single());
+            WaitFor("{0=Lezioni di riabilitazione}");
+            Do("pick " + N("(picker) Lessons") + " 0");
+            string screen = Tap("(button) OK");
+
+            Assert.DoesNotContain("Please enter", screen);
+            JObject lesson = Cloud.Store.List("calendar").OfType<JObject>().Single(e => (string)e["Subjectslogid"] == DemoId && (int)e["LessonslogProgressive"] == 2);
+            Assert.Equal(LessonStart, (DateTime)lesson["ScheduledStartDate"]);
+            Assert.Equal(Package, (string)lesson["Documentslogid"]);
+            Assert.Equal("VRDLRA75B41F205Y", (string)lesson["ScheduledOperatorsCode"]);
+            Assert.Contains(Find<SfSchedule>(Phone.CurrentPage).DataSource.Cast<ScheduleAppointment>(), a => a.Subject == "ROSSI MARIO Lezioni di riabilitazione");
+        }
+
+        [Fact]
+        public void MarkingALessonMovedMeanwhileIsRefusedAndMarksNoOtherLesson()
+        {
+            JObject lesson = BookLesson(2, LessonStart);
+            SignInToHome();
+            TapTile("CALENDAR");
+            OnSchedule(s => s.NavigateTo(WalkDay));
+            OnSchedule(s => s.LongPressCell(Shown(LessonStart).AddMinutes(30)));
+            lesson["ScheduledStartDate"] = LessonStart.AddHours(2);
+
+            Assert.Contains("Schedule not found.", Tap("(button) Imposta eseguita"));
+            Do("OK");
+            Assert.Null((DateTime?)lesson["ExecutionStartDate"]);
+            JObject first = Cloud.Store.List("calendar").OfType<JObject>().First(e => (int)e["LessonslogProgressive"] == 1);
+            Assert.Equal(new DateTime(2026, 1, 15, 10, 0, 0), (DateTime)first["ExecutionStartDate"]);
         }
 
         [Fact]

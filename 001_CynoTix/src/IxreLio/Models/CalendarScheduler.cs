@@ -303,7 +303,16 @@ namespace IxreLio.Models
 
         internal async Task<CalendarSchedulerResult> CreateRemote()
         {
-            return null;
+            string url = $"{Globals.ApiUrl}Calendar";
+
+            try
+            {
+                return await CloudController.CloudRequest<CalendarSchedulerResult>(url, HttpMethod.Post, JObject.FromObject(this).ToString());
+            }
+            catch
+            {
+                return null;
+            }
         }
 
         #endregion
