@@ -120,6 +120,24 @@ namespace CynoTix.Tests
         }
 
         [Fact]
+        public void RejectingARingingCallStopsTheRingtone()
+        {
+            SignInToHome();
+            HubConnection doctor = Other(Doctor).GetAwaiter().GetResult();
+            JObject dropped = null;
+            doctor.On<string>("actionEvent", json => dropped = JObject.Parse(json));
+            doctor.InvokeAsync<JObject>("StartVideoCall", 0, Demo, 1, Doctor).GetAwaiter().GetResult();
+            WaitFor("Videochiamata in entrata...");
+            Assert.True(Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current.IsPlaying);
+
+            Assert.Contains("== MainPage", Do("tap " + System.Text.RegularExpressions.Regex.Match(Screen, @"entrata\.\.\.\n(?:.*\n)*? \[(\d+)\] \(button\) <icon f3dd>").Groups[1].Value));
+            Assert.False(Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current.IsPlaying);
+            for (int i = 0; i < 50 && dropped == null; i++) Do("wait 0.1");
+            Assert.Empty(Cloud.Store.VideoCalls);
+            doctor.DisposeAsync().AsTask().Wait();
+        }
+
+        [Fact]
         public void Job43_MedicalPassportEntriesAreKeptAfterBackAndShownOnReopening()
         {
             SignInToHome();

@@ -120,12 +120,19 @@ namespace CynoTix.ViewModels
         /// <summary>
         /// The teardown runs at most once per call. The first run clears _callStartTime, and later
         /// runs, for example a disconnect after the local hang-up, return at once. A call that was
-        /// rejected while still ringing never set a start time, so nothing here runs for it.
+        /// rejected or abandoned while still ringing never set a start time, so only its ringing
+        /// is stopped.
         /// </summary>
         public void DroppedVideoCall()
         {
             try
             {
+                if (Ringing)
+                {
+                    Ringing = false;
+                    AudioPlayerService.StopAudio();
+                }
+
                 if (!_callStartTime.HasValue)
                     return;
 
@@ -133,12 +140,6 @@ namespace CynoTix.ViewModels
 
                 // Clearing this also stops the one-second call timer on its next tick.
                 _callStartTime = null;
-
-                if (Ringing)
-                {
-                    Ringing = false;
-                    AudioPlayerService.StopAudio();
-                }
 
                 if(_agoraService != null)
                 {
