@@ -87,6 +87,23 @@ namespace CynoTix.Tests
             doctor.DisposeAsync().AsTask().Wait();
         }
 
+        /// <summary>The emergency call sends the profile's emergency number: the cloud rings the subject with that phone.</summary>
+        [Fact]
+        public void TheEmergencyCallRingsTheSubjectWhosePhoneIsTheEmergencyNumber()
+        {
+            ((JArray)Cloud.Store.Subject(Demo)["Referencepayload"]).Add(new JObject { { "OntologiesId", 912 }, { "Value", "+39 333 7654321" } });
+            HubConnection doctor = Other(Doctor).GetAwaiter().GetResult();
+            JObject incoming = null;
+            doctor.On<string>("actionEvent", json => incoming = JObject.Parse(json));
+            SignInToHome();
+
+            Assert.Contains("VERDI LAURA", Tap("<icon f015>"));
+            for (int i = 0; i < 50 && incoming == null; i++) Do("wait 0.1");
+            Assert.Equal(Doctor, (string)incoming?["DestSubjectslogid"]);
+            Assert.Equal(Doctor, (string)Assert.Single(Cloud.Store.VideoCalls.Values)["DestId"]);
+            doctor.DisposeAsync().AsTask().Wait();
+        }
+
         /// <summary>The call buttons follow the contract's call services and their expiry.</summary>
         [Fact]
         public void CallButtonsShowOnlyForUnexpiredCallServices()
