@@ -385,6 +385,43 @@ namespace CynoTix.Server
 
             api.MapGet("/Documentslog/DownloadReport", (HttpContext c) => FileOr404(s, "reports/" + Q(c, "filename")));
 
+            // The operator's side of a signature request (no app endpoint, so outside /api/):
+            // POST /operator/SignatureRequest?subjectslogid=ID[&documentslogid=G] makes the report of
+            // the subject's documents and sends the connected user a requestSignature with one text
+            // to sign per document and per document detail.
+            app.MapPost("/operator/SignatureRequest", async (HttpContext c) =>
+            {
+                string id = Q(c, "subjectslogid"), doc = Q(c, "documentslogid");
+                JObject request;
+                await s.Gate.WaitAsync();
+                try
+                {
+                    JObject u = s.Subject(id);
+                    List<JObject> docs = s.Where("documents", d => Same(d["Subjectslogid"], id) && (doc == "" || Same(d["Id"], doc))).ToList();
+                    if (u == null || docs.Count == 0) return Results.NotFound("No documents of that subject.");
+                    var texts = new List<string>();
+                    foreach (JObject d in docs)
+                    {
+                        texts.Add("I, " + Store.FullName(u) + " (" + id + "), accept the contract \"" + Str(d["Name1"]) + "\", total " + d.Value<double?>("TotalAmount") + " EUR.");
+                        foreach (JObject x in (d["DocumentsDetailsLogs"] as JArray ?? new JArray()).OfType<JObject>())
+                            texts.Add("I accept \"" + Str(x["Objectslogpayload"]?["ObjectsName1"]) + "\" from " + Store.Date(x["Objectslogpayload"]?["StartDate"])?.ToString("dd/MM/yyyy")
+                                + " to " + Store.Date(x["Objectslogpayload"]?["StopDate"])?.ToString("dd/MM/yyyy") + ".");
+                    }
+                    string file = "signature_" + Str(docs[0]["Id"]) + "_" + DateTime.UtcNow.ToString("yyyyMMddHHmmss") + ".pdf";
+                    s.Files["reports/" + file] = Pdf(new[] { "CynoTix - documents to sign", "", }.Concat(texts));
+                    request = new JObject
+                    {
+                        { "Documentslogid", docs[0]["Id"] }, { "Progressive", 1 }, { "Subjectslogid", id }, { "SubjectslogidResponse", id },
+                        { "Messages", new JArray(texts) }, { "SignaturePaths", new JArray() }, { "ReportType", "pdf" }, { "ReportFilename", file },
+                    };
+                    s.List("signatureRequests").Add(request);
+                    s.Save();
+                }
+                finally { s.Gate.Release(); }
+                await EventsHub.Send(s, c.RequestServices.GetRequiredService<IHubContext<EventsHub>>().Clients, "requestSignature", id, request);
+                return Json(request);
+            });
+
             // ---------------- 2.4 Certificateslog ----------------
             api.MapGet("/Certificateslog/Subjectslog", (HttpContext c) =>
                 Json(Array(s.Where("certificates", x => Same(x["Subjectslogid"], Q(c, "subjectsLogId"))))));
@@ -769,6 +806,39 @@ namespace CynoTix.Server
             new JArray(subjects.Where(u => string.IsNullOrEmpty(text)
                     || (Str(u["Id"]) + " " + Store.FullName(u)).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
                 .Take(20).Select(u => new JObject { { "Id", u["Id"] }, { "Name1", u["Name1"] }, { "Name2", u["Name2"] } }));
+
+        /// <summary>A one-page PDF (Helvetica 10) of the lines, long lines wrapped.</summary>
+        static byte[] Pdf(IEnumerable<string> lines)
+        {
+            var text = new System.Text.StringBuilder("BT /F1 10 Tf 50 800 Td 14 TL\n");
+            foreach (string line in lines)
+                for (string rest = line; ; rest = rest.Substring(95))
+                {
+                    text.Append("(" + (rest.Length > 95 ? rest.Substring(0, 95) : rest).Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)") + ") '\n");
+                    if (rest.Length <= 95) break;
+                }
+            text.Append("ET");
+            string[] objects =
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 4 0 R >> >> /Contents 5 0 R >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>",
+                "<< /Length " + text.Length + " >>\nstream\n" + text + "\nendstream",
+            };
+            var pdf = new System.Text.StringBuilder("%PDF-1.4\n");
+            var offsets = new List<int>();
+            for (int i = 0; i < objects.Length; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+            }
+            int xref = pdf.Length;
+            pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
+            foreach (int o in offsets) pdf.Append(o.ToString("D10")).Append(" 00000 n \n");
+            pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+            return System.Text.Encoding.Latin1.GetBytes(pdf.ToString());
+        }
 
         static IResult FileOr404(Store s, string key) =>
             s.Files.TryGetValue(key, out byte[] b) ? Results.File(b, "application/octet-stream", Path.GetFileName(key)) : Results.NotFound();

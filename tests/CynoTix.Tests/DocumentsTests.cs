@@ -33,6 +33,48 @@ namespace CynoTix.Tests
             return path;
         }
 
+        /// <summary>
+        /// The operator asks for the signature of the demo user's contract: the phone shows each text to
+        /// sign, the pad (drawn through the stand-in's stroke hook) signs it, the cloud keeps the signatures
+        /// and serves the report.
+        /// </summary>
+        [Fact]
+        public void A_signature_request_is_signed_text_by_text_and_its_report_opens()
+        {
+            SignInToHome();
+            var sent = new System.Net.Http.HttpClient().PostAsync(Cloud.BaseUrl + "operator/SignatureRequest?subjectslogid=" + DemoId, null).Result;
+            Assert.True(sent.IsSuccessStatusCode);
+            string report = (string)JObject.Parse(sent.Content.ReadAsStringAsync().Result)["ReportFilename"];
+
+            Assert.Contains("accept the contract \"Contratto demo CynoTix\"", WaitFor("== SignaturePage"));
+            Tap("(button) Visualizza documento");
+            Assert.EndsWith("reports/" + report, WaitForOpened(report));
+            Assert.StartsWith("%PDF", File.ReadAllText(Xamarin.Essentials.Launcher.LastOpened));
+            Sign();
+            Assert.Contains("I accept \"Abbonamento annuale CynoTix\" from 01/01/2026 to 31/12/2026.", Tap("(button) Conferma"));
+            Sign();
+            Tap("(button) Conferma");
+            Assert.Contains("== MainPage", WaitFor("== MainPage"));
+            JObject response = Assert.Single(Cloud.Store.List("signatureResponses").OfType<JObject>());
+            Assert.Equal(2, ((JArray)response["Files"]).Count);
+            Assert.Equal(2, Cloud.Store.Files.Keys.Count(k => k.StartsWith("signatures/e0a80001-0000-4000-8000-000000000001/")));
+        }
+
+        /// <summary>Draws a stroke on the signature pad of the page in view (no pad gesture on the host yet).</summary>
+        void Sign()
+        {
+            HostPlatform.Loop.Invoke(() => Find<Syncfusion.XForms.SignaturePad.SfSignaturePad>(Phone.CurrentPage).AddStroke(new[] { new Point(0, 0), new Point(40, 20), new Point(80, 0) }));
+        }
+
+        string WaitForOpened(string file)
+        {
+            for (int i = 0; i < 60 && Xamarin.Essentials.Launcher.LastOpened?.EndsWith(file) != true; i++) Do("wait 0.25");
+            return Xamarin.Essentials.Launcher.LastOpened;
+        }
+
+        static T Find<T>(Element element) where T : Element =>
+            element as T ?? ((IElementController)element).LogicalChildren.Select(Find<T>).FirstOrDefault(x => x != null);
+
         [Fact]
         public void Documents_lists_the_last_twenty_local_documents_and_takes_a_new_one_from_camera_or_file()
         {
