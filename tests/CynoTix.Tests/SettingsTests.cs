@@ -79,6 +79,7 @@ namespace CynoTix.Tests
             Do("date " + N("(date)") + " 2010-01-01");
             Do("pick " + N("(picker) Countries") + " 1"); // FRANCIA: no birth place needed
             Type("(entry) Telephone", "+393339876543");
+            Type("(entry) E-mail", "luca@cynotix.test");
             screen = Tap("(button) Salva");
 
             Assert.Contains("== UsersPage", screen);
