@@ -196,8 +196,9 @@ namespace CynoTix.Host
                         + " {" + Figure(range.Minimum) + ".." + Figure(range.Maximum) + "}" + Flag(range.IsEnabled));
                     return;
                 case SfAutoComplete auto:
-                    var suggestions = auto.DataSource?.Cast<object>().ToList() ?? new List<object>();
-                    Line(depth, Number(auto), "(autocomplete) \"" + auto.Text + "\"" + (auto.SelectedItem == null ? "" : " [" + auto.SelectedItem + "]")
+                    Func<object, object> shown = x => auto.DisplayMemberPath == null || x == null ? x : x.GetType().GetProperty(auto.DisplayMemberPath)?.GetValue(x);
+                    var suggestions = auto.DataSource?.Cast<object>().Select(shown).ToList() ?? new List<object>();
+                    Line(depth, Number(auto), "(autocomplete) \"" + auto.Text + "\"" + (auto.SelectedItem == null ? "" : " [" + shown(auto.SelectedItem) + "]")
                         + " {" + string.Join(", ", suggestions.Select((x, i) => i + "=" + x)) + "}" + Flag(auto.IsEnabled));
                     return;
                 case SfSignaturePad pad:

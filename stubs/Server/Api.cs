@@ -385,6 +385,43 @@ namespace CynoTix.Server
 
             api.MapGet("/Documentslog/DownloadReport", (HttpContext c) => FileOr404(s, "reports/" + Q(c, "filename")));
 
+            // The operator's side of a signature request (no app endpoint, so outside /api/):
+            // POST /operator/SignatureRequest?subjectslogid=ID[&documentslogid=G] makes the report of
+            // the subject's documents and sends the connected user a requestSignature with one text
+            // to sign per document and per document detail.
+            app.MapPost("/operator/SignatureRequest", async (HttpContext c) =>
+            {
+                string id = Q(c, "subjectslogid"), doc = Q(c, "documentslogid");
+                JObject request;
+                await s.Gate.WaitAsync();
+                try
+                {
+                    JObject u = s.Subject(id);
+                    List<JObject> docs = s.Where("documents", d => Same(d["Subjectslogid"], id) && (doc == "" || Same(d["Id"], doc))).ToList();
+                    if (u == null || docs.Count == 0) return Results.NotFound("No documents of that subject.");
+                    var texts = new List<string>();
+                    foreach (JObject d in docs)
+                    {
+                        texts.Add("I, " + Store.FullName(u) + " (" + id + "), accept the contract \"" + Str(d["Name1"]) + "\", total " + d.Value<double?>("TotalAmount") + " EUR.");
+                        foreach (JObject x in (d["DocumentsDetailsLogs"] as JArray ?? new JArray()).OfType<JObject>())
+                            texts.Add("I accept \"" + Str(x["Objectslogpayload"]?["ObjectsName1"]) + "\" from " + Store.Date(x["Objectslogpayload"]?["StartDate"])?.ToString("dd/MM/yyyy")
+                                + " to " + Store.Date(x["Objectslogpayload"]?["StopDate"])?.ToString("dd/MM/yyyy") + ".");
+                    }
+                    string file = "signature_" + Str(docs[0]["Id"]) + "_" + DateTime.UtcNow.ToString("yyyyMMddHHmmss") + ".pdf";
+                    s.Files["reports/" + file] = Pdf(new[] { "CynoTix - documents to sign", "", }.Concat(texts));
+                    request = new JObject
+                    {
+                        { "Documentslogid", docs[0]["Id"] }, { "Progressive", 1 }, { "Subjectslogid", id }, { "SubjectslogidResponse", id },
+                        { "Messages", new JArray(texts) }, { "SignaturePaths", new JArray() }, { "ReportType", "pdf" }, { "ReportFilename", file },
+                    };
+                    s.List("signatureRequests").Add(request);
+                    s.Save();
+                }
+                finally { s.Gate.Release(); }
+                await EventsHub.Send(s, c.RequestServices.GetRequiredService<IHubContext<EventsHub>>().Clients, "requestSignature", id, request);
+                return Json(request);
+            });
+
             // ---------------- 2.4 Certificateslog ----------------
             api.MapGet("/Certificateslog/Subjectslog", (HttpContext c) =>
                 Json(Array(s.Where("certificates", x => Same(x["Subjectslogid"], Q(c, "subjectsLogId"))))));
@@ -458,12 +495,41 @@ namespace CynoTix.Server
                 return Json(CalendarResult(s.Upsert("calendar", e, false, keys)));
             });
 
+            api.MapPost("/Calendar", async (HttpContext c) =>
+            {
+                // An operator books the next free lesson of the client's package at the time sent.
+                if (!(await Body(c.Request) is JObject e)) return Results.BadRequest();
+                JObject package = s.Where("lessons", l => Same(l["Documentslogid"], Str(e["Documentslogid"])) && Same(l["Progressive"], Str(e["DocumentslogProgressive"]))).FirstOrDefault();
+                DateTime? start = Store.Date(e["ScheduledStartDate"]);
+                if (package == null || !Same(package["Subjectslogid"], Str(e["Subjectslogid"]))) return Json(CalendarError("The package is not the client's."));
+                if (start == null) return Json(CalendarError("No start date."));
+                int progressive = ((JArray)WithSchedules(s, package)["Schedules"]).OfType<JObject>()
+                    .Where(r => r["RequestedDate"].Type == JTokenType.Null && r["ScheduledDate"].Type == JTokenType.Null && r["ExecutionDate"].Type == JTokenType.Null)
+                    .Select(r => r.Value<int>("Progressive")).FirstOrDefault();
+                if (progressive == 0) return Json(CalendarError("No lessons left in the package."));
+                JObject client = s.Subject(Str(e["Subjectslogid"])), requested = s.Subject(Str(e["RequestedOperatorsCode"])), scheduled = s.Subject(Str(e["ScheduledOperatorsCode"]));
+                e["Ontologiesid"] = package["Objectlogid"];
+                e["ProductsName1"] = package["ObjectsName1"];
+                e["LessonslogProgressive"] = progressive;
+                e["LessonslogCount"] = package["LessonsCount"];
+                e["SubjectslogName1"] = client?["Name1"];
+                e["SubjectslogName2"] = client?["Name2"];
+                e["ScheduledStopDate"] = Store.Date(e["ScheduledStopDate"]) ?? start.Value.AddHours(1);
+                if (Store.Date(e["RequestedStartDate"]) != null) e["RequestedStopDate"] = Store.Date(e["RequestedStopDate"]) ?? Store.Date(e["RequestedStartDate"]).Value.AddHours(1);
+                e["RequestedOperatorsName1"] = requested?["Name1"];
+                e["RequestedOperatorsName2"] = requested?["Name2"];
+                e["ScheduledOperatorsName1"] = scheduled?["Name1"];
+                e["ScheduledOperatorsName2"] = scheduled?["Name2"];
+                Console.WriteLine("  lesson " + progressive + " of " + Str(package["ObjectsName1"]) + " booked for " + Store.FullName(client) + " at " + start.Value.ToString("s"));
+                return Json(CalendarResult(s.Upsert("calendar", e, false, "Documentslogid", "DocumentslogProgressive", "LessonslogProgressive")));
+            });
+
             api.MapGet("/Calendar/Executed", (HttpContext c) =>
             {
                 // Of a package's lessons, the one that starts at the scheduled time sent.
                 JObject e = s.Where("calendar", x => Same(x["Documentslogid"], Q(c, "documentslogid")) && Same(x["DocumentslogProgressive"], Q(c, "documentslogProgressive")))
-                    .OrderByDescending(x => EntryStart(x) == QDate(c, "scheduledLessonDateTime")).FirstOrDefault();
-                if (e == null) return Json(new JObject { { "Success", false }, { "Message", "Schedule not found." }, { "CalendarScheduler", null } });
+                    .FirstOrDefault(x => EntryStart(x) == QDate(c, "scheduledLessonDateTime"));
+                if (e == null) return Json(CalendarError("Schedule not found."));
                 DateTime executed = QDate(c, "executedLessonDateTime") ?? DateTime.UtcNow;
                 e["ExecutionStartDate"] = executed;
                 e["ExecutionStopDate"] = executed + ((Store.Date(e["ScheduledStopDate"]) - Store.Date(e["ScheduledStartDate"])) ?? TimeSpan.FromHours(1));
@@ -666,6 +732,8 @@ namespace CynoTix.Server
 
         static JObject CalendarResult(JObject e) => new JObject { { "Success", true }, { "Message", null }, { "CalendarScheduler", e } };
 
+        static JObject CalendarError(string message) => new JObject { { "Success", false }, { "Message", message }, { "CalendarScheduler", null } };
+
         static DateTime? EntryStart(JObject e) =>
             Store.Date(e["ExecutionStartDate"]) ?? Store.Date(e["ScheduledStartDate"]) ?? Store.Date(e["RequestedStartDate"]);
 
@@ -738,6 +806,39 @@ namespace CynoTix.Server
             new JArray(subjects.Where(u => string.IsNullOrEmpty(text)
                     || (Str(u["Id"]) + " " + Store.FullName(u)).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
                 .Take(20).Select(u => new JObject { { "Id", u["Id"] }, { "Name1", u["Name1"] }, { "Name2", u["Name2"] } }));
+
+        /// <summary>A one-page PDF (Helvetica 10) of the lines, long lines wrapped.</summary>
+        static byte[] Pdf(IEnumerable<string> lines)
+        {
+            var text = new System.Text.StringBuilder("BT /F1 10 Tf 50 800 Td 14 TL\n");
+            foreach (string line in lines)
+                for (string rest = line; ; rest = rest.Substring(95))
+                {
+                    text.Append("(" + (rest.Length > 95 ? rest.Substring(0, 95) : rest).Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)") + ") '\n");
+                    if (rest.Length <= 95) break;
+                }
+            text.Append("ET");
+            string[] objects =
+            {
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 4 0 R >> >> /Contents 5 0 R >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>",
+                "<< /Length " + text.Length + " >>\nstream\n" + text + "\nendstream",
+            };
+            var pdf = new System.Text.StringBuilder("%PDF-1.4\n");
+            var offsets = new List<int>();
+            for (int i = 0; i < objects.Length; i++)
+            {
+                offsets.Add(pdf.Length);
+                pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
+            }
+            int xref = pdf.Length;
+            pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
+            foreach (int o in offsets) pdf.Append(o.ToString("D10")).Append(" 00000 n \n");
+            pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
+            return System.Text.Encoding.Latin1.GetBytes(pdf.ToString());
+        }
 
         static IResult FileOr404(Store s, string key) =>
             s.Files.TryGetValue(key, out byte[] b) ? Results.File(b, "application/octet-stream", Path.GetFileName(key)) : Results.NotFound();

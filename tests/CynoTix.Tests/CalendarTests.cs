@@ -89,6 +89,53 @@ namespace CynoTix.Tests
             Assert.Equal("VRDLRA75B41F205Y", (string)lesson["ExecutionOperatorsCode"]);
         }
 
+        /// <summary>
+        /// Job 32: the operator holds a time cell; OK with no client shows the error; the patient searched
+        /// and picked from the suggestions, then their package, OK books the lesson on both calendars.
+        /// </summary>
+        [Fact]
+        public void TheOperatorBooksALessonOfThePatientsPackage()
+        {
+            SignInToHome("doctor@cynotix.test", "Doctor2026!");
+            Assert.Contains("== CalendarOperatorPage", TapTile("AGENDA OPERATORE"));
+            ShowDay(WalkDay);
+            string screen = Do("hold " + N("(schedule)") + " " + LessonStart.ToString("HH:mm"));
+            Assert.Contains("(date) " + WalkDay.ToString("yyyy-MM-dd"), screen);
+            Assert.Contains("(time) 15:00", screen);
+
+            Assert.Contains("Please enter", Tap("(button) OK"));
+            int search = N("(autocomplete)");
+            Assert.Contains("{0=ROSSI MARIO}", Do("type " + search + " ros"));
+            Do("pick " + search + " 0");
+            WaitFor("{0=Lezioni di riabilitazione}");
+            Do("pick " + N("(picker) Lessons") + " 0");
+            screen = Tap("(button) OK");
+
+            Assert.DoesNotContain("Please enter", screen);
+            JObject lesson = Cloud.Store.List("calendar").OfType<JObject>().Single(e => (string)e["Subjectslogid"] == DemoId && (int)e["LessonslogProgressive"] == 2);
+            Assert.Equal(LessonStart, (DateTime)lesson["ScheduledStartDate"]);
+            Assert.Equal(Package, (string)lesson["Documentslogid"]);
+            Assert.Equal("VRDLRA75B41F205Y", (string)lesson["ScheduledOperatorsCode"]);
+            WaitFor("ROSSI MARIO Lezioni di riabilitazione");
+        }
+
+        [Fact]
+        public void MarkingALessonMovedMeanwhileIsRefusedAndMarksNoOtherLesson()
+        {
+            JObject lesson = BookLesson(2, LessonStart);
+            SignInToHome();
+            TapTile("CALENDAR");
+            ShowDay(WalkDay);
+            Hold(Shown(LessonStart));
+            lesson["ScheduledStartDate"] = LessonStart.AddHours(2);
+
+            Assert.Contains("Schedule not found.", Tap("(button) Imposta eseguita"));
+            Do("OK");
+            Assert.Null((DateTime?)lesson["ExecutionStartDate"]);
+            JObject first = Cloud.Store.List("calendar").OfType<JObject>().First(e => (int)e["LessonslogProgressive"] == 1);
+            Assert.Equal(new DateTime(2026, 1, 15, 10, 0, 0), (DateTime)first["ExecutionStartDate"]);
+        }
+
         [Fact]
         public void EnrolsInACourseOfTheDay()
         {
@@ -169,22 +216,6 @@ namespace CynoTix.Tests
             JObject stored = Cloud.Store.List("calendar").OfType<JObject>().Single(e => (string)e["Documentslogid"] == Package && (int)e["LessonslogProgressive"] == 2);
             Assert.Null((DateTime?)stored["ScheduledStartDate"]);
             Assert.DoesNotContain("(appointment) " + Shown(LessonStart).ToString("HH:mm"), Screen);
-        }
-
-        /// <summary>
-        /// Job 32 as far as its page goes: the operator's client search suggests their client, picked from it,
-        /// and holding a free time cell opens a new booking (its row of Undo and OK).
-        /// </summary>
-        [Fact]
-        public void TheOperatorPicksAClientAndHoldsAFreeCellToStartABooking()
-        {
-            SignInToHome("doctor@cynotix.test", "Doctor2026!");
-            TapTile("AGENDA OPERATORE");
-
-            int search = N("(autocomplete)");
-            Assert.Contains("(autocomplete) \"ROS\" {0=IxreLio.Models.SubjectslogAutocompleteItem}", Do("type " + search + " ROS"));
-            Assert.DoesNotContain("(button) OK", Do("pick " + search + " 0"));
-            Assert.Contains("(button) OK", Do("hold " + N("(schedule)") + " 10:00"));
         }
     }
 }

@@ -34,26 +34,42 @@ namespace CynoTix.Tests
             return path;
         }
 
-        /// <summary>Job 38: the cloud asks the user to sign; a stroke drawn on the pad is what Conferma uploads.</summary>
+        /// <summary>
+        /// Job 38: the operator asks for the signature of the demo user's contract: the phone shows each text to
+        /// sign, Conferma on an empty pad sends nothing, a stroke drawn on the pad signs it, the cloud keeps the
+        /// signatures and serves the report.
+        /// </summary>
         [Fact]
-        public void Signature_request_is_signed_on_the_pad_and_uploaded()
+        public void A_signature_request_is_signed_text_by_text_and_its_report_opens()
         {
             SignInToHome();
-            var hub = (IHubContext<CynoTix.Server.EventsHub>)Cloud.App.Services.GetService(typeof(IHubContext<CynoTix.Server.EventsHub>));
-            hub.Clients.Group("user:" + DemoId).SendAsync("requestSignature", new JObject
-            {
-                { "Documentslogid", Guid.NewGuid() }, { "Progressive", 1 }, { "Subjectslogid", DemoId }, { "Messages", new JArray("Contratto di prova") }
-            }).Wait();
-            WaitFor("Contratto di prova");
+            var sent = new System.Net.Http.HttpClient().PostAsync(Cloud.BaseUrl + "operator/SignatureRequest?subjectslogid=" + DemoId, null).Result;
+            Assert.True(sent.IsSuccessStatusCode);
+            string report = (string)JObject.Parse(sent.Content.ReadAsStringAsync().Result)["ReportFilename"];
 
+            Assert.Contains("accept the contract \"Contratto demo CynoTix\"", WaitFor("== SignaturePage"));
+            Tap("(button) Visualizza documento");
+            Assert.EndsWith("reports/" + report, WaitForOpened(report));
+            Assert.StartsWith("%PDF", File.ReadAllText(Xamarin.Essentials.Launcher.LastOpened));
             Tap("(button) Conferma");
             Assert.Empty(Cloud.Store.List("signatureResponses"));
-            Do("draw " + N("(signature)") + " 0,0 40,20 80,0");
+            Sign();
+            Assert.Contains("I accept \"Abbonamento annuale CynoTix\" from 01/01/2026 to 31/12/2026.", Tap("(button) Conferma"));
+            Sign();
             Tap("(button) Conferma");
-
+            Assert.Contains("== MainPage", WaitFor("== MainPage"));
             JObject response = Assert.Single(Cloud.Store.List("signatureResponses").OfType<JObject>());
-            Assert.Single((JArray)response["Files"]);
-            Assert.Contains("== MainPage", Screen);
+            Assert.Equal(2, ((JArray)response["Files"]).Count);
+            Assert.Equal(2, Cloud.Store.Files.Keys.Count(k => k.StartsWith("signatures/e0a80001-0000-4000-8000-000000000001/")));
+        }
+
+        /// <summary>Draws a stroke on the signature pad of the page in view.</summary>
+        string Sign() => Do("draw " + N("(signature)") + " 0,0 40,20 80,0");
+
+        string WaitForOpened(string file)
+        {
+            for (int i = 0; i < 60 && Xamarin.Essentials.Launcher.LastOpened?.EndsWith(file) != true; i++) Do("wait 0.25");
+            return Xamarin.Essentials.Launcher.LastOpened;
         }
 
         [Fact]

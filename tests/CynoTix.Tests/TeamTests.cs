@@ -106,6 +106,23 @@ namespace CynoTix.Tests
             doctor.DisposeAsync().AsTask().Wait();
         }
 
+        /// <summary>The emergency call sends the profile's emergency number: the cloud rings the subject with that phone.</summary>
+        [Fact]
+        public void TheEmergencyCallRingsTheSubjectWhosePhoneIsTheEmergencyNumber()
+        {
+            ((JArray)Cloud.Store.Subject(Demo)["Referencepayload"]).Add(new JObject { { "OntologiesId", 912 }, { "Value", "+39 333 7654321" } });
+            HubConnection doctor = Other(Doctor).GetAwaiter().GetResult();
+            JObject incoming = null;
+            doctor.On<string>("actionEvent", json => incoming = JObject.Parse(json));
+            SignInToHome();
+
+            Assert.Contains("VERDI LAURA", Tap("<icon f015>"));
+            for (int i = 0; i < 50 && incoming == null; i++) Do("wait 0.1");
+            Assert.Equal(Doctor, (string)incoming?["DestSubjectslogid"]);
+            Assert.Equal(Doctor, (string)Assert.Single(Cloud.Store.VideoCalls.Values)["DestId"]);
+            doctor.DisposeAsync().AsTask().Wait();
+        }
+
         /// <summary>The call buttons follow the contract's call services and their expiry.</summary>
         [Fact]
         public void CallButtonsShowOnlyForUnexpiredCallServices()
@@ -135,6 +152,24 @@ namespace CynoTix.Tests
             Tap("<icon f095>");
             for (int i = 0; i < 50 && accepted == null; i++) Do("wait 0.1");
             Assert.Equal((string)call["CallId"], (string)accepted?["Payload"]?["CallId"]);
+            doctor.DisposeAsync().AsTask().Wait();
+        }
+
+        [Fact]
+        public void RejectingARingingCallStopsTheRingtone()
+        {
+            SignInToHome();
+            HubConnection doctor = Other(Doctor).GetAwaiter().GetResult();
+            JObject dropped = null;
+            doctor.On<string>("actionEvent", json => dropped = JObject.Parse(json));
+            doctor.InvokeAsync<JObject>("StartVideoCall", 0, Demo, 1, Doctor).GetAwaiter().GetResult();
+            WaitFor("Videochiamata in entrata...");
+            Assert.True(Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current.IsPlaying);
+
+            Assert.Contains("== MainPage", Do("tap " + System.Text.RegularExpressions.Regex.Match(Screen, @"entrata\.\.\.\n(?:.*\n)*? \[(\d+)\] \(button\) <icon f3dd>").Groups[1].Value));
+            Assert.False(Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current.IsPlaying);
+            for (int i = 0; i < 50 && dropped == null; i++) Do("wait 0.1");
+            Assert.Empty(Cloud.Store.VideoCalls);
             doctor.DisposeAsync().AsTask().Wait();
         }
 
