@@ -1,12 +1,14 @@
 // Stand-in for the Android head's Xamarin.Forms platform (what Forms.Init and the activity set up):
 // one main thread with a looper and a SynchronizationContext, timers, the animation ticker,
-// Device.Info, the system resources and the modal stack. There is no screen: Screen.cs shows
-// the page in view as text.
+// Device.Info, the system resources, pictures from an address with their cache (the isolated
+// storage) and the modal stack. There is no screen: Screen.cs shows the page in view as text.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -204,11 +206,23 @@ namespace CynoTix.Host
 
         public Color GetNamedColor(string name) => Color.Default;
 
-        public Task<System.IO.Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
-            => throw new NotSupportedException("the text host loads no images: " + uri);
+        // A picture from an address (UriImageSource): fetched as the Android platform does, null on a failed status.
+        public async Task<System.IO.Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
+        {
+            using (var client = new HttpClient())
+            using (HttpResponseMessage response = await client.GetAsync(uri, cancellationToken))
+            {
+                if (!response.IsSuccessStatusCode)
+                {
+                    Console.Error.WriteLine("[image] could not retrieve " + uri + ", status code " + response.StatusCode);
+                    return null;
+                }
+                return new MemoryStream(await response.Content.ReadAsByteArrayAsync(cancellationToken));
+            }
+        }
 
-        public IIsolatedStorageFile GetUserStoreForApplication()
-            => throw new NotSupportedException("the text host has no image cache");
+        // UriImageSource's picture cache.
+        public IIsolatedStorageFile GetUserStoreForApplication() => new HostIsolatedStorage();
 
         public void OpenUriAction(Uri uri) => Console.WriteLine("[open] " + uri);
 
@@ -252,6 +266,37 @@ namespace CynoTix.Host
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
             => new SizeRequest(new Size(0, 0));
+    }
+
+    /// <summary>
+    /// The application's isolated storage as Android gives it to Forms (its picture cache): a folder
+    /// under the app data folder, looked up at each call ($CYNOTIX_DATA may change between apps of one process).
+    /// </summary>
+    sealed class HostIsolatedStorage : IIsolatedStorageFile
+    {
+        static string Full(string path)
+        {
+            string root = Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "isolated-storage");
+            Directory.CreateDirectory(root);
+            return Path.Combine(root, path);
+        }
+
+        public Task CreateDirectoryAsync(string path)
+        {
+            Directory.CreateDirectory(Full(path));
+            return Task.CompletedTask;
+        }
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+            => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     /// <summary>Animation frames every 16 ms on the main thread, so animations run and finish.</summary>
