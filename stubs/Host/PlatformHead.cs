@@ -1,10 +1,13 @@
 // Stand-in for the Android head's own services that the app asks through DependencyService
-// (IAppConfigHelper, the storage and Bluetooth permissions, ISQLiteDb) and for its start of App.
-// The default config comes from hostsettings.json beside the program; the permissions are answered
+// (IAppConfigHelper, the storage and Bluetooth permissions, ISQLiteDb), for the phone's network proxy
+// and for its start of App. The default config and the proxy ("httpProxy") come from
+// hostsettings.json beside the program; the permissions are answered
 // with what the static properties below hold (granted unless a test says otherwise).
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
 using BelriTro.Persistence;
@@ -27,6 +30,16 @@ namespace CynoTix.Host
         /// <summary>The host's settings file: the app's default config (apiUrl, signalRUrl, ...).</summary>
         public static string SettingsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "hostsettings.json");
 
+        /// <summary>
+        /// The phone's network: the standard HTTP proxy (HttpClient.DefaultProxy) set from the settings'
+        /// "httpProxy" (the cloud stand-in, which answers for the host repos.example); none without it.
+        /// </summary>
+        internal static void UseNetworkProxy()
+        {
+            string proxy = new AppConfigHelper().GetDefultAppConfig().GetValueOrDefault("httpProxy");
+            HttpClient.DefaultProxy = string.IsNullOrEmpty(proxy) ? new WebProxy() : new HttpProxy(new Uri(proxy));
+        }
+
         static void RegisterHeadServices()
         {
             DependencyService.Register<IAppConfigHelper, AppConfigHelper>();
@@ -38,8 +51,12 @@ namespace CynoTix.Host
 
     public partial class PhoneHost
     {
-        /// <summary>Creates CynoTix.App, shows its first page and sends Start.</summary>
-        public void Start() => Start(() => new CynoTix.App());
+        /// <summary>Sets the phone's network proxy, creates CynoTix.App, shows its first page and sends Start.</summary>
+        public void Start()
+        {
+            HostPlatform.UseNetworkProxy();
+            Start(() => new CynoTix.App());
+        }
 
         // The loading spinner of the Acr.UserDialogs stand-in, when it is up.
         static string Overlay()
@@ -57,6 +74,20 @@ namespace CynoTix.Host
                     config[property.Name] = property.Value.ValueKind == JsonValueKind.String ? property.Value.GetString() : property.Value.GetRawText();
             return config;
         }
+    }
+
+    /// <summary>A proxy for plain-http addresses; loopback and https addresses go direct.</summary>
+    sealed class HttpProxy : IWebProxy
+    {
+        readonly Uri _proxy;
+
+        public HttpProxy(Uri proxy) { _proxy = proxy; }
+
+        public ICredentials Credentials { get; set; }
+
+        public Uri GetProxy(Uri destination) => _proxy;
+
+        public bool IsBypassed(Uri host) => host.IsLoopback || host.Scheme != Uri.UriSchemeHttp;
     }
 
     sealed class ReadWriteStoragePermission : IReadWriteStoragePermission

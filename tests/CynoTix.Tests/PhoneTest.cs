@@ -33,6 +33,7 @@ namespace CynoTix.Tests
             var settings = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "hostsettings.json")));
             settings["apiUrl"] = Cloud?.ApiUrl ?? "http://127.0.0.1:9/api/";
             settings["signalRUrl"] = Cloud?.SignalRUrl ?? "http://127.0.0.1:9/";
+            settings["httpProxy"] = Cloud?.BaseUrl ?? "http://127.0.0.1:9/";
             HostPlatform.SettingsPath = Path.Combine(data, "hostsettings.json");
             File.WriteAllText(HostPlatform.SettingsPath, settings.ToJsonString());
             // The app caches its logged user in a static that would outlive the previous test's phone.
