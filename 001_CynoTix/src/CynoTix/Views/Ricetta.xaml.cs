@@ -51,6 +51,11 @@ namespace CynoTix.Views
             InitializeComponent();
         }
 
+        protected override void OnAppearing()
+        {
+            Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+        }
+
         void LoadPharmaceuticalList(RicettaViewModel ricettaViewModel)
         {
             ricettaViewModel.SetPharmaceuticalListMock();
