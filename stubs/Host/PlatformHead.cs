@@ -32,7 +32,7 @@ namespace CynoTix.Host
 
         /// <summary>
         /// The phone's network: the standard HTTP proxy (HttpClient.DefaultProxy) set from the settings'
-        /// "httpProxy" (the cloud stand-in, which answers for the host repos.example); none without it.
+        /// "httpProxy" (the cloud stand-in, which answers http for the host repos.example); none without it.
         /// </summary>
         internal static void UseNetworkProxy()
         {
@@ -76,7 +76,10 @@ namespace CynoTix.Host
         }
     }
 
-    /// <summary>A proxy for plain-http addresses; loopback and https addresses go direct.</summary>
+    /// <summary>
+    /// The proxy for every address off loopback: plain http is answered by the cloud stand-in, which
+    /// refuses https tunnels (CONNECT), so nothing leaves the machine.
+    /// </summary>
     sealed class HttpProxy : IWebProxy
     {
         readonly Uri _proxy;
@@ -87,7 +90,7 @@ namespace CynoTix.Host
 
         public Uri GetProxy(Uri destination) => _proxy;
 
-        public bool IsBypassed(Uri host) => host.IsLoopback || host.Scheme != Uri.UriSchemeHttp;
+        public bool IsBypassed(Uri host) => host.IsLoopback;
     }
 
     sealed class ReadWriteStoragePermission : IReadWriteStoragePermission
