@@ -34,6 +34,8 @@ namespace CynoTix.Tests
             {
                 string screen = TapTile(tile);
                 Assert.Contains("[NavigationPage > " + page + "]", screen);
+                // The page hides the loading its tile shows (ProximitiesPage doesn't yet: the proximities work's).
+                Assert.True(page == "ProximitiesPage" || !screen.Contains("-- loading"), screen);
                 if (screen.Contains("-- alert")) Do("ok"); // pharmacies and places: no GPS position here
                 Assert.True(errors == HostPlatform.UnhandledErrors.Count, tile + ": " + HostPlatform.UnhandledErrors.LastOrDefault());
                 Assert.Contains("[NavigationPage > MainPage]", Do("back"));
