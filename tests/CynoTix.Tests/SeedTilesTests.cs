@@ -40,6 +40,8 @@ namespace CynoTix.Tests
                 Assert.True(errors == HostPlatform.UnhandledErrors.Count, tile + ": " + HostPlatform.UnhandledErrors.LastOrDefault());
                 Assert.Contains("[NavigationPage > MainPage]", Do("back"));
             }
+            // The food pictures came from http://repos.example through the phone's proxy.
+            Assert.True(CynoTix.ViewModels.Food.foods.All(f => File.Exists(Path.Combine(Globals.ExternalAppFolder, f.Image))));
         }
 
         static IEnumerable<Element> All(Element e) => new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
