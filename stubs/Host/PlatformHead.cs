@@ -1,8 +1,8 @@
 // Stand-in for the Android head's own services that the app asks through DependencyService
 // (IAppConfigHelper, the storage and Bluetooth permissions, ISQLiteDb), for the phone's network proxy
 // and for its start of App. The default config and the proxy ("httpProxy") come from
-// hostsettings.json beside the program; the permissions are answered
-// with what the static properties below hold (granted unless a test says otherwise).
+// hostsettings.json beside the program; the permissions are answered with what the static
+// properties below hold (granted unless a test says otherwise).
 using System;
 using System.Collections.Generic;
 using System.IO;
