@@ -35,7 +35,11 @@
 // WriteAsync has returned, each "delayMs" (default 20) after the previous, as notifications on "chr"
 // (default: the written characteristic), and only while that characteristic's updates are started.
 // "read": what ReadAsync returns. In "hex", "read" and advertisement records {now:F F ...} becomes the
-// local time now, one byte per field F, with F one of CC (century), YY, MM, DD, hh, mm, ss.
+// local time now, one byte per field F, with F one of CC (century), YY, MM, DD, hh, mm, ss; and
+// {epoch:OFFSET} becomes 4 bytes, little-endian, of the seconds from 1970-01-01 local time to now plus
+// OFFSET (a signed number with s, m, h or d, e.g. -90m; 0 for now), as the F bands stamp their records.
+// A disconnect drops the subscribers of the device's characteristics and stops their updates, as a
+// real stack does: a driver listens again after it reconnects.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -192,6 +196,7 @@ namespace Plugin.BLE
             if (device is SimulatedDevice simulated && simulated.State == DeviceState.Connected)
             {
                 simulated.State = DeviceState.Disconnected;
+                simulated.DropSubscribers();
                 Events.Raise(DeviceDisconnected, this, new DeviceEventArgs { Device = device });
             }
             return Task.CompletedTask;
@@ -237,6 +242,12 @@ namespace Plugin.BLE
         public Task<IReadOnlyList<IService>> GetServicesAsync() => Task.FromResult<IReadOnlyList<IService>>(_services);
 
         public Task<IService> GetServiceAsync(Guid id) => Task.FromResult<IService>(_services.FirstOrDefault(s => s.Id == id));
+
+        /// <summary>The link is gone: no characteristic notifies its old subscribers any more.</summary>
+        internal void DropSubscribers()
+        {
+            foreach (var characteristic in _services.SelectMany(s => s.Characteristics)) { characteristic.DropSubscribers(); }
+        }
 
         internal SimulatedCharacteristic FindCharacteristic(Guid id) =>
             _services.SelectMany(s => s.Characteristics).FirstOrDefault(c => c.Id == id);
@@ -339,6 +350,12 @@ namespace Plugin.BLE
             return Task.CompletedTask;
         }
 
+        internal void DropSubscribers()
+        {
+            _updating = false;
+            lock (_device.NotifyGate) { ValueUpdated = null; }
+        }
+
         void Check(string property)
         {
             if (_device.State != DeviceState.Connected)
@@ -358,7 +375,7 @@ namespace Plugin.BLE
 
         public static byte[] Bytes(string hex)
         {
-            var text = Expand(hex ?? "");
+            var text = ExpandEpoch(Expand(hex ?? ""));
             return Pairs(text).Select(p => byte.Parse(p, NumberStyles.HexNumber)).ToArray();
         }
 
@@ -380,6 +397,17 @@ namespace Plugin.BLE
             if (compact.Length % 2 != 0) { throw new FormatException($"[BLE] odd number of hex digits: {text}"); }
             return Enumerable.Range(0, compact.Length / 2).Select(i => compact.Substring(2 * i, 2)).ToList();
         }
+
+        static readonly Regex EpochToken = new Regex(@"\{epoch:([+-]?\d+)([smhd]?)\}");
+
+        /// <summary>{epoch:OFFSET}: the local time now plus OFFSET as 4 bytes LE of seconds from 1970-01-01 local.</summary>
+        static string ExpandEpoch(string hex) => EpochToken.Replace(hex, m =>
+        {
+            var amount = int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
+            var unit = m.Groups[2].Value == "d" ? 86400 : m.Groups[2].Value == "h" ? 3600 : m.Groups[2].Value == "m" ? 60 : 1;
+            var seconds = (int)(DateTime.Now.AddSeconds((double)amount * unit) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Local)).TotalSeconds;
+            return string.Concat(new[] { 0, 8, 16, 24 }.Select(shift => ((byte)(seconds >> shift)).ToString("X2")));
+        });
 
         static string Expand(string hex) => NowToken.Replace(hex, m =>
         {

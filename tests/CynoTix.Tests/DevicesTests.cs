@@ -3,6 +3,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
+using BelriTro.Services.Bluetooth;
 using Plugin.BLE;
 using Xunit;
 
@@ -15,6 +16,10 @@ namespace CynoTix.Tests
 
         static string S7Json([CallerFilePath] string here = null) =>
             File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "../../stubs/Host/peripherals-s7.json"));
+
+        /// <summary>Another example of stubs/Host, for the radio to hold instead of the S7.</summary>
+        static void LoadPeripherals(string file, [CallerFilePath] string here = null) =>
+            SimulatedPeripherals.Load(File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "../../stubs/Host", file)));
 
         /// <summary>The radio outlives a phone: a scan the previous test's phone left running is stopped first.</summary>
         public DevicesTests()
@@ -78,6 +83,77 @@ namespace CynoTix.Tests
             Assert.Single(Cloud.Store.List("workoutsLogs"));
             var hr = Cloud.Store.List("measuresLogs").Where(m => (int)m["MeasuresId"] == 4 && (string)m["DevicesId"] == BandId).Select(m => (double)m["Value1"]).ToList();
             Assert.Equal(new double[] { 72, 74, 76, 78, 80, 82, 84, 86, 88, 90, 92, 94 }, hr.OrderBy(v => v));
+        }
+
+        [Fact]
+        public void Job14_AnFBandsSyncStoresItsProximityContactsThatTheTileListsNewestFirst()
+        {
+            LoadPeripherals("peripherals-f.json");
+            SignInToDeviceSearch();
+            WaitFor("AP-F1A2B3C4D5E6");
+            Do("tap " + N("(item)"));
+            WaitFor("== MainPage");
+            Tap("<icon f021>");
+            for (int i = 0; i < 60 && Cloud.Store.List("workoutsLogs").Count == 0; i++) Do("wait 0.25");
+
+            string screen = TapTile("PROXIMITIES");
+            screen = WaitFor("c1a2-b3c4-d5e7");
+            Assert.True(screen.IndexOf("f1a2-b3c4-d5e8") < screen.IndexOf("c1a2-b3c4-d5e7"), screen);
+            Assert.DoesNotContain("-- loading", screen);
+        }
+
+        [Fact]
+        public void Job14_ARemovedBandsDriverGetsNoMoreNotificationsAfterANewPairing()
+        {
+            PairInWizard();
+            WaitFor("== MainPage");
+            TapTile("DEVICE");
+            string screen = WaitFor("20210301.S7.1.NX");
+            Do("tap " + Regex.Match(screen, @"\[(\d+)\] \(tap\) \n\s+<icon f2ed>\n\s+Remove").Groups[1].Value);
+            Do("yes");
+            Do("OK");
+            int initialized = 0;
+            Globals.Ble.BleEvent += (s, e) => { if (e.Type == BleEventType.DeviceInitialized) initialized++; };
+
+            Tap("<icon f067>");
+            WaitFor("c1a2-b3c4-d5e6");
+            Do("tap " + N("(item)"));
+            WaitFor("== MainPage");
+            Do("wait 1");
+
+            Assert.Equal(1, initialized);
+        }
+
+        [Fact]
+        public void Job14_TheBenchTestRunsEveryCheckOnTheUnitAndRegistersItsReport()
+        {
+            LoadPeripherals("peripherals-bench.json");
+            SignInToHome();
+            TapTile("TEST DISPOSITIVI");
+            Tap("(button) Scan");
+            string screen = WaitFor("Display: Ok", 40);
+            Assert.Contains("Batteria: 80", screen);
+            Assert.Contains("X: 16", screen);
+            Assert.Contains("Y: -272", screen);
+            Assert.Contains("Z: 1024", screen);
+            Tap("(button) Registra");
+            for (int i = 0; i < 40 && Cloud.Store.List("deviceTestReports").Count == 0; i++) Do("wait 0.25");
+
+            var report = Cloud.Store.List("deviceTestReports").Single();
+            Assert.Equal(("20210301.R7.1.NX", 80), ((string)report["FirmwareVersion"], (int)report["Battery"]));
+        }
+
+        [Fact]
+        public void Job14_TheAmbientSensorsPageShowsEachThermoBeaconsReadings()
+        {
+            LoadPeripherals("peripherals-ambient.json");
+            SignInToHome();
+            TapTile("SENSORI AMBIENTALI");
+            string screen = WaitFor("A4-C1-38-00-00-02");
+            Do("back");
+
+            Assert.Matches(@"A4-C1-38-00-00-01\n[^-]*\n +22\.[56]\n +<icon f750>\n +45\.[024]", screen);
+            Assert.Matches(@"A4-C1-38-00-00-02\n[^-]*\n +18\.[78]\n +<icon f750>\n +57\.[24]", screen);
         }
 
         [Fact]

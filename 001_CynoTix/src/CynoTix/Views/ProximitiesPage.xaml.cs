@@ -20,6 +20,9 @@ namespace CynoTix.Views
         protected override void OnAppearing()
         {
             ((ProximitiesViewModel)BindingContext).OnAppearing();
+
+            // Dismisses the loading indicator the home page shows while opening this page.
+            Acr.UserDialogs.UserDialogs.Instance.HideLoading();
         }
 
         /// <summary>

@@ -140,6 +140,11 @@ namespace BelriTro.Services.Bluetooth
                 {
                     await wl.Create();
                 }
+
+                // A log already known comes again from its start on: only its contacts after the
+                // last stored one are new.
+                ProximitiesLog lastProximity = (await ProximitiesLog.GetAll(1)).FirstOrDefault();
+                await Globals.Db.SaveWorkoutsLogsProximitiesLogs(workoutLog != null, wl.CurrentProximitiesLogs?.Values.ToList(), lastProximity?.TimestampIn ?? DateTime.MinValue);
             }
         }
 

@@ -109,9 +109,10 @@ namespace CynoTix.Services.Database
 
         /// <summary>
         /// When current is true, only entries with TimestampIn later than lastProximitiesLogTime
-        /// are stored, so entries already saved are not inserted again.
+        /// are stored, so entries already saved are not inserted again. They go to the Bluetooth
+        /// database, where the ProximitiesLogs table is and the proximities page reads them.
         /// </summary>
-        private async Task SaveWorkoutsLogsProximitiesLogs(bool current, List<ProximitiesLog> proximities, DateTime lastProximitiesLogTime)
+        internal async Task SaveWorkoutsLogsProximitiesLogs(bool current, List<ProximitiesLog> proximities, DateTime lastProximitiesLogTime)
         {
             if (proximities == null || proximities.Count == 0)
             {
@@ -134,7 +135,7 @@ namespace CynoTix.Services.Database
             {
                 // Inserts the whole batch in one transaction, so either all new entries are stored
                 // or none are.
-                await _connection.InsertAllAsync(newProximities, true);
+                await (await ProximitiesLog.GetConnection()).InsertAllAsync(newProximities, true);
             }
         }
 

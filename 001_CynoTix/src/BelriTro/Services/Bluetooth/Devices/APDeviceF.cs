@@ -857,7 +857,7 @@ namespace BelriTro.Services.Bluetooth.Devices
                     {
                         Type = APDeviceEventType.SyncEnd,
                         DeviceId = Device.Id,
-                        Data = _resultWorkoutsLogs
+                        Data = new APDeviceWorkoutsMeasures { WorkoutsLogs = _resultWorkoutsLogs }
                     });
 
                     return;
