@@ -36,8 +36,9 @@
 // (default: the written characteristic), and only while that characteristic's updates are started.
 // "read": what ReadAsync returns. In "hex", "read" and advertisement records {now:F F ...} becomes the
 // local time now, one byte per field F, with F one of CC (century), YY, MM, DD, hh, mm, ss; and
-// {epoch:OFFSET} becomes 4 bytes, little-endian, of the seconds from 1970-01-01 local time to now plus
-// OFFSET (a signed number with s, m, h or d, e.g. -90m; 0 for now), as the F bands stamp their records.
+// {epoch:OFFSET} becomes 4 bytes, little-endian, of the seconds from 1970-01-01 local time to the time
+// the peripherals were loaded plus OFFSET (a signed number with s, m, h or d, e.g. -90m), as the F bands
+// stamp their records: a record keeps its time however often it is read.
 // A disconnect drops the subscribers of the device's characteristics and stops their updates, as a
 // real stack does: a driver listens again after it reconnects.
 using System;
@@ -93,6 +94,7 @@ namespace Plugin.BLE
             var specs = JsonConvert.DeserializeObject<List<PeripheralSpec>>(json) ?? new List<PeripheralSpec>();
             var devices = specs.Select(s => new SimulatedDevice(s)).ToList();
             lock (_gate) { _devices = devices; }
+            Hex.LoadedAt = DateTime.Now;
         }
 
         public event EventHandler<DeviceEventArgs> DeviceAdvertised;
@@ -400,12 +402,15 @@ namespace Plugin.BLE
 
         static readonly Regex EpochToken = new Regex(@"\{epoch:([+-]?\d+)([smhd]?)\}");
 
-        /// <summary>{epoch:OFFSET}: the local time now plus OFFSET as 4 bytes LE of seconds from 1970-01-01 local.</summary>
+        /// <summary>When the peripherals were loaded: the time {epoch:OFFSET} counts from.</summary>
+        internal static DateTime LoadedAt = DateTime.Now;
+
+        /// <summary>{epoch:OFFSET}: LoadedAt plus OFFSET as 4 bytes LE of seconds from 1970-01-01 local.</summary>
         static string ExpandEpoch(string hex) => EpochToken.Replace(hex, m =>
         {
             var amount = int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
             var unit = m.Groups[2].Value == "d" ? 86400 : m.Groups[2].Value == "h" ? 3600 : m.Groups[2].Value == "m" ? 60 : 1;
-            var seconds = (int)(DateTime.Now.AddSeconds((double)amount * unit) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Local)).TotalSeconds;
+            var seconds = (int)(LoadedAt.AddSeconds((double)amount * unit) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Local)).TotalSeconds;
             return string.Concat(new[] { 0, 8, 16, 24 }.Select(shift => ((byte)(seconds >> shift)).ToString("X2")));
         });
 

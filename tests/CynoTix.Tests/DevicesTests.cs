@@ -103,6 +103,27 @@ namespace CynoTix.Tests
         }
 
         [Fact]
+        public void AnFBandsLogSyncedAgainAddsNoContactStoredBefore()
+        {
+            LoadPeripherals("peripherals-f.json");
+            SignInToDeviceSearch();
+            int syncs = 0;
+            Globals.Ble.BleEvent += (s, e) => { if (e.Type == BleEventType.DeviceSyncEnd) syncs++; };
+            WaitFor("AP-F1A2B3C4D5E6");
+            Do("tap " + N("(item)"));
+            WaitFor("== MainPage");
+            for (int sync = 1; sync <= 2; sync++)
+            {
+                Tap("<icon f021>");
+                for (int i = 0; i < 60 && syncs < sync; i++) Do("wait 0.25");
+            }
+
+            Assert.Equal(2, syncs);
+            TapTile("PROXIMITIES");
+            Assert.Equal(2, Regex.Matches(WaitFor("c1a2-b3c4-d5e7"), "b3c4-d5e").Count);
+        }
+
+        [Fact]
         public void Job14_ARemovedBandsDriverGetsNoMoreNotificationsAfterANewPairing()
         {
             PairInWizard();

@@ -1226,6 +1226,8 @@ namespace BelriTro.Services.Bluetooth.Devices
                 {
                     Thread.Sleep(200);
                     await DisconnectAsync();
+                    // The session listener goes with the link, so the next sync listens again.
+                    _listeningSessionService = false;
 
                     return true;
                 }
