@@ -857,7 +857,7 @@ namespace BelriTro.Services.Bluetooth.Devices
                     {
                         Type = APDeviceEventType.SyncEnd,
                         DeviceId = Device.Id,
-                        Data = _resultWorkoutsLogs
+                        Data = new APDeviceWorkoutsMeasures { WorkoutsLogs = _resultWorkoutsLogs }
                     });
 
                     return;
@@ -1226,6 +1226,8 @@ namespace BelriTro.Services.Bluetooth.Devices
                 {
                     Thread.Sleep(200);
                     await DisconnectAsync();
+                    // The session listener goes with the link, so the next sync listens again.
+                    _listeningSessionService = false;
 
                     return true;
                 }
