@@ -385,6 +385,22 @@ namespace CynoTix.Server
 
             api.MapGet("/Documentslog/DownloadReport", (HttpContext c) => FileOr404(s, "reports/" + Q(c, "filename")));
 
+            api.MapPost("/DocumentsLogs/Multiple", async (HttpContext c) =>
+            {
+                foreach (JObject d in (await Body(c.Request) as JArray ?? new JArray()).OfType<JObject>())
+                    s.Upsert("documentsLogs", d, false, "Id");
+                return Ok();
+            });
+
+            api.MapPost("/DocumentsLogs/File", async (HttpContext c) =>
+            {
+                JObject d = s.Find("documentsLogs", "Id", Q(c, "id"));
+                IFormFileCollection files = (await c.Request.ReadFormAsync()).Files;
+                if (d == null || files.Count == 0) return Bool(false);
+                s.Files["documents/" + Q(c, "id") + "/" + files[0].FileName] = await Bytes(files[0]);
+                return Bool(true);
+            });
+
             // ---------------- 2.4 Certificateslog ----------------
             api.MapGet("/Certificateslog/Subjectslog", (HttpContext c) =>
                 Json(Array(s.Where("certificates", x => Same(x["Subjectslogid"], Q(c, "subjectsLogId"))))));

@@ -238,7 +238,43 @@ namespace CynoTix.ViewModels
         }
         private async Task SaveDocumentsLog()
         {
+            // The non-short-circuit | runs all three checks, so every invalid field shows its error.
+            if (!ValidateTitle() | !ValidateDocumentType() | !ValidateFile())
+            {
+                return;
+            }
 
+            UserDialogs.Instance.ShowLoading("Salvataggio");
+            try
+            {
+                DocumentsLog.DocumentsId = SelectedDocumentType.Id;
+                DocumentsLog.NeedSync = true;
+
+                // An empty Id marks a new document, which is created; any other is updated.
+                if (DocumentsLog.Id == Guid.Empty)
+                {
+                    DocumentsLog.Id = Guid.NewGuid();
+                    DocumentsLog.SubjectsLogId = (await IxreLio.Models.Subjectslog.FindLoggedUser()).Id;
+                    DocumentsLog.CreationDate = DateTime.UtcNow;
+                    await DocumentsLog.Create();
+                }
+                else
+                {
+                    await DocumentsLog.Update();
+                }
+
+                UserDialogs.Instance.HideLoading();
+            }
+            catch (Exception)
+            {
+                UserDialogs.Instance.HideLoading();
+                UserDialogs.Instance.Alert(Languages.unable_to_save_document);
+            }
+
+            OnPropertyChanged("NavigateClosePopup");
+
+            // Sends every document still marked NeedSync, this one included.
+            await DocumentsLog.SyncRemote();
         }
 
         #endregion
