@@ -51,15 +51,10 @@ namespace CynoTix.Views
             else if (e.PropertyName.Equals("NavigateDocument"))
             {
             }
-            else if (e.PropertyName.Equals("DocumentLog"))
-            {
-                var log = ((DocumentsViewModel)BindingContext).DocumentLog;
-                ((DocumentViewModel)FrmDocument.Content.BindingContext).DocumentsLog = log;
-            }
             else if (e.PropertyName.Equals("NavigateClosePopup"))
             {
-                ((DocumentsViewModel)BindingContext).DocumentLog = null;
-                ((DocumentsViewModel)BindingContext).UpdateDocuments();
+                ((AffiliationsViewModel)BindingContext).Affiliationslog = null;
+                ((AffiliationsViewModel)BindingContext).UpdateAffiliationslogs();
             }
         }
     }
