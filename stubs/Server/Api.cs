@@ -4,6 +4,7 @@
 // for "nothing" (the client's default(T)).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -550,6 +551,20 @@ namespace CynoTix.Server
 
             api.MapGet("/Siteslog/{code}", (string code) => Json(s.Find("sites", "AtCode", code)));
 
+            // The seed's places within radius metres of the position, nearest first, with their distance in metres.
+            api.MapGet("/PlacesLog/Nearby", (HttpContext c) =>
+            {
+                double lat = double.Parse(Q(c, "latitude"), CultureInfo.InvariantCulture), lon = double.Parse(Q(c, "longitude"), CultureInfo.InvariantCulture);
+                double radius = double.Parse(Q(c, "radius"), CultureInfo.InvariantCulture);
+                string search = Q(c, "search");
+                return Json(Array(s.List("places").OfType<JObject>()
+                    .Where(p => string.IsNullOrEmpty(search) || new[] { "Name1", "Name2", "Notes1", "FormattedAddress" }
+                        .Any(k => (Str(p[k]) ?? "").IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0))
+                    .Select(p => { var r = (JObject)p.DeepClone(); r["Distance"] = Math.Round(Meters(lat, lon, p.Value<double>("Latitude"), p.Value<double>("Longitude"))); return r; })
+                    .Where(p => p.Value<double>("Distance") <= radius)
+                    .OrderBy(p => p.Value<double>("Distance"))));
+            });
+
             api.MapGet("/Affiliationslog/BySubjectslog", (HttpContext c) =>
             {
                 string id = Str(s.SubjectById2(Q(c, "subjectslogid2"))?["Id"]);
@@ -754,6 +769,14 @@ namespace CynoTix.Server
             new JArray(subjects.Where(u => string.IsNullOrEmpty(text)
                     || (Str(u["Id"]) + " " + Store.FullName(u)).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
                 .Take(20).Select(u => new JObject { { "Id", u["Id"] }, { "Name1", u["Name1"] }, { "Name2", u["Name2"] } }));
+
+        /// <summary>The great-circle distance in metres between two positions (haversine, mean Earth radius).</summary>
+        static double Meters(double lat1, double lon1, double lat2, double lon2)
+        {
+            double rad = Math.PI / 180, dLat = (lat2 - lat1) * rad, dLon = (lon2 - lon1) * rad;
+            double a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(lat1 * rad) * Math.Cos(lat2 * rad) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
+            return 2 * 6371008.8 * Math.Asin(Math.Min(1, Math.Sqrt(a)));
+        }
 
         static IResult FileOr404(Store s, string key) =>
             s.Files.TryGetValue(key, out byte[] b) ? Results.File(b, "application/octet-stream", Path.GetFileName(key)) : Results.NotFound();
