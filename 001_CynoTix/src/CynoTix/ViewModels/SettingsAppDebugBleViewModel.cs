@@ -114,8 +114,10 @@ namespace CynoTix.ViewModels
         /// </summary>
         private bool _listening;
 
-        public override void OnAppearing()
+        public override async void OnAppearing()
         {
+            // The page works on the logged user's first paired device, as the other device pages do.
+            _device = Globals.Ble.GetUserDevicesLogs((await IxreLio.Models.Subjectslog.FindLoggedUser()).Id2).FirstOrDefault();
             if (!_listening)
             {
                 AttachListeners();
