@@ -13,7 +13,7 @@ namespace CynoTix.Tests
     {
         const string BandId = "00000000-0000-0000-0000-c1a2b3c4d5e6";
 
-        static string S7Json([CallerFilePath] string here = null) =>
+        internal static string S7Json([CallerFilePath] string here = null) =>
             File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "../../stubs/Host/peripherals-s7.json"));
 
         /// <summary>The radio outlives a phone: a scan the previous test's phone left running is stopped first.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using BelriTro.Models;
 using CynoTix.Host;
 using Newtonsoft.Json.Linq;
@@ -21,7 +22,7 @@ namespace CynoTix.Tests
 
         void IDisposable.Dispose()
         {
-            foreach (string name in new[] { "CYNOTIX_PHOTO", "CYNOTIX_PICK_FILE", "CYNOTIX_SCAN" })
+            foreach (string name in new[] { "CYNOTIX_PHOTO", "CYNOTIX_PICK_FILE", "CYNOTIX_SCAN", "CYNOTIX_GPS" })
                 Environment.SetEnvironmentVariable(name, null);
             Dispose();
         }
@@ -56,6 +57,69 @@ namespace CynoTix.Tests
             Tap("<icon f2ed>");
             Assert.Contains("referto.pdf", Tap("<icon f07c>"));
             Assert.DoesNotContain("Scatta una foto", Tap("(button) Annulla"));
+        }
+
+        /// <summary>Salva checks the fields; a photo and a picked file are kept on the phone, listed and sent to the cloud.</summary>
+        [Fact]
+        public void Documents_saves_a_photo_and_a_picked_file_on_the_phone_and_sends_them_to_the_cloud()
+        {
+            SignInToHome();
+            TapTile("DOCUMENTS");
+            Tap("<icon f067>");
+            Assert.Equal(3, Regex.Matches(Tap("(button) Salva"), "Please enter").Count);
+
+            Environment.SetEnvironmentVariable("CYNOTIX_PHOTO", TempFile("carta.jpg"));
+            Tap("<icon f030>");
+            Do("pick " + N("(picker) Tipo referto") + " 0");
+            Type("(entry) Nome", "Carta identita");
+            Tap("(button) Salva");
+            Environment.SetEnvironmentVariable("CYNOTIX_PICK_FILE", TempFile("tessera.pdf"));
+            Tap("<icon f067>");
+            Tap("<icon f07c>");
+            Do("pick " + N("(picker) Tipo referto") + " 1");
+            Type("(entry) Nome", "Tessera sanitaria");
+            string screen = Tap("(button) Salva");
+
+            Assert.DoesNotContain("(button) Salva", screen);
+            Assert.True(screen.IndexOf("Tessera sanitaria") < screen.IndexOf("Carta identita"), screen); // newest first
+            var stored = HostPlatform.Loop.Invoke(() => DocumentsLog.GetAll(20)).Result;
+            Assert.Equal(new[] { 2, 1 }, stored.Select(d => d.DocumentsId));
+            Assert.All(stored, d => Assert.Equal(DemoId, d.SubjectsLogId));
+            Assert.Equal(new[] { "Carta identita", "Tessera sanitaria" }, Cloud.Store.List("documentsLogs").Select(d => (string)d["Name1"]));
+            Assert.Contains("documents/" + stored[0].Id + "/tessera.pdf", Cloud.Store.Files.Keys);
+            Assert.DoesNotContain(stored, d => d.NeedSync);
+        }
+
+        [Fact]
+        public void Affiliations_the_new_entry_popup_closes_on_Annulla()
+        {
+            SignInToHome();
+            TapTile("AFFILIATIONS");
+            Tap("<icon f067>");
+            string screen = Tap("(button) Annulla");
+            Assert.Contains("== AffiliationsPage", screen);
+            Assert.DoesNotContain("(button) Salva", screen);
+            Assert.Contains("Federazione demo", screen);
+        }
+
+        [Fact]
+        public void Places_lists_the_seed_places_near_the_position_nearest_first_and_a_search_narrows_them()
+        {
+            Environment.SetEnvironmentVariable("CYNOTIX_GPS", "41.8960,12.4823"); // Rome, Piazza Venezia
+            SignInToHome();
+            TapTile("PLACES");
+            string screen = WaitFor("Centro Medico Sportivo EUR");
+            string[] nearestFirst = { "Poliambulatorio Venezia", "Centro Fisioterapia Trastevere", "Studio Cardiologico Prati", "Laboratorio Analisi Tiburtina", "Centro Medico Sportivo EUR" };
+            Assert.Equal(nearestFirst, nearestFirst.OrderBy(name => screen.IndexOf(name)));
+
+            Type("Cerca struttura", "fisio");
+            screen = Tap("<icon f002>");
+            Assert.Single(Regex.Matches(screen, @"\(item\)"));
+            Assert.Contains("Centro Fisioterapia Trastevere", screen);
+
+            Environment.SetEnvironmentVariable("CYNOTIX_GPS", "51.5074,-0.1278"); // London
+            Tap("<icon f053>");
+            Assert.DoesNotContain("(item)", TapTile("PLACES"));
         }
 
         [Fact]

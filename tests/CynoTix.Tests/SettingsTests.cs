@@ -6,6 +6,7 @@ using CynoTix.Host;
 using IxreLio.Models;
 using Newtonsoft.Json.Linq;
 using BelriTro.Models;
+using Plugin.BLE;
 using Xamarin.Forms;
 using Xunit;
 
@@ -35,8 +36,8 @@ namespace CynoTix.Tests
             Regex.Matches(screen, @"^ \[\d+\] \(item\)\n((?:   [^\n]*\n?)*)", RegexOptions.Multiline)
                 .Select(m => m.Groups[1].Value).FirstOrDefault(lines => lines.Split('\n').Any(l => l.Trim() == text));
 
-        /// <summary>The settings menu's developer item: its resource text is missing, so it is the item with no text.</summary>
-        static Match DeveloperItem(string screen) => Regex.Match(screen, @"^ \[(\d+)\] \(item\)\n(?!   )", RegexOptions.Multiline);
+        /// <summary>The settings menu's developer item.</summary>
+        static Match DeveloperItem(string screen) => Regex.Match(screen, @"^ \[(\d+)\] \(item\)\n   Developer mode\n", RegexOptions.Multiline);
 
         string OpenSettings(params string[] items)
         {
@@ -191,6 +192,32 @@ namespace CynoTix.Tests
 
             Assert.False(DeveloperItem(screen).Success, screen);
             Assert.NotNull(Item(screen, "Forced logout"));
+        }
+
+        [Fact]
+        public void TheSettingsMenuNamesTheDeveloperItemAndTellsWhatItHolds()
+        {
+            string item = Item(OpenSettings(), "Developer mode");
+            Assert.Contains("Configuration files, logs, Bluetooth and workouts for developers", item);
+        }
+
+        /// <summary>The Bluetooth page works on the paired band: CONNECT, LISTEN START, then SEND writes and the log shows the answer.</summary>
+        [Fact]
+        public void DebugBleSendsACommandToThePairedBandAndLogsItsAnswer()
+        {
+            CrossBluetoothLE.Current.Adapter.StopScanningForDevicesAsync().Wait();
+            SimulatedPeripherals.Load(DevicesTests.S7Json());
+            SignInToDeviceSearch();
+            string screen = WaitFor("c1a2-b3c4-d5e6");
+            Do("tap " + Regex.Match(screen, @"\[(\d+)\] \(item\)\n\s+S7\n").Groups[1].Value);
+            WaitFor("== MainPage");
+
+            OpenDeveloperFromHome("Bluetooth logs");
+            Tap("(button) CONNECT");
+            Tap("(button) LISTEN START");
+            Type("(entry)", "AB01");
+            Tap("(button) SEND");
+            Assert.Contains("[1] (entry) \"\"", WaitFor("(0x) AB\n")); // the command is cleared once written
         }
 
         [Fact]
