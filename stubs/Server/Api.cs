@@ -4,6 +4,7 @@
 // for "nothing" (the client's default(T)).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -422,6 +423,22 @@ namespace CynoTix.Server
                 return Json(request);
             });
 
+            api.MapPost("/DocumentsLogs/Multiple", async (HttpContext c) =>
+            {
+                foreach (JObject d in (await Body(c.Request) as JArray ?? new JArray()).OfType<JObject>())
+                    s.Upsert("documentsLogs", d, false, "Id");
+                return Ok();
+            });
+
+            api.MapPost("/DocumentsLogs/File", async (HttpContext c) =>
+            {
+                JObject d = s.Find("documentsLogs", "Id", Q(c, "id"));
+                IFormFileCollection files = (await c.Request.ReadFormAsync()).Files;
+                if (d == null || files.Count == 0) return Bool(false);
+                s.Files["documents/" + Q(c, "id") + "/" + files[0].FileName] = await Bytes(files[0]);
+                return Bool(true);
+            });
+
             // ---------------- 2.4 Certificateslog ----------------
             api.MapGet("/Certificateslog/Subjectslog", (HttpContext c) =>
                 Json(Array(s.Where("certificates", x => Same(x["Subjectslogid"], Q(c, "subjectsLogId"))))));
@@ -599,6 +616,20 @@ namespace CynoTix.Server
             });
 
             api.MapGet("/Siteslog/{code}", (string code) => Json(s.Find("sites", "AtCode", code)));
+
+            // The seed's places within radius metres of the position, nearest first, with their distance in metres.
+            api.MapGet("/PlacesLog/Nearby", (HttpContext c) =>
+            {
+                double lat = double.Parse(Q(c, "latitude"), CultureInfo.InvariantCulture), lon = double.Parse(Q(c, "longitude"), CultureInfo.InvariantCulture);
+                double radius = double.Parse(Q(c, "radius"), CultureInfo.InvariantCulture);
+                string search = Q(c, "search");
+                return Json(Array(s.List("places").OfType<JObject>()
+                    .Where(p => string.IsNullOrEmpty(search) || new[] { "Name1", "Name2", "Notes1", "FormattedAddress" }
+                        .Any(k => (Str(p[k]) ?? "").IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0))
+                    .Select(p => { var r = (JObject)p.DeepClone(); r["Distance"] = Math.Round(Meters(lat, lon, p.Value<double>("Latitude"), p.Value<double>("Longitude"))); return r; })
+                    .Where(p => p.Value<double>("Distance") <= radius)
+                    .OrderBy(p => p.Value<double>("Distance"))));
+            });
 
             api.MapGet("/Affiliationslog/BySubjectslog", (HttpContext c) =>
             {
@@ -838,6 +869,14 @@ namespace CynoTix.Server
             foreach (int o in offsets) pdf.Append(o.ToString("D10")).Append(" 00000 n \n");
             pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
             return System.Text.Encoding.Latin1.GetBytes(pdf.ToString());
+        }
+
+        /// <summary>The great-circle distance in metres between two positions (haversine, mean Earth radius).</summary>
+        static double Meters(double lat1, double lon1, double lat2, double lon2)
+        {
+            double rad = Math.PI / 180, dLat = (lat2 - lat1) * rad, dLon = (lon2 - lon1) * rad;
+            double a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(lat1 * rad) * Math.Cos(lat2 * rad) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
+            return 2 * 6371008.8 * Math.Asin(Math.Min(1, Math.Sqrt(a)));
         }
 
         static IResult FileOr404(Store s, string key) =>

@@ -14,7 +14,7 @@ namespace CynoTix.Tests
     {
         const string BandId = "00000000-0000-0000-0000-c1a2b3c4d5e6";
 
-        static string S7Json([CallerFilePath] string here = null) =>
+        internal static string S7Json([CallerFilePath] string here = null) =>
             File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "../../stubs/Host/peripherals-s7.json"));
 
         /// <summary>Another example of stubs/Host, for the radio to hold instead of the S7.</summary>

@@ -58,8 +58,8 @@ namespace CynoTix.Views
             }
             else if (e.PropertyName.Equals("NavigateClosePopup"))
             {
-                ((DocumentsViewModel)BindingContext).DocumentLog = null;
-                ((DocumentsViewModel)BindingContext).UpdateDocuments();
+                ((AffiliationsViewModel)BindingContext).Affiliationslog = null;
+                ((AffiliationsViewModel)BindingContext).UpdateAffiliationslogs();
             }
         }
     }
