@@ -368,6 +368,7 @@ namespace CynoTix.ViewModels
             else
             {
                 await LoadLastMeasuresLocale(measureId, startTime, endTime);
+                await LoadLastMeasureLogDataMinMax2(measureId, startTime, endTime);
             }
         }
 

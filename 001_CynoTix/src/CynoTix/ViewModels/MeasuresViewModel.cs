@@ -71,7 +71,12 @@ namespace CynoTix.ViewModels
             get => _subjectslog;
             set
             {
-                SetProperty(ref _subjectslog, value);
+                // A subject picked in the selection panel closes it and loads that subject's measures.
+                if (SetProperty(ref _subjectslog, value) && _subjectslogsSelecting)
+                {
+                    SubjectslogsSelecting = false;
+                    LoadUserData();
+                }
             }
         }
         public ObservableCollection<Subjectslog> Subjectslogs

@@ -189,6 +189,7 @@ namespace CynoTix.ViewModels
             // Clearing Calibrating first stops the timeout timer on its next tick.
             Calibrating = false;
             _devicesLog.APDevice.Communicating = false;
+            _devicesLog.APDevice.DeviceEvent -= APDevice_DeviceEvent;
 
             try{
                 // Disconnect errors are ignored so that the result is still saved or reported.
@@ -229,8 +230,7 @@ namespace CynoTix.ViewModels
                         Calibrating = false;
                         return;
                     }
-                    // The handler is never removed, so every calibration attempt adds another
-                    // subscription on the same device.
+                    // CalibrationEnd removes the handler again.
                     _devicesLog.APDevice.DeviceEvent += APDevice_DeviceEvent;
                     _devicesLog.APDevice.Communicating = true;
                     // byte.Parse fails above 255; the exception is caught below and reported as a

@@ -127,6 +127,8 @@ namespace CynoTix.ViewModels
 
         public override async void OnAppearing() 
         {
+            // The logged user's first paired device, if any; StartWorkout and StopWorkout attach and detach its listeners.
+            _devicesLog = System.Linq.Enumerable.FirstOrDefault(Globals.Ble.GetUserDevicesLogs((await IxreLio.Models.Subjectslog.FindLoggedUser()).Id2));
             await StartListeningGps();
         }
 

@@ -582,6 +582,7 @@ namespace BelriTro.Services.Bluetooth.Devices
             {
                 return true;
             };
+            _singleMeasureStepIndex = 0;
             Measuring = false;
             try
             {
