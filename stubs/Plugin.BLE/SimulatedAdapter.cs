@@ -36,11 +36,15 @@
 // (default: the written characteristic), and only while that characteristic's updates are started.
 // "read": what ReadAsync returns. In "hex", "read" and advertisement records {now:F F ...} becomes the
 // local time now, one byte per field F, with F one of CC (century), YY, MM, DD, hh, mm, ss.
+// In a rule's "notify" "hex" also (Written.Fill): {w:N} becomes byte N (from 0) of the bytes written, and
+// {seq:A,B,C} the next of its hex items each time that answer is sent (A, B, C, A, ...; every {seq} of one
+// answer takes the same turn), so a band echoes what it was asked and its readings vary.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
@@ -296,12 +300,12 @@ namespace Plugin.BLE
             var rule = (_spec.Rules ?? new List<RuleSpec>()).FirstOrDefault(r => Hex.StartsWith(data, r.Match));
             if (rule?.Notify != null && rule.Notify.Count > 0)
             {
-                _ = Task.Run(() => AnswerAsync(rule.Notify));
+                _ = Task.Run(() => AnswerAsync(rule.Notify, data));
             }
             return Task.FromResult(true);
         }
 
-        async Task AnswerAsync(List<NotifySpec> answers)
+        async Task AnswerAsync(List<NotifySpec> answers, byte[] written)
         {
             foreach (var answer in answers)
             {
@@ -312,7 +316,7 @@ namespace Plugin.BLE
                     Events.Log(new Exception($"[BLE] {_device.Name}: no characteristic {answer.Chr} to notify on"));
                     continue;
                 }
-                target.Notify(Hex.Bytes(answer.Hex));
+                target.Notify(Hex.Bytes(Written.Fill(answer, written)));
             }
         }
 
@@ -399,6 +403,29 @@ namespace Plugin.BLE
                 }
             }));
         });
+    }
+
+    /// <summary>The answer tokens taken from the write: {w:N} and {seq:A,B,C} (see the header).</summary>
+    static class Written
+    {
+        static readonly Regex Token = new Regex(@"\{(w|seq):([^}]*)\}");
+        static readonly ConditionalWeakTable<NotifySpec, StrongBox<int>> Sent = new ConditionalWeakTable<NotifySpec, StrongBox<int>>();
+
+        public static string Fill(NotifySpec answer, byte[] written)
+        {
+            int turn = Interlocked.Increment(ref Sent.GetOrCreateValue(answer).Value) - 1;
+            return Token.Replace(answer.Hex ?? "", m =>
+            {
+                if (m.Groups[1].Value == "w")
+                {
+                    int index = int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture);
+                    if (index >= written.Length) { throw new FormatException($"[BLE] {m.Value}: only {written.Length} bytes written"); }
+                    return written[index].ToString("X2");
+                }
+                var items = m.Groups[2].Value.Split(',');
+                return items[turn % items.Length];
+            });
+        }
     }
 
     static class Events

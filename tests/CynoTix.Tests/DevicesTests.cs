@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -77,7 +78,9 @@ namespace CynoTix.Tests
 
             Assert.Single(Cloud.Store.List("workoutsLogs"));
             var hr = Cloud.Store.List("measuresLogs").Where(m => (int)m["MeasuresId"] == 4 && (string)m["DevicesId"] == BandId).Select(m => (double)m["Value1"]).ToList();
-            Assert.Equal(new double[] { 72, 74, 76, 78, 80, 82, 84, 86, 88, 90, 92, 94 }, hr.OrderBy(v => v));
+            // Each 3-hour slot of the day so far answers its twelve quarter-hours.
+            Assert.Equal(new double[] { 72, 74, 76, 78, 80, 82, 84, 86, 88, 90, 92, 94 }, hr.Distinct().OrderBy(v => v));
+            Assert.Equal(12 * (DateTime.Now.Hour / 3 + 1), hr.Count);
         }
 
         [Fact]
