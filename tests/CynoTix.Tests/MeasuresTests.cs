@@ -12,7 +12,7 @@ using Xunit;
 
 namespace CynoTix.Tests
 {
-    /// <summary>Measures (jobs 18, 20, 21) as the demo user of contract DEMO2026, and the rules they rest on.</summary>
+    /// <summary>Measures (jobs 18, 20, 21, 23) as the demo user of contract DEMO2026, and the rules they rest on.</summary>
     public class MeasuresTests : PhoneTest
     {
         const string DemoId2 = "6f1c2a34-5b6d-4e7f-8a9b-0c1d2e3f4a5b";
@@ -46,7 +46,7 @@ namespace CynoTix.Tests
         LastMeasureValueFrame TileOf(string key) => HostPlatform.Loop.Invoke(() =>
             Phone.CurrentPage.FindByName<FlexLayout>("layMeasures").Children.OfType<LastMeasureValueFrame>().Single(f => f.Key == key));
 
-        static string Tile(string screen, string title) =>
+        internal static string Tile(string screen, string title) =>
             string.Join("\n", screen.Split('\n').SkipWhile(l => l.Trim() != title).Skip(1).TakeWhile(l => !l.Contains("(tap)")).Select(l => System.Text.RegularExpressions.Regex.Replace(l.Trim(), @"^\[\d+\] \(button\) ", "")));
 
         [Fact]
@@ -95,6 +95,56 @@ namespace CynoTix.Tests
             Assert.Equal(new[] { "4:160/0:True", "5:120/80:False" },
                 measures.Select(m => m["MeasuresId"] + ":" + (double)m["Value1"] + "/" + (double)m["Value2"] + ":" + m["OverRange"]));
             Assert.All(measures, m => Assert.Equal((string)workout["Id"], (string)m["WorkoutsLogId"]));
+        }
+
+        [Fact]
+        public void Job18_PickingAnotherLocalUserShowsThatUsersMeasures()
+        {
+            SignInToHome();
+            var other = Guid.NewGuid();
+            Run(async () =>
+            {
+                await new IxreLio.Models.Subjectslog { Id = "BNCNNA80A41F205X", Id2 = other, Name1 = "BIANCHI", Name2 = "ANNA" }.Create();
+                await new MeasuresLog { SubjectslogId2 = other, MeasuresId = 4, Value1 = 64, TimeStampId = DateTime.UtcNow }.Create();
+                return true;
+            });
+            TapTile("MEASUREMENTS");
+
+            string screen = Tap("(button) <icon f007>");
+            Assert.Contains("(picker) - {0=BIANCHI ANNA, 1=ROSSI MARIO}", screen);
+            screen = Do("pick " + N("(picker)") + " 0");
+
+            screen = WaitFor("BIANCHI ANNA\n");
+            Assert.DoesNotContain("Seleziona utente", screen);
+            Assert.StartsWith("<icon f21e>\n64\nbpm", Tile(screen, "FREQUENZA CARDIACA"));
+        }
+
+        [Fact]
+        public void Job23_TheReportButtonShowsOnlyWithTheEstrattoContoService()
+        {
+            JArray services = (JArray)Cloud.Store.List("contracts")[0]["Config"]["services"];
+            services.OfType<JObject>().Single(m => (string)m["Id"] == "estratto_conto").Remove();
+
+            string screen = OpenMeasures();
+
+            Assert.Contains("(button) Misura", screen);
+            Assert.DoesNotContain("(button) Report", screen);
+        }
+
+        [Fact]
+        public void Job21_TheBloodPressureChartShowsTheSecondRowOfLastMinAndMax()
+        {
+            DateTime today = DateTime.Now.Date.AddMinutes(1);
+            CloudMeasure(5, today, 120, 80);
+            CloudMeasure(5, today.AddMinutes(1), 130, 85);
+            CloudMeasure(5, today.AddMinutes(2), 125, 75);
+            OpenMeasures();
+
+            TapTile("PRESSIONE");
+            string screen = WaitFor(" max 130\n");
+
+            // The second row: the last systolic, and the systolic of the lowest and highest diastolic.
+            Assert.Contains(" 125-75\n min 120-75\n max 130-85\n 125\n min 125\n max 130\n", screen);
         }
 
         [Fact]
