@@ -140,7 +140,8 @@ namespace CynoTix.Tests
             for (int i = 0; i < 40 && !Cloud.Store.List("workoutsLogs").Any(w => (int)w["Source"] == 255); i++) Do("wait 0.25");
             var workout = Cloud.Store.List("workoutsLogs").Single(w => (int)w["Source"] == 255);
             for (int i = 0; i < 40 && !Cloud.Store.List("measuresLogs").Any(m => (string)m["WorkoutsLogId"] == (string)workout["Id"]); i++) Do("wait 0.25");
-            Assert.Contains(Cloud.Store.List("measuresLogs"), m => (string)m["WorkoutsLogId"] == (string)workout["Id"] && (int)m["MeasuresId"] == 4);
+            Assert.Equal(MeasuresTests.DemoId2, (string)workout["SubjectslogId2"]);
+            Assert.Contains(Cloud.Store.List("measuresLogs"), m => (string)m["WorkoutsLogId"] == (string)workout["Id"] && (int)m["MeasuresId"] == 4 && (string)m["SubjectslogId2"] == MeasuresTests.DemoId2);
         }
 
         [Fact]

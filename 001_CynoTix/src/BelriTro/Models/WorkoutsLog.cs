@@ -415,6 +415,7 @@ namespace BelriTro.Models
                 MeasuresLog finalMeasure = new MeasuresLog
                 {
                     TimeStampId = this.StartDate,
+                    SubjectslogId2 = this.SubjectslogId2,
                     WorkoutsLogId = this.Id,
                     MeasuresId = measureId,
                     Value1 = MeasuresLog.RoundValue(measureId, measureValuesSum / mapMeasuresLogs[measureId].Count),

@@ -26,6 +26,7 @@ namespace CynoTix.ViewModels
 
 
         private DevicesLog _devicesLog;
+        private Guid _subjectslogId2;
 
         private double _syncProgress;
         public double SyncProgress
@@ -127,8 +128,9 @@ namespace CynoTix.ViewModels
 
         public override async void OnAppearing() 
         {
-            // The logged user's first paired device, if any; StartWorkout and StopWorkout attach and detach its listeners.
-            _devicesLog = System.Linq.Enumerable.FirstOrDefault(Globals.Ble.GetUserDevicesLogs((await IxreLio.Models.Subjectslog.FindLoggedUser()).Id2));
+            // The logged user, whose workout it is, and their first paired device, if any; StartWorkout and StopWorkout attach and detach its listeners.
+            _subjectslogId2 = (await IxreLio.Models.Subjectslog.FindLoggedUser()).Id2;
+            _devicesLog = System.Linq.Enumerable.FirstOrDefault(Globals.Ble.GetUserDevicesLogs(_subjectslogId2));
             await StartListeningGps();
         }
 
@@ -155,6 +157,7 @@ namespace CynoTix.ViewModels
                 _currentWorkoutsLog = new WorkoutsLog
                 {
                     Id = Guid.NewGuid(),
+                    SubjectslogId2 = _subjectslogId2,
                     WorkoutsId = WorkoutId,
                     StartDate = DateTime.UtcNow,
                     Source = 255,

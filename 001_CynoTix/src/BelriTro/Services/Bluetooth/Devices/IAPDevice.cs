@@ -81,9 +81,9 @@ namespace BelriTro.Services.Bluetooth.Devices
         public abstract AdvertiseLog ParseAdvertise(byte[] advertiseData);
 
         /// <summary>
-        /// Reconnects by id, with the two ConnectParameters flags set to true, and replaces Device
-        /// with the instance the adapter returns. Failures are logged and give false, never an
-        /// exception.
+        /// Reconnects by id, with the two ConnectParameters flags set to true, replaces Device
+        /// with the instance the adapter returns and runs OnConnected. Failures are logged and give
+        /// false, never an exception.
         /// </summary>
         public async Task<bool> ConnectAsync()
         {
@@ -93,7 +93,10 @@ namespace BelriTro.Services.Bluetooth.Devices
                 
                 var connectParameters = new Plugin.BLE.Abstractions.ConnectParameters(true, true);
                 Device = await Globals.Ble.Adapter.ConnectToKnownDeviceAsync(Device.Id, connectParameters);
-                return (Device.State == Plugin.BLE.Abstractions.DeviceState.Connected);
+                if (Device.State != Plugin.BLE.Abstractions.DeviceState.Connected) { return false; }
+                // A new link: the driver takes its characteristics and listens again, as on its first connection.
+                await OnConnected();
+                return true;
             }
             catch (Exception ex)
             {
