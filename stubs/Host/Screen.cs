@@ -122,11 +122,12 @@ namespace CynoTix.Host
                 return;
 
             // A TouchEffect long-press command takes "hold N".
-            if (element is View view && (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || view.GetValue(TouchEffect.LongPressCommandProperty) != null))
+            bool taps = element is View tappable && tappable.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+            bool holds = element is View holdable && holdable.GetValue(TouchEffect.LongPressCommandProperty) != null;
+            if (element is View view && (taps || holds))
             {
                 string text = element is Label tapLabel ? LabelText(tapLabel) : "";
-                Line(depth, Number(view), (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? "(tap) " : "")
-                    + (view.GetValue(TouchEffect.LongPressCommandProperty) != null ? "(hold) " : "") + text + Flag(view.IsEnabled));
+                Line(depth, Number(view), (taps ? "(tap) " : "") + (holds ? "(hold) " : "") + text + Flag(view.IsEnabled));
                 if (element is Label)
                     return;
                 depth++;
@@ -196,9 +197,8 @@ namespace CynoTix.Host
                         + " {" + Figure(range.Minimum) + ".." + Figure(range.Maximum) + "}" + Flag(range.IsEnabled));
                     return;
                 case SfAutoComplete auto:
-                    Func<object, object> shown = x => auto.DisplayMemberPath == null || x == null ? x : x.GetType().GetProperty(auto.DisplayMemberPath)?.GetValue(x);
-                    var suggestions = auto.DataSource?.Cast<object>().Select(shown).ToList() ?? new List<object>();
-                    Line(depth, Number(auto), "(autocomplete) \"" + auto.Text + "\"" + (auto.SelectedItem == null ? "" : " [" + shown(auto.SelectedItem) + "]")
+                    var suggestions = auto.DataSource?.Cast<object>().Select(x => Value(x, auto.DisplayMemberPath)).ToList() ?? new List<object>();
+                    Line(depth, Number(auto), "(autocomplete) \"" + auto.Text + "\"" + (auto.SelectedItem == null ? "" : " [" + Value(auto.SelectedItem, auto.DisplayMemberPath) + "]")
                         + " {" + string.Join(", ", suggestions.Select((x, i) => i + "=" + x)) + "}" + Flag(auto.IsEnabled));
                     return;
                 case SfSignaturePad pad:

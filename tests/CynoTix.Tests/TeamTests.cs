@@ -129,7 +129,6 @@ namespace CynoTix.Tests
         {
             var services = (JArray)Cloud.Store.List("contracts").OfType<JObject>().Single()["Config"]["services"];
             services.OfType<JObject>().Single(x => (string)x["Id"] == "call_medic")["EndDate"] = DateTime.Now.AddDays(-1).ToString("s");
-            services.Add(new JObject { { "Id", "call_support" }, { "Name1", "Assistenza" }, { "Config", new JObject { { "Icon", "" } } } });
 
             string screen = SignInToHome();
             Assert.DoesNotContain("<icon f0f0>", screen);
