@@ -459,6 +459,19 @@ namespace CynoTix.Server
                 return Ok();
             });
 
+            // An edit: the stored certificate the body names takes the body's fields and keeps its file.
+            api.MapPut("/Certificateslog", async (HttpContext c) =>
+            {
+                if (!(await Body(c.Request) is JObject cert)) return Results.BadRequest();
+                JObject old = s.Where("certificates", x => Same(x["Documentslogid"], Str(cert["Documentslogid"])) && Same(x["Progressive"], Str(cert["Progressive"]))).FirstOrDefault();
+                if (old == null) return Bool(false);
+                cert["FileName"] = old["FileName"];
+                cert.Remove("FilePath");
+                cert.Remove("LocalImage");
+                s.Upsert("certificates", cert, false, "Documentslogid", "Progressive");
+                return Bool(true);
+            });
+
             api.MapGet("/Certificateslog/Preview", (HttpContext c) => FileOr404(s, "certificates/" + Q(c, "filename")));
             api.MapGet("/Certificateslog/Doc", (HttpContext c) => FileOr404(s, "certificates/" + Q(c, "filename")));
 

@@ -129,6 +129,32 @@ namespace CynoTix.Tests
             Assert.DoesNotContain(stored, d => d.NeedSync);
         }
 
+        /// <summary>A saved certificate's note changed (the form asks for the file again) is kept by the cloud with its file.</summary>
+        [Fact]
+        public void Certificates_an_edited_note_is_listed_on_reopening_and_the_file_kept()
+        {
+            Cloud.Store.List("certificates").Add(new JObject
+            {
+                { "Documentslogid", Guid.NewGuid() }, { "Progressive", 1 }, { "Subjectslogid", DemoId }, { "Ontologiesid", 2302 },
+                { "StartDate", DateTime.Today.AddMonths(-1) }, { "StopDate", DateTime.Today.AddMonths(11) }, { "FileName", "visita.jpg" },
+            });
+            SignInToHome();
+            TapTile("CERTIFCATES");
+            WaitFor("AGONISTICO");
+            Tap("(item)");
+            Tap("<icon f2ed>");
+            Environment.SetEnvironmentVariable("CYNOTIX_PICK_FILE", TempFile("visita.jpg"));
+            Tap("<icon f07c>");
+            Type("(editor) Note", "Visita rinnovata");
+            Do("toggle " + N("(checkbox)"));
+            Tap("(button) Salva");
+
+            Tap("<icon f053>");
+            TapTile("CERTIFCATES");
+            WaitFor("Visita rinnovata");
+            Assert.Equal("visita.jpg", (string)Assert.Single(Cloud.Store.List("certificates"))["FileName"]);
+        }
+
         [Fact]
         public void Affiliations_the_new_entry_popup_closes_on_Annulla()
         {
