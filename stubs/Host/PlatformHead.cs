@@ -58,10 +58,11 @@ namespace CynoTix.Host
             Start(() => new CynoTix.App());
         }
 
-        // The loading spinner of the Acr.UserDialogs stand-in, when it is up.
+        // The loading spinner of the Acr.UserDialogs stand-in, when it is up, and the ringtone while the player plays it.
         static string Overlay()
-            => Acr.UserDialogs.UserDialogs.Instance is Acr.UserDialogs.FormsUserDialogs dialogs && dialogs.IsLoading
-                ? "-- loading " + dialogs.LoadingTitle + " --\n" : "";
+            => (Acr.UserDialogs.UserDialogs.Instance is Acr.UserDialogs.FormsUserDialogs dialogs && dialogs.IsLoading
+                ? "-- loading " + dialogs.LoadingTitle + " --\n" : "")
+            + (Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current.IsPlaying ? "-- ringtone playing --\n" : "");
     }
 
     sealed class AppConfigHelper : IAppConfigHelper

@@ -162,11 +162,11 @@ namespace CynoTix.Tests
             JObject dropped = null;
             doctor.On<string>("actionEvent", json => dropped = JObject.Parse(json));
             doctor.InvokeAsync<JObject>("StartVideoCall", 0, Demo, 1, Doctor).GetAwaiter().GetResult();
-            WaitFor("Videochiamata in entrata...");
-            Assert.True(Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current.IsPlaying);
+            Assert.Contains("\n-- ringtone playing --\n", WaitFor("Videochiamata in entrata..."));
 
-            Assert.Contains("== MainPage", Do("tap " + System.Text.RegularExpressions.Regex.Match(Screen, @"entrata\.\.\.\n(?:.*\n)*? \[(\d+)\] \(button\) <icon f3dd>").Groups[1].Value));
-            Assert.False(Plugin.SimpleAudioPlayer.CrossSimpleAudioPlayer.Current.IsPlaying);
+            string screen = Do("tap " + System.Text.RegularExpressions.Regex.Match(Screen, @"entrata\.\.\.\n(?:.*\n)*? \[(\d+)\] \(button\) <icon f3dd>").Groups[1].Value);
+            Assert.Contains("== MainPage", screen);
+            Assert.DoesNotContain("-- ringtone playing --", screen);
             for (int i = 0; i < 50 && dropped == null; i++) Do("wait 0.1");
             Assert.Empty(Cloud.Store.VideoCalls);
             doctor.DisposeAsync().AsTask().Wait();
