@@ -140,6 +140,21 @@ namespace CynoTix.Tests
             Assert.Contains("Weight: \"72.5\"", screen);
         }
 
+        /// <summary>The logged user's profile saved from SETTINGS is the one the home page calls with, no restart needed.</summary>
+        [Fact]
+        public void TheEmergencyNumberSavedFromSettingsIsCalledFromHomeWithoutARestart()
+        {
+            OpenSettings("Users", "ROSSI MARIO", "Personal settings");
+            Type("(entry) Enter the mobile number", "+393337654321");
+            Tap("(button) Salva");
+            Tap(Back);
+            Tap(Back);
+            Assert.Contains("== MainPage", Tap(Back));
+
+            Assert.Contains("== VideoCallPage", Tap("<icon f015>"));
+            Assert.Equal("VRDLRA75B41F205Y", (string)Assert.Single(Cloud.Store.VideoCalls.Values)["DestId"]);
+        }
+
         [Fact]
         public void Job39_TheContractPageShowsTheContractsExpiryAndEachServiceAndMeasure()
         {

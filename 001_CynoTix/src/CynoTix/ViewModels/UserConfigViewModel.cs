@@ -675,6 +675,7 @@ namespace CynoTix.ViewModels
                 else
                 {
                     await _subjectslog.Update();
+                    Subjectslog.ResetLoggedUser();
                     await _subjectslog.UpdateRemote();
                 }
                 /*chiudiamo il campo di loading*/
