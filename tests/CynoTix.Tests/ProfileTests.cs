@@ -86,8 +86,10 @@ namespace CynoTix.Tests
         public void AnInvalidEmailIsRefusedOnSaving()
         {
             AcceptPrivacy();
-            Type("(entry) E-mail", "demo.cynotix.test");
-            Assert.Contains("Data error", Tap("(button) Salva"));
+            Type("(entry) E-mail", "demo-at-cynotix");
+            string screen = Tap("(button) Salva");
+            Assert.Contains("(entry) E-mail: \"demo-at-cynotix\"\n Incorrect field format. Please modify the data and retry.{0} not valid\n", screen);
+            Assert.Contains("-- alert: Data error --", screen);
             Assert.Contains("== UserConfigPage", Do("OK"));
             Assert.Equal("demo@cynotix.test", Subject["Loginpayload"]["Email"].ToString());
         }

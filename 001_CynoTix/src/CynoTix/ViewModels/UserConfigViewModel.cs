@@ -625,7 +625,7 @@ namespace CynoTix.ViewModels
                 if (!ValidateForm())
                 {
                     OnPropertyChanged("User");
-                    await UserDialogs.Instance.AlertAsync(assets.resources.Languages.userconfig_error_title, assets.resources.Languages.userconfig_error_text);
+                    await UserDialogs.Instance.AlertAsync(assets.resources.Languages.userconfig_error_text, assets.resources.Languages.userconfig_error_title);
                     return;
                 }
 
