@@ -77,6 +77,18 @@ namespace CynoTix.Tests
             Assert.Equal(errors, HostPlatform.UnhandledErrors.Count);
         }
 
+        /// <summary>The meal popup's view relays its view model's NavigateClosePopup to the page.</summary>
+        [Fact]
+        public void FoodsMealPopupClosesOnAnnullaAndOnSalva()
+        {
+            SignInToHome();
+            TapTile("ALIMENTI");
+            Assert.Contains("(button) Annulla", Tap("(item)"));
+            Assert.DoesNotContain("(button) Annulla", Tap("(button) Annulla"));
+            Assert.Contains("(button) Salva", Tap("(item)"));
+            Assert.DoesNotContain("(button) Salva", Tap("(button) Salva"));
+        }
+
         [Fact]
         public void TheHealthStatementOfTheStoredMeasuresIsMailedToTheReportEmailAndRefusedWithoutOne()
         {

@@ -16,7 +16,9 @@ namespace CynoTix.Views
             InitializeComponent();
             // Replaces the FoodViewModel the XAML already created, so the bindings end up on this
             // second instance, not the one built during InitializeComponent.
-            this.BindingContext = new FoodViewModel();
+            var foodViewModel = new FoodViewModel();
+            foodViewModel.PropertyChanged += OnPropertyChanged;
+            this.BindingContext = foodViewModel;
 
             // Subscribed with this view as subscriber; a message from a sender not typed as Food
             // never reaches this handler.
