@@ -118,6 +118,7 @@ namespace CynoTix.Tests
         [Fact]
         public void Job18_PickingAnotherLocalUserShowsThatUsersMeasures()
         {
+            CloudMeasure(17, DateTime.Now, 97);
             SignInToHome();
             var other = Guid.NewGuid();
             Run(async () =>
@@ -135,6 +136,11 @@ namespace CynoTix.Tests
             screen = WaitFor("BIANCHI ANNA\n");
             Assert.DoesNotContain("Seleziona utente", screen);
             Assert.StartsWith("<icon f21e>\n64\nbpm", Tile(screen, "FREQUENZA CARDIACA"));
+            Assert.Equal("<icon f604>\n-\n%", Tile(screen, "SATURAZIONE")); // none of hers: not the demo user's 97
+
+            Tap("(button) <icon f007>");
+            Do("pick " + N("(picker)") + " 1");
+            Assert.StartsWith("<icon f604>\n97\n%", Tile(WaitFor(" ROSSI MARIO\n"), "SATURAZIONE"));
         }
 
         [Fact]

@@ -88,8 +88,8 @@ namespace CynoTix.ViewComponents
         public DateTime Timestamp
         {
             // Gives e.g. "05 Mar 14:30". The month abbreviation follows the current culture, and
-            // the year and seconds are dropped.
-            set { this.lblTimestamp.Text = value.ToString("dd MMM HH:mm"); }
+            // the year and seconds are dropped. An emptied tile (no reading) shows no time.
+            set { this.lblTimestamp.Text = value == default ? "" : value.ToString("dd MMM HH:mm"); }
         }
 
         private static void TimestampPropertyChanged(BindableObject bindable, object oldValue, object newValue)

@@ -1135,6 +1135,7 @@ namespace CynoTix.ViewModels
                         Timestamp = DateTime.Now
                     };
                 }
+                else CalLogData = new MeasureLogDataMaxMin();
             }
 
             if (Globals.AppConfig.Measures.ContainsKey("steps"))
@@ -1178,6 +1179,11 @@ namespace CynoTix.ViewModels
                         Timestamp = DateTime.Now
                     };
                 }
+                else
+                {
+                    StepsLogData = new MeasureLogDataMaxMin();
+                    DistLogData = new MeasureLogDataMaxMin();
+                }
             }
 
 
@@ -1200,6 +1206,7 @@ namespace CynoTix.ViewModels
                         Timestamp = DateTime.Now
                     };
                 }
+                else SleepLogData = new MeasureLogDataMaxMin();
             }
 
             if (Globals.AppConfig.Measures.ContainsKey("hrv"))
@@ -1214,7 +1221,16 @@ namespace CynoTix.ViewModels
             // The latest value is taken without a time limit, while the minimum and maximum cover
             // only the given window.
             var lastMeasureLog = await MeasuresLog.GetLast(_subjectslog.Id2, null, measureId);
-            if (lastMeasureLog == null) return;
+            if (lastMeasureLog == null)
+            {
+                // No reading: the tile is emptied, so it keeps no other subject's values.
+                measureLogDataMaxMin.Value1 = measureLogDataMaxMin.Value2 = null;
+                measureLogDataMaxMin.Timestamp = default;
+                measureLogDataMaxMin.MinMeasure1 = measureLogDataMaxMin.MaxMeasure1 = measureLogDataMaxMin.MinMeasure2 = measureLogDataMaxMin.MaxMeasure2 = null;
+                measureLogDataMaxMin.OverRange = false;
+                OnPropertyChanged(propertyName);
+                return;
+            }
 
             measureLogDataMaxMin.Value1 = lastMeasureLog.Value1;
             measureLogDataMaxMin.Value2 = lastMeasureLog.Value2;
