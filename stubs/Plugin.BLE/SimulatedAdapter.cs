@@ -42,6 +42,8 @@
 // In a rule's "notify" "hex" also (Written.Fill): {w:N} becomes byte N (from 0) of the bytes written, and
 // {seq:A,B,C} the next of its hex items each time that answer is sent (A, B, C, A, ...; every {seq} of one
 // answer takes the same turn), so a band echoes what it was asked and its readings vary.
+// {past:N,M,A B ...} becomes its readings A, B, ... taken M minutes apart, the first M minutes after today's
+// hour in byte N written, each not yet taken (later than now) as 00: a history holds no reading to come.
 // A disconnect drops the subscribers of the device's characteristics and stops their updates, as a
 // real stack does: a driver listens again after it reconnects.
 using System;
@@ -438,10 +440,10 @@ namespace Plugin.BLE
         });
     }
 
-    /// <summary>The answer tokens taken from the write: {w:N} and {seq:A,B,C} (see the header).</summary>
+    /// <summary>The answer tokens taken from the write: {w:N}, {seq:A,B,C} and {past:N,M,A B ...} (see the header).</summary>
     static class Written
     {
-        static readonly Regex Token = new Regex(@"\{(w|seq):([^}]*)\}");
+        static readonly Regex Token = new Regex(@"\{(w|seq|past):([^}]*)\}");
         static readonly ConditionalWeakTable<NotifySpec, StrongBox<int>> Sent = new ConditionalWeakTable<NotifySpec, StrongBox<int>>();
 
         public static string Fill(NotifySpec answer, byte[] written)
@@ -454,6 +456,14 @@ namespace Plugin.BLE
                     int index = int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture);
                     if (index >= written.Length) { throw new FormatException($"[BLE] {m.Value}: only {written.Length} bytes written"); }
                     return written[index].ToString("X2");
+                }
+                if (m.Groups[1].Value == "past")
+                {
+                    var parts = m.Groups[2].Value.Split(',');
+                    var hour = DateTime.Today.AddHours(written[int.Parse(parts[0], CultureInfo.InvariantCulture)]);
+                    int minutes = int.Parse(parts[1], CultureInfo.InvariantCulture);
+                    return string.Join(" ", parts[2].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
+                        .Select((reading, i) => hour.AddMinutes(minutes * (i + 1)) > DateTime.Now ? "00" : reading));
                 }
                 var items = m.Groups[2].Value.Split(',');
                 return items[turn % items.Length];

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -17,6 +18,7 @@ namespace CynoTix.Tests
     public class DevicesTests : PhoneTest
     {
         const string BandId = "00000000-0000-0000-0000-c1a2b3c4d5e6";
+        const string FBandId = "00000000-0000-0000-0000-f1a2b3c4d5e6";
 
         internal static string S7Json([CallerFilePath] string here = null) =>
             File.ReadAllText(Path.Combine(Path.GetDirectoryName(here), "../../stubs/Host/peripherals-s7.json"));
@@ -100,9 +102,24 @@ namespace CynoTix.Tests
 
             Assert.Single(Cloud.Store.List("workoutsLogs"));
             var hr = Cloud.Store.List("measuresLogs").Where(m => (int)m["MeasuresId"] == 4 && (string)m["DevicesId"] == BandId).Select(m => (double)m["Value1"]).ToList();
-            // Each 3-hour slot of the day so far answers its twelve quarter-hours.
-            Assert.Equal(new double[] { 72, 74, 76, 78, 80, 82, 84, 86, 88, 90, 92, 94 }, hr.Distinct().OrderBy(v => v));
-            Assert.Equal(12 * (DateTime.Now.Hour / 3 + 1), hr.Count);
+            // Each 3-hour slot of the day so far answers its quarter-hours up to now.
+            Assert.Subset(new HashSet<double> { 72, 74, 76, 78, 80, 82, 84, 86, 88, 90, 92, 94 }, hr.ToHashSet());
+            int quarters = (int)(DateTime.Now.TimeOfDay.TotalMinutes / 15);
+            Assert.InRange(hr.Count, quarters - 1, quarters);
+        }
+
+        [Fact]
+        public void Job15_TheSyncStoresNoReadingLaterThanNowSoAManualReadingIsTheTilesLast()
+        {
+            PairAndSync();
+            Assert.All(Cloud.Store.List("measuresLogs").Where(m => (string)m["DevicesId"] == BandId), m => Assert.True((DateTime)m["TimeStampId"] <= DateTime.UtcNow));
+
+            TapTile("MEASUREMENTS");
+            Tap("(button) +");
+            Do("type " + (N("SBP") - 1) + " 101");
+            string screen = Tap("(button) Salva");
+
+            Assert.StartsWith("<icon f21e>\n101\nbpm", MeasuresTests.Tile(screen, "FREQUENZA CARDIACA"));
         }
 
         [Fact]
@@ -142,6 +159,9 @@ namespace CynoTix.Tests
             for (int i = 0; i < 40 && !Cloud.Store.List("measuresLogs").Any(m => (string)m["WorkoutsLogId"] == (string)workout["Id"]); i++) Do("wait 0.25");
             Assert.Equal(MeasuresTests.DemoId2, (string)workout["SubjectslogId2"]);
             Assert.Contains(Cloud.Store.List("measuresLogs"), m => (string)m["WorkoutsLogId"] == (string)workout["Id"] && (int)m["MeasuresId"] == 4 && (string)m["SubjectslogId2"] == MeasuresTests.DemoId2);
+            // The pressure keeps the mean of both its values.
+            var bp = Cloud.Store.List("measuresLogs").Single(m => (string)m["WorkoutsLogId"] == (string)workout["Id"] && (int)m["MeasuresId"] == 5);
+            Assert.Matches(@"^1\d\d/[78]\d$", (double)bp["Value1"] + "/" + (double)bp["Value2"]);
         }
 
         [Fact]
@@ -200,7 +220,24 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void AnFBandsLogSyncedAgainAddsNoContactStoredBefore()
+        public void Job15_AnFBandsSyncStoresItsSessionsReadingsWithTheBandTheUserAndTheSession()
+        {
+            LoadPeripherals("peripherals-f.json");
+            SignInToDeviceSearch();
+            WaitFor("AP-F1A2B3C4D5E6");
+            Do("tap " + N("(item)"));
+            WaitFor("== MainPage");
+            Tap("<icon f021>");
+            for (int i = 0; i < 60 && !Cloud.Store.List("measuresLogs").Any(m => (int)m["MeasuresId"] == 5); i++) Do("wait 0.25");
+
+            string session = (string)Cloud.Store.List("workoutsLogs").Single()["Id"];
+            Assert.Equal(new[] { "4 72/0", "4 78/0", "5 118/78" }, Cloud.Store.List("measuresLogs")
+                .Where(m => (string)m["DevicesId"] == FBandId && (string)m["SubjectslogId2"] == MeasuresTests.DemoId2 && (string)m["WorkoutsLogId"] == session && (int)m["MeasuresId"] < 100)
+                .Select(m => m["MeasuresId"] + " " + (double)m["Value1"] + "/" + (double)m["Value2"]).OrderBy(v => v));
+        }
+
+        [Fact]
+        public void AnFBandsLogSyncedAgainAddsNoContactOrReadingStoredBefore()
         {
             LoadPeripherals("peripherals-f.json");
             SignInToDeviceSearch();
@@ -216,6 +253,7 @@ namespace CynoTix.Tests
             }
 
             Assert.Equal(2, syncs);
+            Assert.Equal(3, Run(MeasuresLog.GetLast100).Count(m => m.MeasuresId == 4 || m.MeasuresId == 5));
             TapTile("PROXIMITIES");
             Assert.Equal(2, Regex.Matches(WaitFor("c1a2-b3c4-d5e7"), "b3c4-d5e").Count);
         }

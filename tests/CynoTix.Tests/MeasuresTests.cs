@@ -150,6 +150,25 @@ namespace CynoTix.Tests
         }
 
         [Fact]
+        public void Job23_TheHealthStatementCountsTheManualReadingsTheAppSendsAgainOnce()
+        {
+            OpenMeasures();
+            Tap("(button) +");
+            Do("type " + (N("SBP") - 1) + " 72");
+            Type("SBP", "130");
+            Do("type " + (N("SBP") + 1) + " 85");
+            Tap("(button) Salva");
+            Tap("(button) +");
+            Do("type " + (N("SBP") - 1) + " 110");
+            Tap("(button) Salva");
+            Tap("(button) Report");
+            WaitFor("Health statement sent correctly");
+
+            string mail = Cloud.Store.Outbox.Last();
+            Assert.Matches(@"\nHeart rate: 2 readings, last 110 on [^,]+, lowest 72, highest 110\nBlood pressure: 1 readings, last 130/85 on [^,]+, lowest 130/85, highest 130/85\n", mail);
+        }
+
+        [Fact]
         public void Job21_TheBloodPressureChartShowsTheSecondRowOfLastMinAndMax()
         {
             DateTime today = DateTime.Now.Date.AddMinutes(1);

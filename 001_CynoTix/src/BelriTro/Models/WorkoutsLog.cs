@@ -386,9 +386,9 @@ namespace BelriTro.Models
         #endregion
 
         /// <summary>
-        /// Saves one MeasuresLog per measure id, holding the rounded mean of its Value1 values and
-        /// stamped with StartDate. Example: values 70, 72, 77 give 73. Throws if MeasuresLogs is
-        /// null.
+        /// Saves one MeasuresLog per measure id, holding the rounded means of its Value1 and Value2
+        /// values and stamped with StartDate. Example: values 70, 72, 77 give 73. Throws if
+        /// MeasuresLogs is null.
         /// </summary>
         internal async Task CreateManualMeasuresLogs()
         {
@@ -407,9 +407,11 @@ namespace BelriTro.Models
             foreach (byte measureId in mapMeasuresLogs.Keys)
             {
                 double measureValuesSum = 0;
+                double measureValues2Sum = 0;
                 foreach (MeasuresLog measuresLog in mapMeasuresLogs[measureId])
                 {
                     measureValuesSum = measureValuesSum + measuresLog.Value1;
+                    measureValues2Sum = measureValues2Sum + measuresLog.Value2;
                 }
 
                 MeasuresLog finalMeasure = new MeasuresLog
@@ -419,6 +421,7 @@ namespace BelriTro.Models
                     WorkoutsLogId = this.Id,
                     MeasuresId = measureId,
                     Value1 = MeasuresLog.RoundValue(measureId, measureValuesSum / mapMeasuresLogs[measureId].Count),
+                    Value2 = MeasuresLog.RoundValue(measureId, measureValues2Sum / mapMeasuresLogs[measureId].Count),
                 };
 
                 await finalMeasure.Create();

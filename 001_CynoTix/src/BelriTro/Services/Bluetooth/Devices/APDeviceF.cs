@@ -839,8 +839,8 @@ namespace BelriTro.Services.Bluetooth.Devices
         /// <summary>
         /// Phase two step: reports progress, moves the next queued log into _resultWorkoutsLogs so
         /// it becomes _currentSession, then asks the band for its records. When the queue is empty,
-        /// it raises SyncEnd with the collected logs. The method is async void, so callers cannot
-        /// await it, and every exception is routed to ManageSyncException.
+        /// it raises SyncEnd with the collected logs and their readings. The method is async void,
+        /// so callers cannot await it, and every exception is routed to ManageSyncException.
         /// </summary>
         private async void AskNextWorkoutsLogMeasureLogs()
         {
@@ -853,11 +853,14 @@ namespace BelriTro.Services.Bluetooth.Devices
                     Syncing = false;
                     _currentTask = null;
 
+                    foreach (var workoutsLog in _resultWorkoutsLogs)
+                        workoutsLog.MeasuresLogs.ForEach(m => { m.DevicesId = Device.Id; m.SubjectslogId2 = workoutsLog.SubjectslogId2; m.WorkoutsLogId = workoutsLog.Id; });
+
                     SendDeviceEvent(new APDeviceEvent
                     {
                         Type = APDeviceEventType.SyncEnd,
                         DeviceId = Device.Id,
-                        Data = new APDeviceWorkoutsMeasures { WorkoutsLogs = _resultWorkoutsLogs }
+                        Data = new APDeviceWorkoutsMeasures { WorkoutsLogs = _resultWorkoutsLogs, MeasuresLogs = _resultWorkoutsLogs.SelectMany(w => w.MeasuresLogs).ToList() }
                     });
 
                     return;
@@ -1084,8 +1087,8 @@ namespace BelriTro.Services.Bluetooth.Devices
                     break;
 
                 case 5:
-                    // Blood pressure is stored under measure id 10, not 5. Systolic must be
-                    // between 101 and 199, and diastolic between 51 and 119.
+                    // Blood pressure, as the streaming one: systolic must be between 101 and
+                    // 199, and diastolic between 51 and 119.
                     if (
                         record[2] > 100 && record[2] < 200 &&
                         record[3] > 50 && record[3] < 120
@@ -1093,7 +1096,7 @@ namespace BelriTro.Services.Bluetooth.Devices
                     {
                         _currentSession.MeasuresLogs.Add(new MeasuresLog
                         {
-                            MeasuresId = 10,
+                            MeasuresId = 5,
                             Value1 = record[2],
                             Value2 = record[3],
                             TimeStampId = measureTimestamp
