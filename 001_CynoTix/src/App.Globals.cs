@@ -33,6 +33,10 @@ public class Globals
     
     public static string SignalRUrl = "";
 
+    public static string PlacesApiUrl = "https://maps.googleapis.com/maps/api/place/";
+
+    public static string ReposUrl = "https://repos.example/";
+
     public static AppConfig AppConfig;
 
     public static DbCynoTix Db;

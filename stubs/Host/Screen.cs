@@ -192,6 +192,10 @@ namespace CynoTix.Host
                 case WebView web:
                     Line(depth, 0, "(web) " + (web.Source is UrlWebViewSource url ? url.Url : "html"));
                     return;
+                case Xamarin.Forms.Maps.Map map:
+                    Line(depth, 0, "(map) centre " + map.VisibleRegion.Center.Latitude.ToString("0.####", CultureInfo.InvariantCulture) + ","
+                        + map.VisibleRegion.Center.Longitude.ToString("0.####", CultureInfo.InvariantCulture) + ", " + map.Pins.Count + " pins");
+                    return;
                 case SfRangeSlider range:
                     Line(depth, Number(range), "(range) " + Figure(range.RangeStart) + " - " + Figure(range.RangeEnd)
                         + " {" + Figure(range.Minimum) + ".." + Figure(range.Maximum) + "}" + Flag(range.IsEnabled));

@@ -1,9 +1,11 @@
 // Stand-in for Laerdal.Dfu (not served by NuGet here): Nordic DFU firmware transfer. Sending the firmware
 // is a radio job, so DfuInstallation.Start() only walks through the states and progress of a transfer of
-// the zip it is given, on a worker thread, ending in DfuState.DfuCompleted; a missing zip ends in
-// ErrorOccured and DfuState.DfuFailed, as a failed transfer would.
+// the firmware images (.bin) of the DFU zip it is given, on a worker thread, ending in DfuState.DfuCompleted;
+// a missing file or one that is no zip ends in ErrorOccured and DfuState.DfuFailed, as a failed transfer would.
 using System;
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Threading.Tasks;
 using Laerdal.Dfu.Enums;
 using Laerdal.Dfu.EventArgs;
@@ -81,7 +83,8 @@ namespace Laerdal.Dfu
             long size;
             try
             {
-                size = new FileInfo(_zipFilePath).Length;
+                using (var zip = new ZipArchive(File.OpenRead(_zipFilePath)))
+                    size = zip.Entries.Where(e => e.Name.EndsWith(".bin")).Sum(e => e.Length);
             }
             catch (Exception ex)
             {

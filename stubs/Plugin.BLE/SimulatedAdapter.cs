@@ -34,6 +34,9 @@
 // for any byte; no "match" answers every write). Its "notify" entries are sent one after the other after
 // WriteAsync has returned, each "delayMs" (default 20) after the previous, as notifications on "chr"
 // (default: the written characteristic), and only while that characteristic's updates are started.
+// Its "advertise" ({ "id", "name", "rssi", "forMs" }: the DFU bootloader a band restarts in, say) restarts
+// the peripheral: after the write the link drops, and it also advertises as that one, with no services, for
+// forMs (default 10000).
 // "read": what ReadAsync returns. In "hex", "read" and advertisement records {now:F F ...} becomes the
 // local time now, one byte per field F, with F one of CC (century), YY, MM, DD, hh, mm, ss; and
 // {epoch:OFFSET} becomes 4 bytes, little-endian, of the seconds from 1970-01-01 local time to the time
@@ -96,7 +99,7 @@ namespace Plugin.BLE
         public void Load(string json)
         {
             var specs = JsonConvert.DeserializeObject<List<PeripheralSpec>>(json) ?? new List<PeripheralSpec>();
-            var devices = specs.Select(s => new SimulatedDevice(s)).ToList();
+            var devices = specs.Select(s => new SimulatedDevice(s) { Adapter = this }).ToList();
             lock (_gate) { _devices = devices; }
             Hex.LoadedAt = DateTime.Now;
         }
@@ -139,7 +142,7 @@ namespace Plugin.BLE
 
                 List<SimulatedDevice> devices;
                 lock (_gate) { devices = _devices; }
-                foreach (var device in devices)
+                foreach (var device in devices.Concat(devices.Select(d => d.Alias).Where(a => a != null)).ToList())
                 {
                     if (scan.IsCancellationRequested) { break; }
                     if (nextAdvertisement.TryGetValue(device, out var at) && now < at) { continue; }
@@ -229,6 +232,20 @@ namespace Plugin.BLE
         internal readonly object NotifyGate = new object();
         internal int AdvEveryMs { get; }
 
+        internal SimulatedAdapter Adapter;
+
+        /// <summary>The peripheral it also advertises as for a while after a rule's "advertise", or null.</summary>
+        internal SimulatedDevice Alias;
+
+        internal async Task RestartAsAsync(AdvertiseSpec spec)
+        {
+            var alias = Alias = new SimulatedDevice(spec);
+            await Task.Delay(20);
+            await Adapter.DisconnectDeviceAsync(this);
+            await Task.Delay(spec.ForMs ?? 10000);
+            Interlocked.CompareExchange(ref Alias, null, alias);
+        }
+
         public Guid Id { get; }
         public string Name { get; }
         public int Rssi { get; }
@@ -314,6 +331,10 @@ namespace Plugin.BLE
             if (rule?.Notify != null && rule.Notify.Count > 0)
             {
                 _ = Task.Run(() => AnswerAsync(rule.Notify, data));
+            }
+            if (rule?.Advertise != null)
+            {
+                _ = Task.Run(() => _device.RestartAsAsync(rule.Advertise));
             }
             return Task.FromResult(true);
         }
@@ -496,6 +517,11 @@ namespace Plugin.BLE
         public List<ServiceSpec> Services { get; set; }
     }
 
+    class AdvertiseSpec : PeripheralSpec
+    {
+        public int? ForMs { get; set; }
+    }
+
     class RecordSpec
     {
         public int Type { get; set; }
@@ -521,6 +547,7 @@ namespace Plugin.BLE
     {
         public string Match { get; set; }
         public List<NotifySpec> Notify { get; set; }
+        public AdvertiseSpec Advertise { get; set; }
     }
 
     class NotifySpec

@@ -872,7 +872,7 @@ namespace CynoTix.Server
         }
 
         /// <summary>The great-circle distance in metres between two positions (haversine, mean Earth radius).</summary>
-        static double Meters(double lat1, double lon1, double lat2, double lon2)
+        internal static double Meters(double lat1, double lon1, double lat2, double lon2)
         {
             double rad = Math.PI / 180, dLat = (lat2 - lat1) * rad, dLon = (lon2 - lon1) * rad;
             double a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(lat1 * rad) * Math.Cos(lat2 * rad) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);

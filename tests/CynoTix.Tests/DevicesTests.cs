@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -8,6 +9,9 @@ using BelriTro.Models;
 using CynoTix.Host;
 using Newtonsoft.Json.Linq;
 using BelriTro.Services.Bluetooth;
+using BelriTro.Services.Nordic;
+using CynoTix.Server;
+using Laerdal.Dfu.Enums;
 using Plugin.BLE;
 using Xunit;
 
@@ -30,7 +34,12 @@ namespace CynoTix.Tests
         {
             CrossBluetoothLE.Current.Adapter.StopScanningForDevicesAsync().Wait();
             SimulatedPeripherals.Load(S7Json());
+            OfferS7(Cloud.Store);
         }
+
+        /// <summary>The last firmware of the S7 band's model in the cloud's catalogue: by default its own, so no update prompt follows its pairing (the seed offers 20220301.S7.1.NX).</summary>
+        internal static void OfferS7(Store store, string version = "20210301.S7.1.NX") =>
+            store.Find("devices", "Id", "14")["Notes2"] = "{\"lastFirmware\":\"" + version + "\"}";
 
         /// <summary>Signs the demo user in up to the wizard's device search and taps the band once it is found.</summary>
         string PairInWizard()
@@ -72,7 +81,7 @@ namespace CynoTix.Tests
         public void Job13_ABandPairedFromSettingsIsListedThereAndDeleted()
         {
             SignInToHome();
-            TapTile("DEVICE");
+            Assert.DoesNotContain("-- loading", TapTile("DEVICE"));
             Tap("<icon f067>");
             WaitFor("c1a2-b3c4-d5e6");
             Do("tap " + N("(item)"));
@@ -240,6 +249,85 @@ namespace CynoTix.Tests
             Do("wait 1");
 
             Assert.Equal(1, initialized);
+        }
+
+        /// <summary>Firmware update on the DEVICE page, confirmed.</summary>
+        void StartFirmwareUpdate()
+        {
+            Do("tap " + Regex.Match(WaitFor("Firmware update"), @"\[(\d+)\] \(tap\) \n\s+<icon f353>\n\s+Firmware update").Groups[1].Value);
+            Do("yes");
+        }
+
+        /// <summary>Firmware update on the DEVICE page to its completion: the band's update events, and how often a band is initialised after.</summary>
+        (List<DfuEvent> Events, int Initialised) UpdateFirmware()
+        {
+            var events = new List<DfuEvent>();
+            Globals.Ble.DevicesLogMap.Values.Single().APDevice.DfuProgressEvent += (s, e) => events.Add(e);
+            int initialised = 0;
+            Globals.Ble.BleEvent += (s, e) => { if (e.Type == BleEventType.DeviceInitialized) initialised++; };
+            StartFirmwareUpdate();
+            WaitFor("Update successfully completed", 30);
+            Do("ok");
+            for (int i = 0; i < 40 && initialised == 0; i++) Do("wait 0.25");
+            return (events, initialised);
+        }
+
+        /// <summary>
+        /// Firmware update of the S7 band, offered after its pairing: the seed's newer version comes from the cloud's
+        /// repository, the band restarts as its DFU target, the package goes to completion and the band, initialised again, syncs.
+        /// </summary>
+        [Fact]
+        public void TheS7BandsFirmwareUpdateRunsToCompletionAndTheBandIsInitialisedAgain()
+        {
+            OfferS7(Cloud.Store, "20220301.S7.1.NX");
+            PairInWizard();
+            WaitFor("Do you want to upgrade the firmware?");
+            Do("yes");
+            var (events, initialised) = UpdateFirmware();
+
+            Assert.Equal(new[] { DfuState.Validating, DfuState.EnablingDfuMode, DfuState.Uploading, DfuState.DfuCompleted },
+                events.Select(e => e.Event).Where(e => e is DfuState.Validating or DfuState.EnablingDfuMode or DfuState.Uploading or DfuState.DfuCompleted).Distinct());
+            Assert.Equal(100, events.Last(e => e.Event == DfuState.Uploading).Progress);
+            Assert.Equal(1, initialised);
+            Do("back");
+            Tap("<icon f021>");
+            for (int i = 0; i < 60 && Cloud.Store.List("workoutsLogs").Count == 0; i++) Do("wait 0.25");
+            Assert.Single(Cloud.Store.List("workoutsLogs"));
+        }
+
+        /// <summary>The F band's update: its DFU target found, the installation starts and its events reach the driver's to the end.</summary>
+        [Fact]
+        public void TheFBandsFirmwareUpdateRunsToCompletionAndTheBandIsInitialisedAgain()
+        {
+            LoadPeripherals("peripherals-f.json");
+            SignInToDeviceSearch();
+            WaitFor("AP-F1A2B3C4D5E6");
+            Do("tap " + N("(item)"));
+            WaitFor("== MainPage");
+            TapTile("DEVICE");
+            var (events, initialised) = UpdateFirmware();
+
+            Assert.Equal(new[] { DfuState.Downloading, DfuState.EnablingDfuMode, DfuState.Uploading, DfuState.DfuCompleted },
+                events.Select(e => e.Event).Where(e => e is DfuState.Downloading or DfuState.EnablingDfuMode or DfuState.Uploading or DfuState.DfuCompleted).Distinct());
+            Assert.Equal(1, initialised);
+        }
+
+        /// <summary>A version the cloud's repository lacks (404): the page shows the error and frees the band, so the next sync reads it.</summary>
+        [Fact]
+        public void AFailedFirmwareUpdateShowsItsErrorAndTheNextSyncReadsTheBand()
+        {
+            OfferS7(Cloud.Store, "20230101.S7.1.NX");
+            PairInWizard();
+            WaitFor("Do you want to upgrade the firmware?");
+            Do("yes");
+            StartFirmwareUpdate();
+            WaitFor("Error during updateError download fileNotFound", 30);
+            Do("ok");
+            Do("back");
+            Tap("<icon f021>");
+            for (int i = 0; i < 60 && Cloud.Store.List("workoutsLogs").Count == 0; i++) Do("wait 0.25");
+
+            Assert.Single(Cloud.Store.List("workoutsLogs"));
         }
 
         [Fact]

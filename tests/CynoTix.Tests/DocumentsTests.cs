@@ -161,6 +161,30 @@ namespace CynoTix.Tests
             Assert.DoesNotContain("(item)", TapTile("PLACES"));
         }
 
+        /// <summary>Pharmacies from the Places API (the cloud's stand-in): those within 4 km nearest first, a tap centres the map, a search narrows them.</summary>
+        [Fact]
+        public void Pharmacies_lists_the_seed_pharmacies_near_the_position_nearest_first_and_a_search_narrows_them()
+        {
+            Environment.SetEnvironmentVariable("CYNOTIX_GPS", "41.8960,12.4823"); // Rome, Piazza Venezia
+            SignInToHome();
+            string screen = TapTile("PHARMACIES");
+            Assert.Equal(new[] { "Farmacia del Corso", "Farmacia Monti", "Farmacia Trastevere", "Farmacia Prati" },
+                Regex.Matches(screen, @"\(tap\) \n\s+(Farmacia[^\n]*)").Select(m => m.Groups[1].Value));
+            Assert.Contains("(map) centre 41.8838,12.4707,", Do("tap " + Regex.Match(screen, @"\[(\d+)\] \(tap\) \n\s+Farmacia Trastevere").Groups[1].Value));
+
+            Type("Cerca farmacia", "trastevere");
+            screen = Tap("<icon f002>");
+            Assert.Single(Regex.Matches(screen, @"\(item\)"));
+            Assert.Contains("Viale di Trastevere 62, Roma", screen);
+            Type("Cerca farmacia", "Ostiense");
+            Assert.DoesNotContain("(item)", Tap("<icon f002>"));
+            Assert.Equal(4, Regex.Matches(Tap("<icon f00d>"), @"\(item\)").Count);
+
+            Environment.SetEnvironmentVariable("CYNOTIX_GPS", "51.5074,-0.1278"); // London
+            Tap("<icon f053>");
+            Assert.DoesNotContain("(item)", TapTile("PHARMACIES"));
+        }
+
         [Fact]
         public void Affiliations_lists_the_users_memberships_with_card_number_and_dates()
         {

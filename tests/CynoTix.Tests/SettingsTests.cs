@@ -208,6 +208,7 @@ namespace CynoTix.Tests
         {
             CrossBluetoothLE.Current.Adapter.StopScanningForDevicesAsync().Wait();
             SimulatedPeripherals.Load(DevicesTests.S7Json());
+            DevicesTests.OfferS7(Cloud.Store);
             SignInToDeviceSearch();
             string screen = WaitFor("c1a2-b3c4-d5e6");
             Do("tap " + Regex.Match(screen, @"\[(\d+)\] \(item\)\n\s+S7\n").Groups[1].Value);

@@ -130,6 +130,10 @@ namespace CynoTix
             // SIGNALR URL
             Globals.SignalRUrl = await Globals.AppConfig.GetValue<string>("signalRUrl");
 
+            // PLACES API AND REPOSITORY URLS
+            Globals.PlacesApiUrl = await Globals.AppConfig.GetValue<string>("placesApiUrl") ?? Globals.PlacesApiUrl;
+            Globals.ReposUrl = await Globals.AppConfig.GetValue<string>("reposUrl") ?? Globals.ReposUrl;
+
             // FIND LOGGED USER
             Subjectslog userLog = await Subjectslog.FindLoggedUser();
 

@@ -116,7 +116,7 @@ namespace CynoTix.ViewModels
                 string lat = Location.Latitude.ToString(culture);
                 string lng = Location.Longitude.ToString(culture);
 
-                Uri uri = new Uri("https://maps.googleapis.com/maps/api/place/nearbysearch/json?" +
+                Uri uri = new Uri(Globals.PlacesApiUrl + "nearbysearch/json?" +
                 $"location={lat},{lng}&" +
                 $"radius={metersRadius.ToString()}&" +
                 "type=pharmacy&" +
@@ -178,7 +178,7 @@ namespace CynoTix.ViewModels
                     // radius around it.
                     otherParams = "&location=" + lat + "," + lng + "&radius=" + 100000.ToString();
                 }
-                Uri uri = new Uri("https://maps.googleapis.com/maps/api/place/textsearch/json?" +
+                Uri uri = new Uri(Globals.PlacesApiUrl + "textsearch/json?" +
                 $"query={Uri.EscapeDataString(_searchText)}" + otherParams + "&type=pharmacy&" +
                 $"key={Globals.GoogleMapsKey}");
 

@@ -419,7 +419,7 @@ namespace CynoTix.ViewModels
                 // Dropping the device object and initialising it again makes the device be read
                 // fresh after flashing.
                 Globals.Ble.DevicesLogMap[deviceSelected.Id].APDevice = null;
-                await Globals.Ble.DevicesLogMap[deviceSelected.Id].InitAPDeviceAsync();
+                await Globals.Ble.InitDevice(Globals.Ble.DevicesLogMap[deviceSelected.Id]);
                 await InitData();
             }
             else if (e.Event == DfuState.DeviceConnecting)
@@ -433,7 +433,7 @@ namespace CynoTix.ViewModels
                 // for the progress bar.
                 DfuProgress = ((float)e.Progress) / 100;
             }
-            else if (e.Event == DfuState.DfuFailed)
+            else if (e.Event == DfuState.DfuFailed || e.Event == DfuState.Error)
             {
                 DfuUpdating = false;
                 Globals.Ble.DevicesLogMap[deviceSelected.Id].APDevice.Communicating = false;

@@ -22,6 +22,9 @@ namespace CynoTix.Views
         protected override void OnAppearing()
         {
             ((SettingsDevicesViewModel)this.BindingContext).OnAppearing();
+
+            // Dismisses the loading indicator the home page shows while opening this page.
+            Acr.UserDialogs.UserDialogs.Instance.HideLoading();
         }
 
         /// <summary>

@@ -275,7 +275,7 @@ namespace BelriTro.Services.Bluetooth
         {
             SendDeviceEvent(BleEventType.MeasureRead, measure.DevicesId.Value, measure);
         }
-        private async Task<bool> InitDevice(DevicesLog devicesLog)
+        internal async Task<bool> InitDevice(DevicesLog devicesLog)
         {
 
             bool ris = await devicesLog.InitAPDeviceAsync();

@@ -319,7 +319,7 @@ namespace CynoTix.Services.AppConfig
             string applogo = await Globals.AppConfig.GetValue<string>("applogo");
             if (applogo != null)
             {
-                string fileurl = "https://repos.example/applogo/" + applogo;
+                string fileurl = Globals.ReposUrl + "applogo/" + applogo;
                 string logoDirectory = DirectoryHelper.CreatePrivateDirectory("applogo");
                 string localfile = logoDirectory + "/" + applogo;
                 // The path check rejects a logo name that would lead out of the logo directory; an

@@ -385,7 +385,7 @@ namespace BelriTro.Services.Bluetooth.Devices
                 var repoPath = DirectoryHelper.CreatePrivateDirectory("dfu");
                 var firmwareFile = repoPath + "/firmware.zip";
 
-                var firmwareCloudPath = "https://repos.example/firmware/AP_WB_" + firmwareVersion + ".zip";
+                var firmwareCloudPath = Globals.ReposUrl + "firmware/AP_WB_" + firmwareVersion + ".zip";
 
                 if (File.Exists(firmwareFile)) File.Delete(firmwareFile);
 
@@ -423,8 +423,7 @@ namespace BelriTro.Services.Bluetooth.Devices
                     });
                 }
 
-                // The handler is added on each call and never removed here, so repeated updates
-                // stack handlers.
+                // The handler removes itself and ends the scan when the DFU-mode device is found.
                 Globals.Ble.Adapter.DeviceDiscovered += DeviceDfuDiscovered;
                 await ScanForDfuReadyDevices();
             }
@@ -436,6 +435,8 @@ namespace BelriTro.Services.Bluetooth.Devices
 
         private void DeviceDfuDiscovered(object sender, Plugin.BLE.Abstractions.EventArgs.DeviceEventArgs e)
         {
+            Globals.Ble.Adapter.DeviceDiscovered -= DeviceDfuDiscovered;
+            Globals.Ble.Adapter.StopScanningForDevicesAsync();
             SendDfuProgressEvent(new DfuEvent
             {
                 Event = Laerdal.Dfu.Enums.DfuState.Connected,
@@ -445,6 +446,16 @@ namespace BelriTro.Services.Bluetooth.Devices
             try
             {
                 var packagePath = DirectoryHelper.CreatePrivateDirectory("dfu") + "/firmware.zip";
+                var address = CynoTix.Services.Bluetooth.NativeDeviceIdHelper.GetIdFromNativeDevice?.Invoke(e.Device.NativeDevice) ?? "";
+
+                var dfuInstallation = new Laerdal.Dfu.DfuInstallation(address, new FileInfo(packagePath).FullName);
+                dfuInstallation.StateChanged += (s, state) => DeviceDfuProgressEvent(s, new DfuEvent { Event = state });
+                dfuInstallation.ProgressChanged += (s, progress) => DeviceDfuProgressEvent(s, new DfuEvent
+                {
+                    Event = Laerdal.Dfu.Enums.DfuState.Uploading,
+                    Progress = (int)(100 * progress.Progress)
+                });
+                dfuInstallation.Start();
             }
             catch (Exception ex)
             {

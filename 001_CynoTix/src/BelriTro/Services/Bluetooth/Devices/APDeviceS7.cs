@@ -2041,7 +2041,7 @@ namespace BelriTro.Services.Bluetooth.Devices
             {
                 var basePath = DirectoryHelper.CreatePrivateDirectory("dfu");
                 var zipPath = $"{basePath}/firmware.zip";
-                var url = $"https://repos.example/firmware/{firmwareVersion}.zip";
+                var url = $"{Globals.ReposUrl}firmware/{firmwareVersion}.zip";
                 if (!System.IO.File.Exists(zipPath))
                 {
                     SendDfuProgressEvent(new DfuEvent
@@ -2083,6 +2083,8 @@ namespace BelriTro.Services.Bluetooth.Devices
         }
         private void DeviceDfuDiscovered(object sender, DeviceEventArgs e)
         {
+            Globals.Ble.Adapter.DeviceDiscovered -= DeviceDfuDiscovered;
+            Globals.Ble.Adapter.StopScanningForDevicesAsync();
             SendDfuProgressEvent(new DfuEvent
             {
                 Event = DfuState.Starting,
