@@ -288,6 +288,23 @@ namespace CynoTix.Tests
             Assert.Equal(1, initialized);
         }
 
+        /// <summary>The S7 paired in the wizard with version offered by the cloud, and the upgrade its pairing offers accepted.</summary>
+        void PairS7AcceptingTheUpgradeTo(string version)
+        {
+            OfferS7(Cloud.Store, version);
+            PairInWizard();
+            WaitFor("Do you want to upgrade the firmware?");
+            Do("yes");
+        }
+
+        /// <summary>Back from DEVICE to home and a sync there, until the cloud has the band's session.</summary>
+        void SyncFromHomeAfterTheUpdate()
+        {
+            Do("back");
+            Tap("<icon f021>");
+            for (int i = 0; i < 60 && Cloud.Store.List("workoutsLogs").Count == 0; i++) Do("wait 0.25");
+        }
+
         /// <summary>Firmware update on the DEVICE page, confirmed.</summary>
         void StartFirmwareUpdate()
         {
@@ -316,19 +333,14 @@ namespace CynoTix.Tests
         [Fact]
         public void TheS7BandsFirmwareUpdateRunsToCompletionAndTheBandIsInitialisedAgain()
         {
-            OfferS7(Cloud.Store, "20220301.S7.1.NX");
-            PairInWizard();
-            WaitFor("Do you want to upgrade the firmware?");
-            Do("yes");
+            PairS7AcceptingTheUpgradeTo("20220301.S7.1.NX");
             var (events, initialised) = UpdateFirmware();
 
             Assert.Equal(new[] { DfuState.Validating, DfuState.EnablingDfuMode, DfuState.Uploading, DfuState.DfuCompleted },
                 events.Select(e => e.Event).Where(e => e is DfuState.Validating or DfuState.EnablingDfuMode or DfuState.Uploading or DfuState.DfuCompleted).Distinct());
             Assert.Equal(100, events.Last(e => e.Event == DfuState.Uploading).Progress);
             Assert.Equal(1, initialised);
-            Do("back");
-            Tap("<icon f021>");
-            for (int i = 0; i < 60 && Cloud.Store.List("workoutsLogs").Count == 0; i++) Do("wait 0.25");
+            SyncFromHomeAfterTheUpdate();
             Assert.Single(Cloud.Store.List("workoutsLogs"));
         }
 
@@ -353,16 +365,11 @@ namespace CynoTix.Tests
         [Fact]
         public void AFailedFirmwareUpdateShowsItsErrorAndTheNextSyncReadsTheBand()
         {
-            OfferS7(Cloud.Store, "20230101.S7.1.NX");
-            PairInWizard();
-            WaitFor("Do you want to upgrade the firmware?");
-            Do("yes");
+            PairS7AcceptingTheUpgradeTo("20230101.S7.1.NX");
             StartFirmwareUpdate();
             WaitFor("Error during updateError download fileNotFound", 30);
             Do("ok");
-            Do("back");
-            Tap("<icon f021>");
-            for (int i = 0; i < 60 && Cloud.Store.List("workoutsLogs").Count == 0; i++) Do("wait 0.25");
+            SyncFromHomeAfterTheUpdate();
 
             Assert.Single(Cloud.Store.List("workoutsLogs"));
         }
