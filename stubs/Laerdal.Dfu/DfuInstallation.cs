@@ -1,6 +1,6 @@
 // Stand-in for Laerdal.Dfu (not served by NuGet here): Nordic DFU firmware transfer. Sending the firmware
 // is a radio job, so DfuInstallation.Start() only walks through the states and progress of a transfer of
-// the firmware images (.bin) of the DFU zip it is given, on a worker thread, ending in DfuState.DfuCompleted;
+// the firmware images (.bin) of the DFU zip it is given, 4 KB each half second, on a worker thread, ending in DfuState.DfuCompleted;
 // a missing file or one that is no zip ends in ErrorOccured and DfuState.DfuFailed, as a failed transfer would.
 using System;
 using System.IO;
@@ -27,7 +27,6 @@ namespace Laerdal.Dfu.Enums
         Validating,
         Completed,
         DfuCompleted,
-        DfuProgressing,
         DfuFailed,
     }
 }
@@ -96,7 +95,7 @@ namespace Laerdal.Dfu
             StateChanged?.Invoke(this, DfuState.Uploading);
             for (long sent = Math.Min(PacketSize, size); ; sent = Math.Min(sent + PacketSize, size))
             {
-                await Task.Delay(10);
+                await Task.Delay(500);
                 ProgressChanged?.Invoke(this, new DfuProgressChangedEventArgs(size == 0 ? 1 : (double)sent / size));
                 if (sent >= size) { break; }
             }

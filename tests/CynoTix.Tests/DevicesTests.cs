@@ -312,7 +312,7 @@ namespace CynoTix.Tests
             Do("yes");
         }
 
-        /// <summary>Firmware update on the DEVICE page to its completion: the band's update events, and how often a band is initialised after.</summary>
+        /// <summary>Firmware update on the DEVICE page to its completion, its progress shown: the band's update events, and how often a band is initialised after.</summary>
         (List<DfuEvent> Events, int Initialised) UpdateFirmware()
         {
             var events = new List<DfuEvent>();
@@ -320,6 +320,8 @@ namespace CynoTix.Tests
             int initialised = 0;
             Globals.Ble.BleEvent += (s, e) => { if (e.Type == BleEventType.DeviceInitialized) initialised++; };
             StartFirmwareUpdate();
+            for (int i = 0; i < 40 && !Regex.IsMatch(Screen, @"\(progress\) [1-9]"); i++) Do("wait 0.25");
+            Assert.Matches(@"\d+%\n +\(progress\) [1-9]\d*%", Screen); // the page shows the transfer's progress
             WaitFor("Update successfully completed", 30);
             Do("ok");
             for (int i = 0; i < 40 && initialised == 0; i++) Do("wait 0.25");

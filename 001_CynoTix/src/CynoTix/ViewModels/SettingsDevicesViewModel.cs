@@ -426,7 +426,7 @@ namespace CynoTix.ViewModels
             {
                 DfuStatus = e.Message;
             }
-            else if (e.Event == DfuState.DfuProgressing)
+            else if (e.Event == DfuState.Uploading)
             {
                 DfuStatus = e.Progress + "%";
                 // Progress arrives as a percentage; for example 45 shows "45%" and becomes 0.45
