@@ -33,6 +33,7 @@ namespace CynoTix.Host
         HostNavigation _navigation;
         List<Page> _shown = new List<Page>();
         bool _refreshing, _refreshAgain, _inputEnded, _rendered;
+        object _dialogShown; // the dialog the screen last printed: only it takes a line as its answer
 
         /// <summary>How long the app must stay quiet after a command before the page is shown.</summary>
         public int QuietMs { get; set; } = 400;
@@ -248,7 +249,7 @@ namespace CynoTix.Host
                 lock (_dialogs)
                     dialog = _dialogs.FirstOrDefault();
                 if (dialog != null)
-                    text.Append(DescribeDialog(dialog));
+                    text.Append(DescribeDialog(_dialogShown = dialog));
                 return text.ToString();
             });
         }
@@ -351,6 +352,9 @@ namespace CynoTix.Host
                 dialog = _dialogs.FirstOrDefault();
             if (dialog != null)
             {
+                // One that came up after the screen was printed, unseen, takes no line: the next screen shows it.
+                if (dialog != _dialogShown)
+                    return "a dialog came up: answer it";
                 string answer = Answer(dialog, line);
                 WaitIdle();
                 return answer;

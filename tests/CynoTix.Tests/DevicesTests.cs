@@ -322,7 +322,9 @@ namespace CynoTix.Tests
             StartFirmwareUpdate();
             for (int i = 0; i < 40 && !Regex.IsMatch(Screen, @"\(progress\) [1-9]"); i++) Do("wait 0.25");
             Assert.Matches(@"\d+%\n +\(progress\) [1-9]\d*%", Screen); // the page shows the transfer's progress
-            WaitFor("Update successfully completed", 30);
+            // The user looks again only once the update has ended: its alert, come up meanwhile, is on the screen.
+            for (int i = 0; i < 120 && !Phone.HasDialog; i++) System.Threading.Thread.Sleep(250);
+            Assert.Contains("Update successfully completed", Do("show"));
             Do("ok");
             for (int i = 0; i < 40 && initialised == 0; i++) Do("wait 0.25");
             return (events, initialised);
