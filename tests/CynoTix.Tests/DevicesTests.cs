@@ -50,6 +50,16 @@ namespace CynoTix.Tests
             return Do("tap " + Regex.Match(screen, @"\[(\d+)\] \(item\)\n\s+S7\n").Groups[1].Value);
         }
 
+        /// <summary>Signs the demo user in with the F band example and pairs it in the wizard, up to the home page.</summary>
+        void PairFBandInWizard()
+        {
+            LoadPeripherals("peripherals-f.json");
+            SignInToDeviceSearch();
+            WaitFor("AP-F1A2B3C4D5E6");
+            Do("tap " + N("(item)"));
+            WaitFor("== MainPage");
+        }
+
         /// <summary>Pairs the band in the wizard and syncs it from home, so that it is idle for the next job.</summary>
         DevicesLog PairAndSync()
         {
@@ -213,11 +223,7 @@ namespace CynoTix.Tests
         [Fact]
         public void Job14_AnFBandsSyncStoresItsProximityContactsThatTheTileListsNewestFirst()
         {
-            LoadPeripherals("peripherals-f.json");
-            SignInToDeviceSearch();
-            WaitFor("AP-F1A2B3C4D5E6");
-            Do("tap " + N("(item)"));
-            WaitFor("== MainPage");
+            PairFBandInWizard();
             Tap("<icon f021>");
             for (int i = 0; i < 60 && Cloud.Store.List("workoutsLogs").Count == 0; i++) Do("wait 0.25");
 
@@ -230,11 +236,7 @@ namespace CynoTix.Tests
         [Fact]
         public void Job15_AnFBandsSyncStoresItsSessionsReadingsWithTheBandTheUserAndTheSession()
         {
-            LoadPeripherals("peripherals-f.json");
-            SignInToDeviceSearch();
-            WaitFor("AP-F1A2B3C4D5E6");
-            Do("tap " + N("(item)"));
-            WaitFor("== MainPage");
+            PairFBandInWizard();
             Tap("<icon f021>");
             for (int i = 0; i < 60 && !Cloud.Store.List("measuresLogs").Any(m => (int)m["MeasuresId"] == 5); i++) Do("wait 0.25");
 
@@ -247,13 +249,9 @@ namespace CynoTix.Tests
         [Fact]
         public void AnFBandsLogSyncedAgainAddsNoContactOrReadingStoredBefore()
         {
-            LoadPeripherals("peripherals-f.json");
-            SignInToDeviceSearch();
             int syncs = 0;
             Globals.Ble.BleEvent += (s, e) => { if (e.Type == BleEventType.DeviceSyncEnd) syncs++; };
-            WaitFor("AP-F1A2B3C4D5E6");
-            Do("tap " + N("(item)"));
-            WaitFor("== MainPage");
+            PairFBandInWizard();
             for (int sync = 1; sync <= 2; sync++)
             {
                 Tap("<icon f021>");
@@ -352,11 +350,7 @@ namespace CynoTix.Tests
         [Fact]
         public void TheFBandsFirmwareUpdateRunsToCompletionAndTheBandIsInitialisedAgain()
         {
-            LoadPeripherals("peripherals-f.json");
-            SignInToDeviceSearch();
-            WaitFor("AP-F1A2B3C4D5E6");
-            Do("tap " + N("(item)"));
-            WaitFor("== MainPage");
+            PairFBandInWizard();
             TapTile("DEVICE");
             var (events, initialised) = UpdateFirmware();
 

@@ -33,9 +33,10 @@ namespace CynoTix.Tests
             var settings = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "hostsettings.json")));
             settings["apiUrl"] = Cloud?.ApiUrl ?? "http://127.0.0.1:9/api/";
             settings["signalRUrl"] = Cloud?.SignalRUrl ?? "http://127.0.0.1:9/";
-            settings["httpProxy"] = Cloud?.BaseUrl ?? "http://127.0.0.1:9/";
-            settings["placesApiUrl"] = (Cloud?.BaseUrl ?? "http://127.0.0.1:9/") + "maps/api/place/";
-            settings["reposUrl"] = (Cloud?.BaseUrl ?? "http://127.0.0.1:9/") + "repos/";
+            string cloud = Cloud?.BaseUrl ?? "http://127.0.0.1:9/";
+            settings["httpProxy"] = cloud;
+            settings["placesApiUrl"] = cloud + "maps/api/place/";
+            settings["reposUrl"] = cloud + "repos/";
             HostPlatform.SettingsPath = Path.Combine(data, "hostsettings.json");
             File.WriteAllText(HostPlatform.SettingsPath, settings.ToJsonString());
             // The app caches its logged user in a static that would outlive the previous test's phone.
