@@ -133,6 +133,7 @@ namespace BelriTro.Models
         /// <summary>
         /// MAC DEL DISPOSITIVO PIO' VICINO
         /// </summary>
+        [Ignore]
         public PhysicalAddress NearDeviceMac { get; set; }
 
         /// <summary>
