@@ -287,6 +287,7 @@ namespace BelriTro.Models
                 // Initializing must be cleared here as well, or a failed attempt would leave the
                 // flag set.
                 this.Initializing = false;
+                APDevice = null;
                 Globals.ManageException(e);
             }
             return false;
