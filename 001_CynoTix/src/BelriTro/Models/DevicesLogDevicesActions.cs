@@ -70,6 +70,12 @@ namespace BelriTro.Models
             // Clears every pending row, including any added after FindToSync read the list.
             await conn.ExecuteAsync("UPDATE DevicesLogDevicesActions SET NeedSync = false WHERE NeedSync = true;");
         }
+        private static async Task SetNeedSyncFalse(List<DevicesLogDevicesActions> synced)
+        {
+            SQLiteAsyncConnection conn = await GetConnection();
+            foreach (var action in synced)
+                await conn.ExecuteAsync("UPDATE DevicesLogDevicesActions SET NeedSync = false WHERE Id = ?;", action.Id);
+        }
         public static async Task<bool> SyncRemote()
         {
             try
@@ -80,7 +86,7 @@ namespace BelriTro.Models
                     // The returned status is not checked; only an exception leaves the rows
                     // pending.
                     var result = await CloudController.CloudRequest<HttpStatusCode>(Globals.ApiUrl + "DevicesLogDevicesActions/Multiple", HttpMethod.Post, JArray.FromObject(devicesLogActions).ToString());
-                    await SetNeedSyncFalse();
+                    await SetNeedSyncFalse(devicesLogActions);
                 }
             }
             catch (Exception e)
