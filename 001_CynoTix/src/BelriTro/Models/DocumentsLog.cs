@@ -115,8 +115,12 @@ namespace BelriTro.Models
                         // whole batch is posted again on the next sync.
                         await CloudController.UploadFileAsync<bool>(Globals.ApiUrl + "DocumentsLogs/File?id=" + documentsLog.Id.ToString(), documentsLog.FilePath);
                     }
-                    // Clears all pending rows, including any added during the upload.
-                    await SetNeedSyncFalse();
+                    // Clears only the rows sent in this batch, so rows added during the upload stay pending.
+                    var conn = await Globals.Db.GetConnection();
+                    foreach (var documentsLog in documentsLogs)
+                    {
+                        await conn.ExecuteAsync("UPDATE DocumentsLog SET NeedSync = false WHERE Id = ?;", documentsLog.Id);
+                    }
                 }
             }
             catch (Exception e)
