@@ -77,7 +77,7 @@ namespace BelriTro.Models
                 new MeasuresLimits() { MeasuresId = 12, MaxValue = 37.5, MinValue = 35.5 }, //Temperature
                 new MeasuresLimits() { MeasuresId = 17, MaxValue = 100, MinValue = 85 }, //SPO2
                 new MeasuresLimits() { MeasuresId = 52, MaxValue = 19, MinValue = 9 }, //Breathing
-                new MeasuresLimits() { MeasuresId = 55, MaxValue = 140, MinValue = 190 }, //ECG
+                new MeasuresLimits() { MeasuresId = 55, MaxValue = 190, MinValue = 140 }, //ECG
                 };
             return res;
         }
@@ -222,7 +222,7 @@ namespace BelriTro.Models
         public static async Task<List<MeasuresLimits>> GetAllByWorkoutId(byte workoutsId, Subjectslog subjectslog)
         {
             // Volatile subjects are always read from the cloud and never from the local table.
-            return subjectslog.IsVolatile ? await GetBySubjectsLogIdRemote(subjectslog.Id2) :
+            return subjectslog.IsVolatile ? (await GetBySubjectsLogIdRemote(subjectslog.Id2))?.Where(x => x.WorkoutsId == workoutsId).ToList() :
             await (await GetConnection()).Table<MeasuresLimits>()
                   .Where(x => x.WorkoutsId == workoutsId && x.SubjectslogId2 == subjectslog.Id2)
                   .ToListAsync();
