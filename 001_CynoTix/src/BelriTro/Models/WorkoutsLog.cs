@@ -159,7 +159,7 @@ namespace BelriTro.Models
             // DISTINCT removes the repeated rows the join produces, one per matching measure. The
             // WHERE test on ML makes the LEFT JOIN act as an inner join, so workouts without newer
             // measures are left out.
-            string SQLString = "SELECT DISTINCT(WL.Id), WL.StartDate, WL.StopDate, WL.DevicesId, WL.WorkoutsId, WL.Source, WL.Notes1, WL.DeviceWorkoutsLogId " +
+            string SQLString = "SELECT DISTINCT(WL.Id), WL.StartDate, WL.StopDate, WL.SubjectslogId2, WL.DevicesId, WL.WorkoutsId, WL.Source, WL.Notes1, WL.Updatedate " +
                             "FROM WorkoutsLog WL " +
                             " LEFT JOIN MeasuresLog ML ON ML.WorkoutsLogId = WL.Id " +
                             " WHERE WL.DevicesId = ? AND ML.TimeStampId > ?";
