@@ -51,13 +51,13 @@ namespace BelriTro.Services.Bluetooth
 
         public BleController()
         {
-            Init();
+            Init().ContinueWith(t => Globals.ManageException(t.Exception), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public async Task Init()
         {
-            await InitDb();
             InitBle();
+            await InitDb();
         }
 
         private async Task InitDb()
@@ -905,6 +905,7 @@ namespace BelriTro.Services.Bluetooth
                 SyncNextDevice();
                 return;
             }
+            SendBleEvent(BleEventType.DeviceSyncEnd);
             _db.SyncRemote();
         }
 
