@@ -42,7 +42,7 @@ namespace BelriTro.Services.Bluetooth.Devices
         private bool _listeningSessionService;
 
        
-        private static bool _listeningStreamingService = false;
+        private bool _listeningStreamingService = false;
 
         public abstract Guid? GetStreamingServiceId();
 
@@ -485,8 +485,8 @@ namespace BelriTro.Services.Bluetooth.Devices
         #region Streaming
 
         /// <summary>
-        /// _listeningStreamingService is static, so it is shared by all instances. Once any device
-        /// is listening, other instances return true without subscribing.
+        /// _listeningStreamingService is kept per instance. Once this device is listening, later
+        /// calls return true without subscribing again.
         /// </summary>
         private async Task<bool> StartListenStreamingServiceAsync()
         {
