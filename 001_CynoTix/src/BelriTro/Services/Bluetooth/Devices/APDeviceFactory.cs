@@ -40,7 +40,12 @@ namespace BelriTro.Services.Bluetooth.Devices
 
             }
 
-            // Names must match exactly and with case; a null Name throws here.
+            // Names must match exactly and with case; a device without a name is unknown.
+            if (device.Name == null)
+            {
+                return null;
+            }
+
             if (            
                  device.Name.Equals("R7")
               || device.Name.Equals("S1")
