@@ -109,8 +109,8 @@ namespace BelriTro.Services.Bluetooth.Devices
 
 
         /// <summary>
-        /// Initialized is set even when the connection fails, so after any attempt, successful or
-        /// not, later calls return true without trying to connect again.
+        /// Initialized is set only when the connection succeeds; after a failed attempt, later
+        /// calls try to connect again.
         /// </summary>
         public override async Task<bool> InitDeviceAsync()
         {
@@ -129,7 +129,7 @@ namespace BelriTro.Services.Bluetooth.Devices
             catch (Exception ex)
             {
                 Globals.ManageException(ex, "InitDeviceAsync");
-                InitDeviceEnd();
+                Initializing = false;
             }
             return false;
         }
