@@ -109,7 +109,8 @@ namespace BelriTro.Services.Database
         {
             // The fallback tick count is a fixed date used when no sync was ever stored, so the
             // first sync fetches everything after it.
-            return (DateTime?)await Globals.AppConfig.GetValue<DateTime>(DbName + "_lastSync") ?? new DateTime(636818976000000000);        //app config value for lastsync
+            var lastSync = await Globals.AppConfig.GetValue<DateTime>(DbName + "_lastSync");        //app config value for lastsync
+            return lastSync == default(DateTime) ? new DateTime(636818976000000000) : lastSync;
         }
 
         public async Task SetLastSync()
