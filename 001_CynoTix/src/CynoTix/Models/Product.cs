@@ -57,9 +57,9 @@ namespace CynoTix.Models
 
             med.Name = DataFunctions.GetJsonFieldValue<string>(document.Objectslogpayload, "ObjectsName1");
             med.StartDate = DataFunctions.GetJsonFieldValue<DateTime>(document.Objectslogpayload, "StartDate");
-            // Read as a non-nullable DateTime, so StopDate is always set, never null, after this
-            // mapping.
-            med.StopDate = DataFunctions.GetJsonFieldValue<DateTime>(document.Objectslogpayload, "StopDate");
+            // Read as a nullable DateTime, so StopDate stays null when the payload has no stop
+            // date.
+            med.StopDate = DataFunctions.GetJsonFieldValue<DateTime?>(document.Objectslogpayload, "StopDate");
 
             var prices = DataFunctions.GetJsonFieldValue<List<JObject>>(document.Monetarypayload, "Prices");
             // Only the first price entry counts; with no prices Amount stays 0.
