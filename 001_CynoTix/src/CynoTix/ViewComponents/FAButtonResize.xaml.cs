@@ -123,7 +123,17 @@ namespace CynoTix.ViewComponents
             control.FAButton.Command = (System.Windows.Input.ICommand)newValue;
         }
 
-        public System.Windows.Input.ICommand Command { get; set; }
+        public System.Windows.Input.ICommand Command
+        {
+            get
+            {
+                return (System.Windows.Input.ICommand)GetValue(CommandProperty);
+            }
+            set
+            {
+                SetValue(CommandProperty, value);
+            }
+        }
 
         public static BindableProperty CommandParameterProperty = BindableProperty.Create("CommandParameter", typeof(object), typeof(FAButtonResize),
                  null, BindingMode.TwoWay, null, CommandParameterPropertyChanged);
@@ -138,7 +148,17 @@ namespace CynoTix.ViewComponents
             control.FAButton.CommandParameter = newValue;
         }
 
-        public object CommandParameter { get; set; }
+        public object CommandParameter
+        {
+            get
+            {
+                return GetValue(CommandParameterProperty);
+            }
+            set
+            {
+                SetValue(CommandParameterProperty, value);
+            }
+        }
         #endregion
 
         #region Clicked event
