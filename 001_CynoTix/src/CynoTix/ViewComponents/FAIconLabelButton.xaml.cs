@@ -113,9 +113,9 @@ namespace CynoTix.ViewComponents
             }
         }
 
-        public ICommand ButtonCommand { get; set; }
+        public ICommand ButtonCommand { get { return (ICommand)GetValue(ButtonCommandProperty); } set { SetValue(ButtonCommandProperty, value); } }
 
-        public object ButtonCommandParameter { get; set; }
+        public object ButtonCommandParameter { get { return GetValue(ButtonCommandParameterProperty); } set { SetValue(ButtonCommandParameterProperty, value); } }
 
         public Color IconColor
         {
