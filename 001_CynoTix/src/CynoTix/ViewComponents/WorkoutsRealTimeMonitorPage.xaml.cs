@@ -16,6 +16,7 @@ namespace CynoTix.ViewComponents
             InitializeComponent();
             InitMap();
             ((WorkoutsRealTimeMonitorViewModel)BindingContext).WorkoutId = workoutId;
+            ((WorkoutsRealTimeMonitorViewModel)BindingContext).PropertyChanged += OnPropertyChanged;
         }
 
         protected override void OnAppearing()
