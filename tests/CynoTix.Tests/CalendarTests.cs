@@ -89,6 +89,19 @@ namespace CynoTix.Tests
             Assert.Equal("VRDLRA75B41F205Y", (string)lesson["ExecutionOperatorsCode"]);
         }
 
+        [Fact]
+        public void MyCalendarShowsTodaysLessonAgainWhenTurnedBackToToday()
+        {
+            DateTime noon = DateTime.Today.AddHours(12);
+            BookLesson(3, noon);
+            SignInToHome();
+            TapTile("CALENDAR");
+
+            ShowDay(WalkDay);
+            ShowDay(DateTime.Today);
+            Assert.Contains("Lezioni di riabilitazione", Hold(Shown(noon)));
+        }
+
         /// <summary>
         /// Job 32: the operator holds a time cell; OK with no client shows the error; the patient searched
         /// and picked from the suggestions, then their package, OK books the lesson on both calendars.

@@ -55,8 +55,8 @@ namespace CynoTix.ViewModels
             {
                 UserDialogs.Instance.ShowLoading();
 
-                // Only days after today are fetched; today and past days show no appointments.
-                if(_currentDate > DateTime.Now.Date)
+                // Only today and later days are fetched; past days show no appointments.
+                if(_currentDate.Date >= DateTime.Now.Date)
                 {
                     _subjectslog = await Subjectslog.FindLoggedUser();
 
