@@ -57,16 +57,21 @@ namespace CynoTix.ViewModels
         {
             UserDialogs.Instance.ShowLoading();
 
-            var subjectslog = await Subjectslog.FindLoggedUser();
-            // Throws if there is no logged user or the result is null, and then the loading dialog
-            // stays open.
-            var certificates = await Certificateslog.GetByUserRemote(subjectslog.Id);
-            foreach(var c in certificates)
-                c.RemoteImage = String.IsNullOrEmpty(c.FileName) ? null : Globals.ApiUrl + "Certificateslog/Preview?filename=" + c.FileName;
-            // Newest first by start date.
-            Certificateslogs = certificates.OrderByDescending(c => c.StartDate).ToList();
-            
-            UserDialogs.Instance.HideLoading();
+            try
+            {
+                var subjectslog = await Subjectslog.FindLoggedUser();
+                // Throws if there is no logged user or the result is null; the loading dialog
+                // is still closed.
+                var certificates = await Certificateslog.GetByUserRemote(subjectslog.Id);
+                foreach(var c in certificates)
+                    c.RemoteImage = String.IsNullOrEmpty(c.FileName) ? null : Globals.ApiUrl + "Certificateslog/Preview?filename=" + c.FileName;
+                // Newest first by start date.
+                Certificateslogs = certificates.OrderByDescending(c => c.StartDate).ToList();
+            }
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+            }
         }
 
         public ICommand NewCertificateCommand
