@@ -146,6 +146,8 @@ namespace CynoTix.ViewModels
         {
             if (e.Device.Mac != FixDevice.Mac)
             {
+                try
+                {
                 StatusText = "FOUND DEVICE "+e.Device.Mac;
                 e.Device.Notes1 = "BLE Disconnected";
                 TestDevice = e.Device;
@@ -184,6 +186,13 @@ namespace CynoTix.ViewModels
                 // Asking for the firmware starts the chain; every later step is sent from the
                 // notify handler.
                 await AskFirmwareVersion();
+                }
+                catch (Exception ex)
+                {
+                    Globals.ManageException(ex, "DeviceDiscovered");
+                    StatusText = "ERRORE CONNESSIONE";
+                    _testing = false;
+                }
 
             }
 
@@ -363,10 +372,13 @@ namespace CynoTix.ViewModels
 
             lastNotificationIndex++;
 
-            TestDisplayResult = "Ok";
+            if (sendResult)
+            {
+                TestDisplayResult = "Ok";
+            }
             await Disconnect();
             _testing = false;
-            TestOk = true;
+            TestOk = sendResult;
 
             return sendResult;
         }
@@ -501,6 +513,7 @@ namespace CynoTix.ViewModels
             catch (Exception ex)
             {
                 Globals.ManageException(ex, "WriteDataAsync");
+                _testing = false;
             }
 
             return false;
@@ -528,13 +541,15 @@ namespace CynoTix.ViewModels
 
         }
         /// <summary>
-        /// Parses the text results, so it throws if any of them is still empty, for example when
+        /// Parses the text results, so saving fails if any of them is still empty, for example when
         /// the test did not finish. The LED, vibration and display flags are always saved as true.
         /// </summary>
         private async Task SaveTestResults()
         {
             UserDialogs.Instance.ShowLoading();
 
+            try
+            {
             DeviceTestReportDetailslog deviceTestReportDetailslog = new DeviceTestReportDetailslog
             {
                 StartDate = DateTime.UtcNow,
@@ -553,6 +568,11 @@ namespace CynoTix.ViewModels
             await deviceTestReportDetailslog.SaveRemote();
 
             ResetValues();
+            }
+            catch (Exception ex)
+            {
+                Globals.ManageException(ex, "SaveTestResults");
+            }
             UserDialogs.Instance.HideLoading();
         }
 
@@ -562,7 +582,7 @@ namespace CynoTix.ViewModels
         #region Commands
         /// <summary>
         /// _testing blocks a second scan until SendNotificationAsync clears it at the end of a full
-        /// run. A failed run leaves it set.
+        /// run. A failed step, or a scan ending with no unit found, also clears it.
         /// </summary>
         public ICommand ScanCommand => new Command(() =>
         {
@@ -623,6 +643,7 @@ namespace CynoTix.ViewModels
         private void ScanEnd()
         {
             Scanning = false;
+            if (TestDevice == null) _testing = false;
         }
 
         private async Task StartScan()
@@ -633,6 +654,7 @@ namespace CynoTix.ViewModels
             }
             catch (Exception e)
             {
+                _testing = false;
                 await UserDialogs.Instance.AlertAsync(Languages.bluetooth_error + e.Message);
             }
             
