@@ -289,6 +289,7 @@ namespace CynoTix.ViewModels
 
             _leftECGData = EcgData1;
             _rightECGData = EcgData2;
+            _currentECGDataIndex = 1;
         }
 
         /// <summary>
@@ -363,11 +364,11 @@ namespace CynoTix.ViewModels
         /// StartTest is not awaited; the timer starts even if the device checks then fail, and it
         /// keeps running until HrvMeasuring turns false.
         /// </summary>
-        public ICommand StartCommand => new Command(() => { LoadData(); StartTimerMeasuring(); StartTest(); });
+        public ICommand StartCommand => new Command(() => { if (_hrvMeasuring) return; LoadData(); StartTimerMeasuring(); StartTest(); });
         /// <summary>
         /// Both calls run without awaiting, so saving can begin before scanning has stopped.
         /// </summary>
-        public ICommand StopCommand => new Command(() => { MeasureStopAsync(); SaveMeasures(); });
+        public ICommand StopCommand => new Command(() => { if (!_hrvMeasuring) return; MeasureStopAsync(); SaveMeasures(); });
         public ICommand TransformCommand => new Command(() => TransformData());
     }
 }
