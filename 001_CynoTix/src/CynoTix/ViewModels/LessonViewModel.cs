@@ -32,8 +32,8 @@ namespace CynoTix.ViewModels
             int count = 0;
             LessonslogSchedules = _lessonslog == null ? null : _lessonslog.Schedules;
 
-            // A non-null lesson whose Schedules is null throws here.
-            if (_lessonslog != null) foreach (LessonslogSchedule l in _lessonslogSchedules)
+            // A lesson whose Schedules is null counts no schedules.
+            if (_lessonslogSchedules != null) foreach (LessonslogSchedule l in _lessonslogSchedules)
                 if (!l.ExecutionDate.HasValue && !l .RequestedDate.HasValue && !l.ScheduledDate.HasValue)
                     count += 1;
             // A null lesson gives 0.
