@@ -29,8 +29,14 @@ namespace CynoTix.ViewModels
         /// </summary>
         public async Task UpdateLessons()
         {
-            Lessonslogs = await Lessonslog.GetBySubjectlogRemote((await Subjectslog.FindLoggedUser()).Id);
-            UserDialogs.Instance.HideLoading();
+            try
+            {
+                Lessonslogs = await Lessonslog.GetBySubjectlogRemote((await Subjectslog.FindLoggedUser()).Id);
+            }
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+            }
         }
     }
 }
