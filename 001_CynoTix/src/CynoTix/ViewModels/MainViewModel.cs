@@ -560,7 +560,11 @@ namespace CynoTix.ViewModels
         {
             try
             {
-                await device.LastFirmwareVersion();
+                string lastVersion = await device.LastFirmwareVersion();
+                if (lastVersion == null)
+                {
+                    throw new Exception(Languages.generic_error);
+                }
 
                 if (_lastUpdateFirmwareRequest.AddDays(1) < DateTime.Now)
                 {
