@@ -191,6 +191,22 @@ namespace CynoTix.Tests
         }
 
         [Fact]
+        public void Job21_TheNextMeasureWithoutReadingsShowsNoneOfThePreviousMeasuresValues()
+        {
+            DateTime today = DateTime.Now.Date.AddMinutes(1);
+            CloudMeasure(4, today, 70);
+            CloudMeasure(4, today.AddMinutes(1), 88);
+            OpenMeasures();
+            TapTile("FREQUENZA CARDIACA");
+            WaitFor(" max 88\n");
+
+            // PRESSIONE, with its second row: both rows empty, none of the heart rate's.
+            string screen = Do("tap " + N("<icon f105>"));
+            Assert.Contains(" PRESSIONE\n", screen);
+            Assert.Contains(" min \n max \n min \n max \n", screen);
+        }
+
+        [Fact]
         public void Job21_ThePreviousDaysChartHoldsThatDaysValuesWithTheLimitBands()
         {
             DateTime yesterday = DateTime.Now.Date.AddDays(-1);

@@ -375,6 +375,9 @@ namespace CynoTix.ViewModels
         public async Task LoadLastMeasuresRemote(byte measureId, DateTime startTime, DateTime endTime)
         {
             var lm = await MeasureLogDataMaxMin.GetBySubjectsLogIdRemote(Subjectslog.Id2, startTime, endTime);
+            // Without a summary for this measure, the latest, min and max values are cleared.
+            if (!lm.ContainsKey(measureId))
+                ClearLastMeasures();
 
             foreach (var key in lm.Keys)
             {
@@ -432,13 +435,28 @@ namespace CynoTix.ViewModels
             }
         }
 
+        private void ClearLastMeasures()
+        {
+            _lastMeasure.Value1 = null;
+            _lastMeasure.Value2 = null;
+            _minMeasure.Value1 = null;
+            _minMeasure.Value2 = null;
+            _maxMeasure.Value1 = null;
+            _maxMeasure.Value2 = null;
+            OnPropertyChanged("LastMeasure");
+            OnPropertyChanged("MinMeasure");
+            OnPropertyChanged("MaxMeasure");
+        }
+
         private async Task LoadLastMeasuresLocale(byte measureId, DateTime startTime, DateTime endTime)
         {
             var lm = await MeasuresLog.GetLast(Subjectslog.Id2, null, measureId);
-            // With no local log at all, the previous latest, min and max values are left as they
-            // were.
+            // With no local log at all, the latest, min and max values are cleared.
             if (lm == null)
+            {
+                ClearLastMeasures();
                 return;
+            }
 
             _lastMeasure.Value1 = lm.Value1;
             _lastMeasure.Value2 = lm.Value2;
@@ -500,8 +518,17 @@ namespace CynoTix.ViewModels
         private async Task LoadLastMeasureLogDataMinMax2(byte measureId1, DateTime startTime, DateTime endTime)
         {
             var lm1 = await MeasuresLog.GetLast(Subjectslog.Id2, null, measureId1);
+            // With no local log at all, the secondary latest, min and max values are cleared.
             if (lm1 == null)
+            {
+                _lastMeasure2.Value1 = null;
+                _minMeasure2.Value1 = null;
+                _maxMeasure2.Value1 = null;
+                OnPropertyChanged("LastMeasure2");
+                OnPropertyChanged("MinMeasure2");
+                OnPropertyChanged("MaxMeasure2");
                 return;
+            }
 
             _lastMeasure2.Value2 = null;
             _lastMeasure2.Value1 = lm1.Value1;
