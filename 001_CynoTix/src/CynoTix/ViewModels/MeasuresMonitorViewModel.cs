@@ -279,9 +279,13 @@ namespace CynoTix.ViewModels
                     return;
                 }
 
-                // A fresh collection per session; the earlier readings are dropped, though the
-                // minimum and maximum are not reset here.
+                // A fresh collection per session; the earlier readings are dropped, and the
+                // minimum and maximum are reset here.
                 MeasureData = new ObservableCollection<MeasuresLog>();
+                MeasureMinimum = null;
+                MeasureMaximum = null;
+                Measure2Minimum = null;
+                Measure2Maximum = null;
 
                 if (!await _devicesLog.APDevice.MeasureMonitorStartAsync(_measureConfig.Id))
                 {
@@ -312,6 +316,10 @@ namespace CynoTix.ViewModels
             catch (Exception ex)
             {
                 Globals.ManageException(ex);
+                if (Measuring)
+                {
+                    await StopMonitor();
+                }
                 Measuring = false;
             }
         }
