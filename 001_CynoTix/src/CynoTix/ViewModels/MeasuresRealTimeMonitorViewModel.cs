@@ -145,10 +145,10 @@ namespace CynoTix.ViewModels
 
                 HistoricData = new ObservableCollection<MeasureMonitorData>();
 
-                // Reset to the normal order on each start, but _currentMeasureDataIndex keeps its
-                // old value.
+                // Reset to the normal order on each start, together with _currentMeasureDataIndex.
                 _leftRealTimeData = RealTimeData1;
                 _rightRealTimeData = RealTimeData2;
+                _currentMeasureDataIndex = 1;
 
                 if (!await _devicesLog.APDevice.MeasureMonitorStartAsync(_measureId))
                 {
@@ -270,11 +270,11 @@ namespace CynoTix.ViewModels
         {
             get
             {
-                return new Command(() =>
+                return new Command(async () =>
                 {
-                    // Not awaited, so the timer starts before the device checks finish; it returns
-                    // Measuring, which can still be false at that point.
-                    StartMonitor();
+                    // Awaited, so the timer starts after the device checks finish and Measuring
+                    // is set.
+                    await StartMonitor();
                     StartTimerMeasuring();
                 });
             }
