@@ -61,7 +61,7 @@ namespace CynoTix.ViewModels
             {
                 // Opening the subject list also blocks the UI, and closing it unblocks the UI,
                 // with the same value written to both fields.
-                SetProperty(ref _blockUI, value);
+                BlockUI = value;
                 SetProperty(ref _subjectslogsSelecting, value);
             }
         }
@@ -414,11 +414,10 @@ namespace CynoTix.ViewModels
 
             await InitRangeValues();
 
-            await LoadLastMeasures();
-
-            // StepWalk must be loaded before LoadLastMeasures computes distance. Here it is read
-            // after that, so the first load uses the earlier value.
+            // StepWalk must be loaded before LoadLastMeasures computes distance.
             _userStepWalk = Subjectslog.GetBioParam<double>("StepWalk");
+
+            await LoadLastMeasures();
 
             // When steps are enabled but no StepWalk is set, the screen is blocked until the user
             // adds the missing data.
@@ -815,9 +814,14 @@ namespace CynoTix.ViewModels
             Device.StartTimer(TimeSpan.FromSeconds(sec), () => {
                 MeasuringProgress += sec;
                 OnPropertyChanged("MeasuringCountdown");
-                // Returning false ends Device.StartTimer. The timer also ends on its own once no
-                // device reports that it is measuring.
-                return Measuring && CheckMeasuresProgress(); // True = Repeat again, False = Stop
+                // Returning false ends Device.StartTimer. Once no device reports that it is
+                // measuring, the timer stops the session if it is still open, and ends.
+                if (!Measuring)
+                {
+                    if (BlockUI) StopReadingMeasures();
+                    return false;
+                }
+                return CheckMeasuresProgress(); // True = Repeat again, False = Stop
             });
         }
         public async Task<bool> StartReadingMeasures(byte source)
@@ -851,8 +855,8 @@ namespace CynoTix.ViewModels
                 // right away land in a fresh session.
                 _measuringMeasuresCount = new Dictionary<byte, int>();
                 _measuringMeasures = new List<MeasuresLog>();
-                // If the devices fail to start, an alert is shown, but the timer still runs and
-                // stops the session at the countdown.
+                // If the devices fail to start, an alert is shown, and the timer stops the
+                // session on its first tick.
                 if (!await Globals.Ble.MeasureStartAsync())
                 {
                     UserDialogs.Instance.Alert("Impossibile avviare la misurazione: " + Globals.Ble.GetBusyMessage(true));
