@@ -68,8 +68,8 @@ namespace CynoTix.ViewModels
             {
                 try
                 {
-                    // A file that holds invalid JSON does not reach the catch below, because the
-                    // parse step swallows its own errors and still returns normally.
+                    // A file that holds invalid JSON reaches the catch below, because the parse
+                    // step rethrows its errors after clearing the list.
                     string jsonContent = System.IO.File.ReadAllText(isoAnamnesiJsonPath);
                     ParseMedicalPassportList(jsonContent);
                     return true;
@@ -122,6 +122,7 @@ namespace CynoTix.ViewModels
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -159,16 +160,17 @@ namespace CynoTix.ViewModels
             }
             // apro o creo il nuovo file di configurazione
             string jsonPath = DirectoryHelper.CreatePublicDirectory("config") + "/medicalpassport.json";
-            if (File.Exists(jsonPath))
-            {
-                // The old file is deleted before the write is attempted, so if the write fails no
-                // saved passport remains and the next load uses the default list.
-                File.Delete(jsonPath);
-            }
             try
             {
                 string localConfigJson = JArray.FromObject(medicalPassportList).ToString();
-                File.WriteAllText(jsonPath, localConfigJson);
+                string tempPath = jsonPath + ".tmp";
+                File.WriteAllText(tempPath, localConfigJson);
+                if (File.Exists(jsonPath))
+                {
+                    // The old file is deleted only after the new content has been written.
+                    File.Delete(jsonPath);
+                }
+                File.Move(tempPath, jsonPath);
             }
             catch (Exception ex)
             {
