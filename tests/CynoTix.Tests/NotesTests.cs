@@ -96,18 +96,32 @@ namespace CynoTix.Tests
             Assert.Empty(CloudNotes);
         }
 
-        [Fact]
-        public void ACloudNoteIsListedWithItsDateAndStaysUnlessTheUserConfirmsDeletingIt()
-        {
+        void AddCloudNote() =>
             Cloud.Store.List("notes").Add(new JObject
             {
                 { "Documentslogid", Guid.NewGuid() }, { "Progressive", 1 }, { "Subjectslogid", DemoId }, { "Ontologiesid", 1711 },
                 { "Notes1", "Visita" }, { "Notes2", "Portare referti" }, { "Objectslogpayload", new JObject { { "StartDate", new DateTime(2026, 3, 5, 9, 30, 0, DateTimeKind.Utc) } } },
             });
+
+        [Fact]
+        public void ACloudNoteIsListedWithItsDateAndStaysUnlessTheUserConfirmsDeletingIt()
+        {
+            AddCloudNote();
             Assert.Contains("   Thursday, 05 March 2026 09:30:00\n   Visita\n", OpenNotes());
             TapInList("<icon f2ed>");
             Assert.Contains("   Visita\n", Do("Cancel"));
             Assert.Single(CloudNotes);
+        }
+
+        [Fact]
+        public void AnEditLeftWithAnnullaLeavesTheNoteAsItWas()
+        {
+            AddCloudNote();
+            OpenNotes();
+            TapInList("<icon f044>");
+            Type("Titolo", "Visita spostata");
+            Tap("(button) Annulla");
+            Assert.Contains("(entry) Titolo: \"Visita\"", TapInList("<icon f044>"));
         }
 
         [Fact]

@@ -19,6 +19,9 @@ namespace CynoTix.ViewModels
     {
         private bool _noteEditing = false;
         private NotesLog _tempNote = null;
+        private NotesLog _editedNote = null;
+        private string _editedNotes1 = null;
+        private string _editedNotes2 = null;
         private Subjectslog _subjectslog;
         private ObservableCollection<NotesLog> _notesList;
         public string _titoloError = null;
@@ -65,7 +68,15 @@ namespace CynoTix.ViewModels
 
         public ICommand NewNoteCommand => new Command(() => { NewNote(); });
 
-        public ICommand UndoEditCommand => new Command(() => { TempNote = null; });
+        public ICommand UndoEditCommand => new Command(() => { RestoreEditedNote(); TempNote = null; });
+
+        private void RestoreEditedNote()
+        {
+            if (_editedNote == null || _editedNote != TempNote) return;
+            _editedNote.Notes1 = _editedNotes1;
+            _editedNote.Notes2 = _editedNotes2;
+            _editedNote = null;
+        }
 
         /// <summary>
         /// ShowLoading is shown before the save starts; every path of SaveNote must call
@@ -164,6 +175,9 @@ namespace CynoTix.ViewModels
 
         internal void EditNote(NotesLog tappedNote)
         {
+            _editedNote = tappedNote;
+            _editedNotes1 = tappedNote.Notes1;
+            _editedNotes2 = tappedNote.Notes2;
             TempNote = tappedNote;
         }
 
