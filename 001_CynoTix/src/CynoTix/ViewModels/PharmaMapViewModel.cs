@@ -246,7 +246,16 @@ namespace CynoTix.ViewModels
         {
             // The last reading of measure type 104, newest first, supplies Value1 as latitude and
             // Value2 as longitude.
-            MeasuresLog lastGpsMeasure = await MeasuresLog.GetLast((await Subjectslog.FindLoggedUser()).Id2, null, 104, null, "DESC");
+            MeasuresLog lastGpsMeasure;
+            try
+            {
+                lastGpsMeasure = await MeasuresLog.GetLast((await Subjectslog.FindLoggedUser()).Id2, null, 104, null, "DESC");
+            }
+            catch (Exception)
+            {
+                LocationError(failMessage);
+                return;
+            }
             if (lastGpsMeasure != null)
             {
                 Location = new Location(lastGpsMeasure.Value1, lastGpsMeasure.Value2);
