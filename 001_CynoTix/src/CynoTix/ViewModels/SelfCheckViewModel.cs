@@ -45,7 +45,7 @@ namespace CynoTix.ViewModels
             set
             {
                 // Changing the selecting state also writes the same value into the UI-block flag.
-                this.SetProperty(ref this._blockUI, value);
+                this.BlockUI = value;
                 this.SetProperty(ref this._subjectslogsSelecting, value);
             }
         }
