@@ -42,9 +42,8 @@ namespace CynoTix.ViewModels
         {
             get => _subjectslogsSelecting;
             set {
-                // Writes the BlockUI backing field directly, so the UI is blocked exactly while a
-                // person is being chosen, but no change notification is raised for BlockUI itself.
-                SetProperty(ref _blockUI, value);
+                // Sets BlockUI too, so the UI is blocked exactly while a person is being chosen.
+                BlockUI = value;
                 this.SetProperty(ref _subjectslogsSelecting, value);
             }
         }
@@ -128,7 +127,8 @@ namespace CynoTix.ViewModels
             catch (Exception ex)
             {
                 // Any failure along the way lands here, and the loading indicator shown before it
-                // is not hidden on this path.
+                // is hidden on this path too.
+                UserDialogs.Instance.HideLoading();
                 await UserDialogs.Instance.AlertAsync(Languages.device_deletion_error_check_that_the_device_is_not_measuring_or_synchronizing);
             }
         }
@@ -232,7 +232,11 @@ namespace CynoTix.ViewModels
                     await UserDialogs.Instance.AlertAsync(Languages.proximity_enable_error_check_that_the_device_is_not_measuring_or_synchronizing);
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                UserDialogs.Instance.HideLoading();
+                await UserDialogs.Instance.AlertAsync(Languages.error_during_operation_check_that_the_device_is_not_measuring_or_synchronizing);
+            }
         }
 
         private async Task AssociateUser()
@@ -342,9 +346,8 @@ namespace CynoTix.ViewModels
             get => _dfuUpdating;
             set
             {
-                // Writes the BlockUI backing field, so the UI stays blocked for as long as the
-                // update is running.
-                SetProperty(ref _blockUI, value);
+                // Sets BlockUI too, so the UI stays blocked for as long as the update is running.
+                BlockUI = value;
                 this.SetProperty(ref _dfuUpdating, value);
             }
         }
@@ -400,6 +403,7 @@ namespace CynoTix.ViewModels
                 // Communicating is reset on every failure, including the checks that run before it
                 // was ever set.
                 Globals.Ble.DevicesLogMap[deviceSelected.Id].APDevice.Communicating = false;
+                DfuUpdating = false;
                 Globals.ManageException(ex);
                 return ex.Message;
             }
