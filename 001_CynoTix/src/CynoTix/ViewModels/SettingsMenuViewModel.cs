@@ -51,6 +51,7 @@ namespace CynoTix.ViewModels
             menuItems.Add("logout");
 
             this.MenuItems = new ObservableCollection<string>(menuItems);
+            this.OnPropertyChanged("MenuItems");
         }
         public void Navigate(string dest)
         {
