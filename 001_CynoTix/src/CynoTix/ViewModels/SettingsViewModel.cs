@@ -37,7 +37,8 @@ namespace CynoTix.ViewModels
         public override void OnAppearing()
         {
             base.OnAppearing();
-            // Items are appended on every appearance, and the collection is never cleared.
+            // The collection is cleared and rebuilt on every appearance.
+            ContractInfoItems.Clear();
             LoadInfoItems();
         }
         private async Task LoadInfoItems()
