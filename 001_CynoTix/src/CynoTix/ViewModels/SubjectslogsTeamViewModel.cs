@@ -216,8 +216,8 @@ namespace CynoTix.ViewModels
             var subjectslogs = await loggeduser.GetByDoctorWithMeasures();
             if (subjectslogs == null || subjectslogs.Count == 0)
             {
-                // An empty or failed result returns without clearing StatusText, so the progress
-                // timer keeps cycling.
+                // An empty or failed result clears StatusText so the progress timer stops.
+                StatusText = "";
                 return;
             }
             _subjectlogsWithLastMeasuresMap = subjectslogs.OrderBy(sl => sl.Subjectslog.FullName).ToDictionary(sl => sl.Subjectslog.Id);
