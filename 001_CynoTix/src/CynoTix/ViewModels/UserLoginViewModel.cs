@@ -195,12 +195,11 @@ namespace CynoTix.ViewModels
                 UserDialogs.Instance.HideLoading();
                 // Must come before the download so DisclaimerVisibile is already set when the
                 // download's own LoginEnd call checks it.
+                MeasuresDownloading = true;
                 ShowDisclaimer("login");
                 await DownloadSubjectsLogData();
-                // LoginEnd is called here and also at the end of DownloadSubjectsLogData. Each
-                // call raises LoginSuccess if no disclaimer is showing, so the signal can fire
-                // more than once.
-                LoginEnd();
+                // LoginEnd is called at the end of DownloadSubjectsLogData, which raises
+                // LoginSuccess if no disclaimer is showing.
             }
             catch (Exception e)
             {
