@@ -20,6 +20,7 @@ namespace CynoTix.ViewModels
         string _context;
         Dictionary<string, PrivacyItem> _privacyItems;
         string _imageLogo;
+        bool _privacyLoadFailed;
         public Subjectslog Subjectslog { get; internal set; }
         public string Action
         {
@@ -57,11 +58,24 @@ namespace CynoTix.ViewModels
             }
         }
 
-        public override void OnAppearing()
+        public override async void OnAppearing()
         {
-            // Not awaited, so the spinner may be hidden before the items load. PrivacyItems is
-            // filled in later through a change notification.
-            LoadPrivacyItems();
+            // Awaited, so the spinner is hidden after the items load. PrivacyItems is
+            // filled in through a change notification.
+            _privacyLoadFailed = false;
+            try
+            {
+                await LoadPrivacyItems();
+            }
+            catch (Exception e)
+            {
+                _privacyLoadFailed = true;
+                UserDialogs.Instance.HideLoading();
+                await UserDialogs.Instance.AlertAsync(
+                    e.Message,
+                    assets.resources.Languages.attention,
+                    "OK");
+            }
             UserDialogs.Instance.HideLoading();
         }
         async Task LoadPrivacyItems()
@@ -77,6 +91,14 @@ namespace CynoTix.ViewModels
         public async Task<bool> SavePrivacyItems()
         {
             bool result = false;
+            if (_privacyLoadFailed)
+            {
+                await UserDialogs.Instance.AlertAsync(
+                    assets.resources.Languages.unable_to_save_privacy,
+                    assets.resources.Languages.attention,
+                    "OK");
+                return false;
+            }
             if (PrivacyItems == null || PrivacyItems.Count == 0)
             {
                 // With nothing to save, the method still counts as success and navigates on.
