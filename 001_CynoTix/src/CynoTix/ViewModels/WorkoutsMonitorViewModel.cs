@@ -17,6 +17,7 @@ namespace CynoTix.ViewModels
         public byte WorkoutId { get; set; }
 
         private DateTime _workoutStartTime;
+        private bool _timerStarted;
         private double _progress;
         public double Progress
         {
@@ -58,8 +59,12 @@ namespace CynoTix.ViewModels
         {
             _workoutStartTime = DateTime.Now;
 
-            // This timer never stops itself. Each OnAppearing starts one more timer.
-            Device.StartTimer(TimeSpan.FromSeconds(1), OnTimerTick);
+            // This timer never stops itself. Only the first OnAppearing starts it.
+            if (!_timerStarted)
+            {
+                _timerStarted = true;
+                Device.StartTimer(TimeSpan.FromSeconds(1), OnTimerTick);
+            }
         }
 
 
