@@ -147,6 +147,9 @@ namespace CynoTix.Views
 
             CoursesLogInfo coursesLogInfo = (args.appointment as ScheduleAppointment).BindingContext as CoursesLogInfo;
 
+            if (coursesLogInfo == null)
+                return;
+
             // The stored colour has no leading '#', so one is added before parsing.
             Color sitesLogColor = Color.FromHex($"#{coursesLogInfo.CoursesLog.SitesLogColor}");
 
