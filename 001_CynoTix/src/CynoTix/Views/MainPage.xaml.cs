@@ -250,6 +250,10 @@ namespace CynoTix.Views
                     {
                         await Navigation.PushAsync((Page)Activator.CreateInstance(pageType));
                     }
+                    else
+                    {
+                        Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+                    }
                 }
                 else if (service.Action.Equals("link"))
                 {
