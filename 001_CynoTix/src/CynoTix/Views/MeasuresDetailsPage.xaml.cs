@@ -549,9 +549,9 @@ namespace CynoTix.Views
             var yAxis = sfChart.SecondaryAxis as NumericalAxis;
             // The maximum is rounded up to a power of ten. Example: a maximum of 2400 gives log10
             // ≈ 3.38, ceiling 4, so the round value is 10000. Since 2400 < 3300, it is halved to
-            // 5000, which leaves 1000 per gridline. A maximum of 0 or less makes Log10 non-finite,
-            // and the axis limits follow from that.
-            var log10 = (int)Math.Ceiling(Math.Log10(dataSource.MaxValue));
+            // 5000, which leaves 1000 per gridline. A maximum of 0 or less is treated as 1 for the
+            // logarithm, so the axis keeps a non-zero span.
+            var log10 = (int)Math.Ceiling(Math.Log10(dataSource.MaxValue > 0 ? dataSource.MaxValue : 1));
             var roundValue = Math.Pow(10, log10);
 
             // Halving when the data fills less than a third of the power of ten keeps the bars
