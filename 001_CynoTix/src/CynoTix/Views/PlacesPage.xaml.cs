@@ -15,6 +15,7 @@ namespace CynoTix.Views
     public partial class PlacesPage : ContentPage
     {
         private StackLayout _currentSelectedViewCell;
+        private Circle _positionCircle;
 
         public PlacesPage()
         {
@@ -49,12 +50,19 @@ namespace CynoTix.Views
                 StrokeWidth = 10,
                 FillColor = Color.FromHex("#882980b9")
             };
-            // The circle is added on every Location change and never removed here, so each update
-            // leaves another 1000 m ring on the map.
+            // The circle is replaced on every Location change, so only one 1000 m ring stays on the map.
+            if (_positionCircle != null)
+                map.MapElements.Remove(_positionCircle);
             map.MapElements.Add(circle);
+            _positionCircle = circle;
 
             // Reusing the current visible span keeps the user's zoom level and only recentres the
             // map on the position.
+            if (map.VisibleRegion == null)
+            {
+                map.MoveToRegion(MapSpan.FromCenterAndRadius(position, circle.Radius));
+                return;
+            }
             var dLat = map.VisibleRegion.LatitudeDegrees;
             var dLong = map.VisibleRegion.LongitudeDegrees;
             
