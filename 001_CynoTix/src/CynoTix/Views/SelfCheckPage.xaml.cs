@@ -19,7 +19,7 @@ namespace CynoTix.Views
         public SelfCheckPage()
         {
             InitializeComponent();
-            // Stays on until the NavigateBack path turns it off.
+            // Stays on while the page is shown.
             DeviceDisplay.KeepScreenOn = true;
         }
 
@@ -29,9 +29,16 @@ namespace CynoTix.Views
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            DeviceDisplay.KeepScreenOn = true;
             // Clears any loading overlay left by the page that opened this one.
             Acr.UserDialogs.UserDialogs.Instance.HideLoading();
             (BindingContext as SelfCheckViewModel).OnAppearingAsync();
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            DeviceDisplay.KeepScreenOn = false;
         }
 
         #region "Video Call"
@@ -52,7 +59,7 @@ namespace CynoTix.Views
             {
                 case "NavigateBack":
                     // Stop the measurement before popping, so nothing keeps running after the page
-                    // is gone; screen wake-lock is released only on this path.
+                    // is gone; screen wake-lock is also released whenever the page disappears.
                     await vm.StopMeasure();
                     DeviceDisplay.KeepScreenOn = false;
                     await this.Navigation.PopAsync();
