@@ -12,7 +12,7 @@ namespace CynoTix.Views
     {
         /// <summary>
         /// Builds one icon button per workout type at construction; the "WorkoutsList" notification
-        /// rebuilds them into the same container without removing earlier ones.
+        /// clears the container and rebuilds them.
         /// </summary>
         public WorkoutsLauncherPage()
         {
@@ -104,6 +104,7 @@ namespace CynoTix.Views
         {
             if (e.PropertyName.Equals("WorkoutsList"))
             {
+                WorkoutsCmdsContainer.Children.Clear();
                 CreateWorkoutsButtons();
             }
             else if (e.PropertyName.Equals("NavigateBack"))
