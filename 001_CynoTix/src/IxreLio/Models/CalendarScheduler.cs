@@ -228,7 +228,7 @@ namespace IxreLio.Models
             string url = Globals.ApiUrl +
                 $"Courseslog/Subscribe/{Documentslogid}/{DocumentslogProgressive}?" +
                 $"&startDate={DisplayStartDate.ToString("yyyy-MM-dd\\THH:mm:ss")}" +
-                $"&stopDate={DisplayStartDate.ToString("yyyy-MM-dd\\THH:mm:ss")}" +
+                $"&stopDate={DisplayStopDate.ToString("yyyy-MM-dd\\THH:mm:ss")}" +
                 $"&subjectslogid={subjectlogId}";
 
             try
