@@ -20,6 +20,7 @@ namespace CynoTix.Views
         /// </summary>
         bool isPinClicked;
         StackLayout _currentSelectedViewCell;
+        Circle _positionCircle;
         public PharmaMapPage()
         {
             InitializeComponent();
@@ -61,7 +62,11 @@ namespace CynoTix.Views
                 circle.StrokeColor = Color.FromHex("#883498db");
                 circle.StrokeWidth = 10;
                 circle.FillColor = Color.FromHex("#882980b9");
+                // The circle is replaced on every Location change, so only one marker stays on the map.
+                if (_positionCircle != null)
+                    map.MapElements.Remove(_positionCircle);
                 map.MapElements.Add(circle);
+                _positionCircle = circle;
 
                 // Recentres on the user while keeping the current zoom, by reusing the visible
                 // region's latitude and longitude degrees.
