@@ -1,4 +1,4 @@
-// Stand-in for the app's backend REST API (notes/api.md §2): the endpoints under /api/ that the
+// Stand-in for the app's backend REST API: the endpoints under /api/ that the
 // app calls. Transport as CloudController expects it: `string` endpoints answer raw text, `bool`
 // endpoints JSON true/false, objects the JSON the app posted (PascalCase, enums as integers), 404
 // for "nothing" (the client's default(T)).
@@ -721,7 +721,7 @@ namespace CynoTix.Server
                 return Ok();
             });
 
-            // MeasuresLog (class missing in the app, see api.md §6): same shape as WorkoutsLogs/Multiple.
+            // MeasuresLog (class missing in the app): same shape as WorkoutsLogs/Multiple.
             api.MapGet("/MeasuresLog/Multiple", (HttpContext c) =>
                 Json(Array(s.Where("measuresLogs", m => Same(m["SubjectslogId2"], Q(c, "subjectsLogId2")))
                     .Where(m => QDate(c, "lastSync") == null || (Store.Date(m["Updatedate"]) ?? Store.Date(m["TimeStampId"])) > QDate(c, "lastSync")))));
