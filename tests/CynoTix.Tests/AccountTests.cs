@@ -8,7 +8,7 @@ using Xunit;
 
 namespace CynoTix.Tests
 {
-    /// <summary>Account jobs (issue 6): register with a contract code, sign in, recover access.</summary>
+    /// <summary>Account jobs: register with a contract code, sign in, recover access.</summary>
     public class AccountTests : PhoneTest
     {
         const string Demo = "demo@cynotix.test";

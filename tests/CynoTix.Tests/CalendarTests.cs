@@ -7,7 +7,7 @@ using Xunit;
 namespace CynoTix.Tests
 {
     /// <summary>
-    /// Calendar, courses and lessons (jobs 31, 33, 34) as the demo user, from the home page's tiles.
+    /// Calendar, courses and lessons as the demo user, from the home page's tiles.
     /// The schedule is turned to a day with "date N" and its appointments are held with "hold N".
     /// </summary>
     public class CalendarTests : PhoneTest
@@ -103,7 +103,7 @@ namespace CynoTix.Tests
         }
 
         /// <summary>
-        /// Job 32: the operator holds a time cell; OK with no client shows the error; the patient searched
+        /// The operator holds a time cell; OK with no client shows the error; the patient searched
         /// and picked from the suggestions, then their package, OK books the lesson on both calendars.
         /// </summary>
         [Fact]

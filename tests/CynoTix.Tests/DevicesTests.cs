@@ -17,7 +17,7 @@ using Xunit;
 
 namespace CynoTix.Tests
 {
-    /// <summary>Devices (jobs 9, 12, 13, 15, 19, 27) with the simulated S7 band of stubs/Host/peripherals-s7.json, and the rules they rest on.</summary>
+    /// <summary>Devices with the simulated S7 band of stubs/Host/peripherals-s7.json, and the rules they rest on.</summary>
     public class DevicesTests : PhoneTest
     {
         const string BandId = "00000000-0000-0000-0000-c1a2b3c4d5e6";
@@ -78,7 +78,7 @@ namespace CynoTix.Tests
             .Where(a => (string)a["DeviceLogId"] == BandId).Select(a => (int)a["DevicesActionsId"]).ToArray();
 
         [Fact]
-        public void Job12_PairingInTheWizardAssignsAndInitialisesTheBandThenOpensHome()
+        public void PairingInTheWizardAssignsAndInitialisesTheBandThenOpensHome()
         {
             PairInWizard();
             WaitFor("== MainPage");
@@ -89,7 +89,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job13_ABandPairedFromSettingsIsListedThereAndDeleted()
+        public void ABandPairedFromSettingsIsListedThereAndDeleted()
         {
             SignInToHome();
             Assert.DoesNotContain("-- loading", TapTile("DEVICE"));
@@ -111,7 +111,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job15_SyncPullsTheBandsLogsIntoTheAppAndPushesThemToTheCloud()
+        public void SyncPullsTheBandsLogsIntoTheAppAndPushesThemToTheCloud()
         {
             PairInWizard();
             WaitFor("== MainPage");
@@ -127,7 +127,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job15_TheSyncStoresNoReadingLaterThanNowSoAManualReadingIsTheTilesLast()
+        public void TheSyncStoresNoReadingLaterThanNowSoAManualReadingIsTheTilesLast()
         {
             PairAndSync();
             Assert.All(Cloud.Store.List("measuresLogs").Where(m => (string)m["DevicesId"] == BandId), m => Assert.True((DateTime)m["TimeStampId"] <= DateTime.UtcNow));
@@ -141,7 +141,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job19_ASpotMeasureShowsTheBandsReadingsOnTheTilesAndStoresThem()
+        public void ASpotMeasureShowsTheBandsReadingsOnTheTilesAndStoresThem()
         {
             PairAndSync();
             TapTile("MEASUREMENTS");
@@ -158,7 +158,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job27_AWorkoutFollowsTheBandsAdvertisementsAndIsSyncedWithItsMeasures()
+        public void AWorkoutFollowsTheBandsAdvertisementsAndIsSyncedWithItsMeasures()
         {
             PairAndSync();
             TapTile("ACTIVITY CALENDAR");
@@ -199,7 +199,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job09_ASecondBloodPressureCalibrationIsStoredOnce()
+        public void ASecondBloodPressureCalibrationIsStoredOnce()
         {
             PairAndSync();
             TapTile("MEASUREMENTS");
@@ -221,7 +221,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job14_AnFBandsSyncStoresItsProximityContactsThatTheTileListsNewestFirst()
+        public void AnFBandsSyncStoresItsProximityContactsThatTheTileListsNewestFirst()
         {
             PairFBandInWizard();
             Tap("<icon f021>");
@@ -234,7 +234,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job15_AnFBandsSyncStoresItsSessionsReadingsWithTheBandTheUserAndTheSession()
+        public void AnFBandsSyncStoresItsSessionsReadingsWithTheBandTheUserAndTheSession()
         {
             PairFBandInWizard();
             Tap("<icon f021>");
@@ -265,7 +265,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job14_ARemovedBandsDriverGetsNoMoreNotificationsAfterANewPairing()
+        public void ARemovedBandsDriverGetsNoMoreNotificationsAfterANewPairing()
         {
             PairInWizard();
             WaitFor("== MainPage");
@@ -373,7 +373,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job14_TheBenchTestRunsEveryCheckOnTheUnitAndRegistersItsReport()
+        public void TheBenchTestRunsEveryCheckOnTheUnitAndRegistersItsReport()
         {
             LoadPeripherals("peripherals-bench.json");
             SignInToHome();
@@ -392,7 +392,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job14_TheAmbientSensorsPageShowsEachThermoBeaconsReadings()
+        public void TheAmbientSensorsPageShowsEachThermoBeaconsReadings()
         {
             LoadPeripherals("peripherals-ambient.json");
             SignInToHome();
@@ -428,7 +428,7 @@ namespace CynoTix.Tests
             Assert.Contains("== DevicesSearchPage", screen);
         }
 
-        /// <summary>Job 11: with a band paired, a scheduled measurement's time set on its time picker is kept when the page is left.</summary>
+        /// <summary>With a band paired, a scheduled measurement's time set on its time picker is kept when the page is left.</summary>
         [Fact]
         public void AScheduledMeasurementsTimeIsKeptOnBack()
         {

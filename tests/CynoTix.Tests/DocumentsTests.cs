@@ -13,7 +13,7 @@ using Xunit;
 namespace CynoTix.Tests
 {
     /// <summary>
-    /// Personal documents, sports affiliations and entering a site by its QR (jobs 36, 37, 44) as the demo
+    /// Personal documents, sports affiliations and entering a site by its QR as the demo
     /// user, from the home page's tiles. The camera, file picker and scanner stand-ins read CYNOTIX_PHOTO,
     /// CYNOTIX_PICK_FILE and CYNOTIX_SCAN.
     /// </summary>
@@ -36,7 +36,7 @@ namespace CynoTix.Tests
         }
 
         /// <summary>
-        /// Job 38: the operator asks for the signature of the demo user's contract: the phone shows each text to
+        /// The operator asks for the signature of the demo user's contract: the phone shows each text to
         /// sign, Conferma on an empty pad sends nothing, a stroke drawn on the pad signs it, the cloud keeps the
         /// signatures and serves the report.
         /// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace CynoTix.Tests
 {
-    /// <summary>The home page and the logout (issue 6, jobs 6 and 7), as the demo user of contract DEMO2026.</summary>
+    /// <summary>The home page and the logout, as the demo user of contract DEMO2026.</summary>
     public class HomeTests : PhoneTest
     {
         const string DemoId = "RSSMRA80A01H501U";

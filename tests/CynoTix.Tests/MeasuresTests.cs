@@ -11,7 +11,7 @@ using Xunit;
 
 namespace CynoTix.Tests
 {
-    /// <summary>Measures (jobs 18, 20, 21, 23) as the demo user of contract DEMO2026, and the rules they rest on.</summary>
+    /// <summary>Measures as the demo user of contract DEMO2026, and the rules they rest on.</summary>
     public class MeasuresTests : PhoneTest
     {
         internal const string DemoId2 = "6f1c2a34-5b6d-4e7f-8a9b-0c1d2e3f4a5b";
@@ -49,7 +49,7 @@ namespace CynoTix.Tests
             string.Join("\n", screen.Split('\n').SkipWhile(l => l.Trim() != title).Skip(1).TakeWhile(l => !l.Contains("(tap)")).Select(l => System.Text.RegularExpressions.Regex.Replace(l.Trim(), @"^\[\d+\] \(button\) ", "")));
 
         [Fact]
-        public void Job18_TodaysMeasuresShowLastMinMaxAndOverRangeOfTheContractMeasuresOnly()
+        public void TodaysMeasuresShowLastMinMaxAndOverRangeOfTheContractMeasuresOnly()
         {
             DateTime today = DateTime.Now.Date.AddMinutes(1);
             CloudMeasure(4, today, 70);
@@ -72,7 +72,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job20_AManualMeasureIsStoredSyncedAndShownOnItsTile()
+        public void AManualMeasureIsStoredSyncedAndShownOnItsTile()
         {
             OpenMeasures();
             Tap("(button) +");
@@ -97,7 +97,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job21_TheDaysHeartRateChartShowsTheManualReadings()
+        public void TheDaysHeartRateChartShowsTheManualReadings()
         {
             OpenMeasures();
             while (DateTime.Now.Minute % 15 == 14 && DateTime.Now.Second >= 40) Do("wait 1"); // all three in one quarter-hour
@@ -116,7 +116,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job18_PickingAnotherLocalUserShowsThatUsersMeasures()
+        public void PickingAnotherLocalUserShowsThatUsersMeasures()
         {
             CloudMeasure(17, DateTime.Now, 97);
             SignInToHome();
@@ -144,7 +144,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job23_TheReportButtonShowsOnlyWithTheEstrattoContoService()
+        public void TheReportButtonShowsOnlyWithTheEstrattoContoService()
         {
             JArray services = (JArray)Cloud.Store.List("contracts")[0]["Config"]["services"];
             services.OfType<JObject>().Single(m => (string)m["Id"] == "estratto_conto").Remove();
@@ -156,7 +156,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job23_TheHealthStatementCountsTheManualReadingsTheAppSendsAgainOnce()
+        public void TheHealthStatementCountsTheManualReadingsTheAppSendsAgainOnce()
         {
             OpenMeasures();
             Tap("(button) +");
@@ -175,7 +175,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job21_TheBloodPressureChartShowsTheSecondRowOfLastMinAndMax()
+        public void TheBloodPressureChartShowsTheSecondRowOfLastMinAndMax()
         {
             DateTime today = DateTime.Now.Date.AddMinutes(1);
             CloudMeasure(5, today, 120, 80);
@@ -191,7 +191,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job21_TheNextMeasureWithoutReadingsShowsNoneOfThePreviousMeasuresValues()
+        public void TheNextMeasureWithoutReadingsShowsNoneOfThePreviousMeasuresValues()
         {
             DateTime today = DateTime.Now.Date.AddMinutes(1);
             CloudMeasure(4, today, 70);
@@ -207,7 +207,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job21_ThePreviousDaysChartHoldsThatDaysValuesWithTheLimitBands()
+        public void ThePreviousDaysChartHoldsThatDaysValuesWithTheLimitBands()
         {
             DateTime yesterday = DateTime.Now.Date.AddDays(-1);
             CloudMeasure(4, yesterday.AddHours(10), 80);

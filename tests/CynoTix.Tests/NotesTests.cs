@@ -7,7 +7,7 @@ using Xunit;
 
 namespace CynoTix.Tests
 {
-    /// <summary>Notes, news and the company survey (jobs 48, 47, 49) from the demo user's home page.</summary>
+    /// <summary>Notes, news and the company survey from the demo user's home page.</summary>
     public class NotesTests : PhoneTest
     {
         const string DemoId = "RSSMRA80A01H501U";

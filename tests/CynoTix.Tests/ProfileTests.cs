@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CynoTix.Tests
 {
-    /// <summary>Profile jobs (issue 6): privacy consents, complete the profile with the SMS check, delete the account.</summary>
+    /// <summary>Profile jobs: privacy consents, complete the profile with the SMS check, delete the account.</summary>
     public class ProfileTests : PhoneTest
     {
         const string Demo = "RSSMRA80A01H501U";

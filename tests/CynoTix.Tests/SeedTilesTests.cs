@@ -11,7 +11,7 @@ namespace CynoTix.Tests
 {
     /// <summary>
     /// The seed's tiles for pages only a tile opens, pictures from an address and the app's plain-http
-    /// addresses outside the cloud (issue 9), as the demo user of contract DEMO2026.
+    /// addresses outside the cloud, as the demo user of contract DEMO2026.
     /// </summary>
     public class SeedTilesTests : PhoneTest
     {

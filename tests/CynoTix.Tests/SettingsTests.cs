@@ -13,8 +13,8 @@ using Xunit;
 namespace CynoTix.Tests
 {
     /// <summary>
-    /// Family users and the biometric profile (jobs 7 and 8), the contract page (job 39), the app settings and the
-    /// developer tools (job 50), from the SETTINGS tile of the demo user of contract DEMO2026.
+    /// Family users and the biometric profile, the contract page, the app settings and the
+    /// developer tools, from the SETTINGS tile of the demo user of contract DEMO2026.
     /// </summary>
     public class SettingsTests : PhoneTest
     {
@@ -66,7 +66,7 @@ namespace CynoTix.Tests
         JObject CloudSubject(string id) => Cloud.Store.Subject(id);
 
         [Fact]
-        public void Job7_UsersListsThePhonesUsersAddsALinkedPersonAndOpensTheirMenu()
+        public void UsersListsThePhonesUsersAddsALinkedPersonAndOpensTheirMenu()
         {
             string screen = OpenSettings("Users");
             Assert.Contains("== UsersPage", screen);
@@ -116,7 +116,7 @@ namespace CynoTix.Tests
 
         /// <summary>Saved on the header's back, the class "Normale" when none was picked.</summary>
         [Fact]
-        public void Job8_TheBiometricProfileIsSavedOnThePhoneAndTheCloudOnBack()
+        public void TheBiometricProfileIsSavedOnThePhoneAndTheCloudOnBack()
         {
             OpenSettings("Users", "ROSSI MARIO");
             string screen = TapItem("Biometric data");
@@ -156,7 +156,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job39_TheContractPageShowsTheContractsExpiryAndEachServiceAndMeasure()
+        public void TheContractPageShowsTheContractsExpiryAndEachServiceAndMeasure()
         {
             string screen = OpenSettings("Application", "Contract information");
 
@@ -170,7 +170,7 @@ namespace CynoTix.Tests
 
         /// <summary>The language is stored and the app rebuilt; the page shows it again without rebuilding; the info page.</summary>
         [Fact]
-        public void Job50_TheLanguageIsStoredAndTheAppRebuiltAndTheInfoPageShowsVersionAndCertification()
+        public void TheLanguageIsStoredAndTheAppRebuiltAndTheInfoPageShowsVersionAndCertification()
         {
             string screen = OpenSettings("Application", "Application setting");
             Assert.Contains("== SettingsAppSettingsPage", screen);
@@ -297,7 +297,7 @@ namespace CynoTix.Tests
             Assert.DoesNotContain(rows, m => m.Value1 == 1000);
         }
 
-        /// <summary>Job 10: a workout's alarm thresholds, set on its range sliders, are kept on back and sent to the cloud.</summary>
+        /// <summary>A workout's alarm thresholds, set on its range sliders, are kept on back and sent to the cloud.</summary>
         [Fact]
         public void AWorkoutsThresholdsSetOnItsRangeSlidersAreSavedOnBack()
         {

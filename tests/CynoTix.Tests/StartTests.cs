@@ -2,7 +2,7 @@ using Xunit;
 
 namespace CynoTix.Tests
 {
-    /// <summary>The start (issue 5): App on the phone stand-in, with no cloud reachable.</summary>
+    /// <summary>The start: App on the phone stand-in, with no cloud reachable.</summary>
     public class StartTests : PhoneTest
     {
         public StartTests() : base(withCloud: false) { }

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace CynoTix.Tests
 {
-    /// <summary>Team, video calls and medical passport (jobs 28, 29, 43) and the rules they rest on.</summary>
+    /// <summary>Team, video calls and medical passport and the rules they rest on.</summary>
     public class TeamTests : PhoneTest
     {
         const string Demo = "RSSMRA80A01H501U", Doctor = "VRDLRA75B41F205Y";
@@ -26,7 +26,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job28_TheDoctorSeesTheirPatientsLastMeasuresAndOnlineStateAndOpensAPatientsMeasures()
+        public void TheDoctorSeesTheirPatientsLastMeasuresAndOnlineStateAndOpensAPatientsMeasures()
         {
             Cloud.Store.List("measuresLogs").Add(new JObject
             {
@@ -49,7 +49,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job28_HoldingAPatientOpensTheMenuWhoseVideoCallCallsThePatient()
+        public void HoldingAPatientOpensTheMenuWhoseVideoCallCallsThePatient()
         {
             HubConnection patient = Other(Demo, Doctor).GetAwaiter().GetResult();
             SignInToHome("doctor@cynotix.test", "Doctor2026!");
@@ -81,7 +81,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job29_TheUserVideoCallsTheirDoctorAndEndsTheCall()
+        public void TheUserVideoCallsTheirDoctorAndEndsTheCall()
         {
             HubConnection doctor = Other(Doctor).GetAwaiter().GetResult();
             JObject incoming = null;
@@ -173,7 +173,7 @@ namespace CynoTix.Tests
         }
 
         [Fact]
-        public void Job43_MedicalPassportEntriesAreKeptAfterBackAndShownOnReopening()
+        public void MedicalPassportEntriesAreKeptAfterBackAndShownOnReopening()
         {
             SignInToHome();
             string allergies = System.Text.RegularExpressions.Regex.Match(TapTile("MEDICAL PASSPORT"), @"Allergies\n +\[(\d+)\] \(editor\)").Groups[1].Value;
