@@ -190,11 +190,11 @@ namespace BelriTro.Models
 
             if (deviceId.HasValue)
             {
-                return await conn.Table<WorkoutsLog>().Where(x => x.DevicesId == deviceId && x.Source == 0).OrderByDescending(x => x.StartDate).FirstOrDefaultAsync();
+                return await conn.Table<WorkoutsLog>().Where(x => x.DevicesId == deviceId && x.Source == (byte)BelriTro.Models.Source.HistoryRead).OrderByDescending(x => x.StartDate).FirstOrDefaultAsync();
             }
             else
             {
-                return await conn.Table<WorkoutsLog>().Where(x => x.Source == 0).OrderByDescending(x => x.StartDate).FirstOrDefaultAsync();
+                return await conn.Table<WorkoutsLog>().Where(x => x.Source == (byte)BelriTro.Models.Source.HistoryRead).OrderByDescending(x => x.StartDate).FirstOrDefaultAsync();
             }
         }
 
@@ -231,7 +231,7 @@ namespace BelriTro.Models
         {
             SQLiteAsyncConnection conn = await GetConnection();
             // Strictly later start dates only, unlike GetFromStartDate.
-            List<WorkoutsLog> workoutsLogs = await conn.Table<WorkoutsLog>().Where(x => x.Source != 0 && x.StartDate > lastWorkoutsLogTime).ToListAsync();
+            List<WorkoutsLog> workoutsLogs = await conn.Table<WorkoutsLog>().Where(x => x.Source != (byte)BelriTro.Models.Source.HistoryRead && x.StartDate > lastWorkoutsLogTime).ToListAsync();
             List<DateTime> startDateTimesList = new List<DateTime>();
 
             foreach (WorkoutsLog workoutsLog in workoutsLogs)

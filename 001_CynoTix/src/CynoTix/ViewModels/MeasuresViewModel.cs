@@ -793,7 +793,7 @@ namespace CynoTix.ViewModels
             UIReady = false;
             // Source 128 marks a session started remotely. The manual command uses 255. The value
             // is saved with the readings.
-            await StartReadingMeasures(128);
+            await StartReadingMeasures((byte)Source.Remote);
         }
 
         public async Task StopImmediateScheduledMeasure(string sourceUserId)
@@ -1339,7 +1339,7 @@ namespace CynoTix.ViewModels
                             // of real-time readings. It is null when no doctor is set.
                             _currentNotificationUserId = _subjectslog.GetBioParam<string>("Doctor");
                             if (_currentNotificationUserId != null) _currentNotificationUserId = _currentNotificationUserId.Trim();
-                            await StartReadingMeasures(255);
+                            await StartReadingMeasures(DevicesConstants.WORKOUT_USER_FLAG);
                         }
                     }
                 });

@@ -121,7 +121,7 @@ namespace CynoTix.ViewModels
 
                 // Runs after the device record is deleted, using the in-memory object that is
                 // still held.
-                await DevicesLogDevicesActions.AssignDevice(deviceSelected, 3);
+                await DevicesLogDevicesActions.AssignDevice(deviceSelected, DevicesActions.DISABILITAZIONE);
                 RemoveDeviceFromList(deviceSelected.Id);
             }
             catch (Exception ex)

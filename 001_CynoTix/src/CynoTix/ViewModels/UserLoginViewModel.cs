@@ -166,7 +166,7 @@ namespace CynoTix.ViewModels
                 }
                 // The role is set to 0 before the subject is stored locally, so the server's value
                 // is overwritten.
-                loginResult.Subjectslog.AppRole = 0;
+                loginResult.Subjectslog.AppRole = Subjectslog.LOGGED_USER;
                 await loginResult.Subjectslog.Create();
                 await Appsinfolog.Update();
                 // Anonymous subjects skip the privacy download. For everyone else a failed

@@ -160,7 +160,7 @@ namespace CynoTix.ViewModels
                     SubjectslogId2 = _subjectslogId2,
                     WorkoutsId = WorkoutId,
                     StartDate = DateTime.UtcNow,
-                    Source = 255,
+                    Source = BelriTro.Services.Bluetooth.DevicesConstants.WORKOUT_USER_FLAG,
                     MeasuresLogs = new List<MeasuresLog>()                    
                 };
                 _lastMeasureTimestamps = new Dictionary<byte, DateTime>();

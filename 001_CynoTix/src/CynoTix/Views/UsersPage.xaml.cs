@@ -52,7 +52,7 @@ namespace CynoTix.Views
             else if (e.PropertyName.Equals("NewSubjectslog"))
             {
                 // A new linked person starts with AppRole 1.
-                UserConfigPage subjectConfigPage = new UserConfigPage(new Subjectslog { AppRole = 1 }, UserConfigContext.Linked);
+                UserConfigPage subjectConfigPage = new UserConfigPage(new Subjectslog { AppRole = Subjectslog.LINKED_USER }, UserConfigContext.Linked);
                 Navigation.PushAsync(subjectConfigPage);
             }
         }

@@ -300,7 +300,7 @@ namespace BelriTro.Services.Bluetooth
 
                 DevicesLogMap.Add(devicesLog.Id, devicesLog);
                 await devicesLog.Create();
-                await DevicesLogDevicesActions.AssignDevice(devicesLog, 11);
+                await DevicesLogDevicesActions.AssignDevice(devicesLog, DevicesActions.ASSEGNAZIONE);
                 if (!await InitDevice(devicesLog))
                 {
                     SendBleEvent(BleEventType.DeviceError, devicesLog);

@@ -94,8 +94,8 @@ namespace BelriTro.Services.Bluetooth
 
             // Resetting measures also moves the workout sync timestamp back to the same default
             // tick value used as the sync start date elsewhere in this class.
-            Config config = await Config.FindByNameOrDefault("lastSyncWOTimestamp", 636818976000000000L.ToString());
-            config.Value = 636818976000000000L.ToString();
+            Config config = await Config.FindByNameOrDefault("lastSyncWOTimestamp", Globals.FIRST_TICK.ToString());
+            config.Value = Globals.FIRST_TICK.ToString();
             await config.Update();
         }
 
@@ -433,8 +433,8 @@ namespace BelriTro.Services.Bluetooth
 
             // When there is no earlier reading, the default tick date is used as the baseline, so
             // the first new day is taken as a new day with its full value.
-            lastsMeasureDate.Add(1, lastSteps == null ? new DateTime(636818976000000000).Date : lastSteps.TimeStampId.Date);
-            lastsMeasureDate.Add(2, lastCalories == null ? new DateTime(636818976000000000).Date : lastCalories.TimeStampId.Date);
+            lastsMeasureDate.Add(1, lastSteps == null ? new DateTime(Globals.FIRST_TICK).Date : lastSteps.TimeStampId.Date);
+            lastsMeasureDate.Add(2, lastCalories == null ? new DateTime(Globals.FIRST_TICK).Date : lastCalories.TimeStampId.Date);
 
             lastsMeasureValue.Add(1, lastSteps == null ? 0 : lastSteps.Value1);
             lastsMeasureValue.Add(2, lastCalories == null ? 0 : lastCalories.Value1);
@@ -510,7 +510,7 @@ namespace BelriTro.Services.Bluetooth
 
                 // The initial sync always starts from the fixed default date and ignores the saved
                 // last-sync time.
-                DateTime lastSync = new DateTime(636818976000000000);
+                DateTime lastSync = new DateTime(Globals.FIRST_TICK);
 
                 await MeasuresLimits.SyncRemote(null, false);
 

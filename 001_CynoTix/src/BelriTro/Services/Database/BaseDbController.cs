@@ -110,7 +110,7 @@ namespace BelriTro.Services.Database
             // The fallback tick count is a fixed date used when no sync was ever stored, so the
             // first sync fetches everything after it.
             var lastSync = await Globals.AppConfig.GetValue<DateTime>(DbName + "_lastSync");        //app config value for lastsync
-            return lastSync == default(DateTime) ? new DateTime(636818976000000000) : lastSync;
+            return lastSync == default(DateTime) ? new DateTime(Globals.FIRST_TICK) : lastSync;
         }
 
         public async Task SetLastSync()

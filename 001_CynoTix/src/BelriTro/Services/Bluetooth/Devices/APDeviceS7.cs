@@ -1315,7 +1315,7 @@ namespace BelriTro.Services.Bluetooth.Devices
                 DevicesId = Device.Id,
                 SubjectslogId2 = Globals.Ble.DevicesLogMap[Device.Id].CurrentSubjectslogId2,
                 MeasuresLogs = new List<MeasuresLog>(),
-                Source = 0,
+                Source = (byte)BelriTro.Models.Source.HistoryRead,
                 WorkoutsId = 0
             };
         }
