@@ -43,8 +43,7 @@ namespace BelriTro.Helpers
             if (!exists)
                 return null;
 
-            ImageSource source = ImageSource.FromFile(filePath);
-            return source;
+            return ImageSource.FromFile(filePath);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

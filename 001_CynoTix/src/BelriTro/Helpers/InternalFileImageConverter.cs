@@ -30,8 +30,7 @@ namespace BelriTro.Helpers
                 return null;
             }
 
-            ImageSource source = ImageSource.FromFile(filePath);
-            return source;
+            return ImageSource.FromFile(filePath);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

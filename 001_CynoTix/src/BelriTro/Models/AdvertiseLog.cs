@@ -219,10 +219,9 @@ namespace BelriTro.Models
         /// </summary>
         public static async Task<List<AdvertiseLog>> GetAdvertiseLogs()
         {
-            var res = await (await Globals.Db.GetConnection()).QueryAsync<AdvertiseLog>("SELECT * FROM AdvertiseLog " +
+            return await (await Globals.Db.GetConnection()).QueryAsync<AdvertiseLog>("SELECT * FROM AdvertiseLog " +
                    "ORDER BY " +
                         "Timestamp", new object[] { });
-            return res;
         }
 
     }

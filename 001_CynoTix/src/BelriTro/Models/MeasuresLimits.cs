@@ -70,7 +70,7 @@ namespace BelriTro.Models
 
         public static List<MeasuresLimits> GetWorkoutMeasuresSettingsTemplate(Subjectslog subjectslog)
         {
-            var res = new List<MeasuresLimits>() {
+            return new List<MeasuresLimits>() {
                 GetDefaultHRSubjectsLogWorkoutsMeasuresSettings(subjectslog),
                 new MeasuresLimits() { MeasuresId = 10, MaxValue = 130, MinValue = 100 }, //BloodPressure:Systolic
                 new MeasuresLimits() { MeasuresId = 11, MaxValue = 90, MinValue = 60 }, //BloodPressure:Diastolic
@@ -79,7 +79,6 @@ namespace BelriTro.Models
                 new MeasuresLimits() { MeasuresId = 52, MaxValue = 19, MinValue = 9 }, //Breathing
                 new MeasuresLimits() { MeasuresId = 55, MaxValue = 190, MinValue = 140 }, //ECG
                 };
-            return res;
         }
         double GetStepFrequency()
         {

@@ -30,12 +30,10 @@ namespace CynoTix.Models
         {
             var conn = await Globals.Db.GetConnection();
 
-            var list = await conn.Table<OverRangeReset>().
+            return await conn.Table<OverRangeReset>().
                             Where(x => x.MeasuresId == measureId).
                             OrderByDescending(x => x.Timestamp).
                             FirstOrDefaultAsync();
-
-            return list;
         }
     }
 }

@@ -57,8 +57,7 @@ namespace IxreLio.Models
             {
                // Uploads the file at FilePath together with the record serialized as JSON; only
                // HTTP OK counts as success.
-               var result = (await CloudController.UploadFileAsync<HttpStatusCode>(url, FilePath, JObject.FromObject(this).ToString())) == HttpStatusCode.OK;
-                return result;
+               return (await CloudController.UploadFileAsync<HttpStatusCode>(url, FilePath, JObject.FromObject(this).ToString())) == HttpStatusCode.OK;
             }
             catch
             {

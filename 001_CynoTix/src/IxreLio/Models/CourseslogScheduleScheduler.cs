@@ -26,9 +26,7 @@ namespace IxreLio.Models
 
                 try
                 {
-                    var ret = await CloudController.CloudRequest<List<CourseslogScheduleScheduler>>(url, HttpMethod.Get);
-
-                    return ret;
+                    return await CloudController.CloudRequest<List<CourseslogScheduleScheduler>>(url, HttpMethod.Get);
                 }
                 catch
                 {

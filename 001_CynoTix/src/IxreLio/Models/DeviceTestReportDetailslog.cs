@@ -46,9 +46,7 @@ namespace IxreLio.Models
         {
 
             // Get from remote API
-            var ret = await CloudController.CloudRequest<List<DeviceTestReportDetailslog>>(Globals.ApiUrl + "DeviceTestReportlog", HttpMethod.Get);
-
-            return ret;
+            return await CloudController.CloudRequest<List<DeviceTestReportDetailslog>>(Globals.ApiUrl + "DeviceTestReportlog", HttpMethod.Get);
         }
 
 
@@ -60,9 +58,7 @@ namespace IxreLio.Models
             var json = JObject.FromObject(this);
 
             // Get from remote API
-            var ret = await CloudController.CloudRequest<ApiResult>(Globals.ApiUrl + "DeviceTestReportlog/CreateTestReport", HttpMethod.Post, json.ToString());
-
-            return ret;
+            return await CloudController.CloudRequest<ApiResult>(Globals.ApiUrl + "DeviceTestReportlog/CreateTestReport", HttpMethod.Post, json.ToString());
         }
     }
 }

@@ -33,9 +33,7 @@ namespace IxreLio.Models
         public static async Task<DeviceTestReportlog> GetByUserRemote(string subjectslogId, DateTime startDate)
         {
             // The id is appended without URL encoding.
-            var ret = await CloudController.CloudRequest<DeviceTestReportlog>(Globals.ApiUrl + $"DeviceTestReportlog/BySubjectslog?subjectslogid={subjectslogId}", HttpMethod.Get);
-
-            return ret;
+            return await CloudController.CloudRequest<DeviceTestReportlog>(Globals.ApiUrl + $"DeviceTestReportlog/BySubjectslog?subjectslogid={subjectslogId}", HttpMethod.Get);
         }
     }
 }

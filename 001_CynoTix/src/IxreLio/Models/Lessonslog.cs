@@ -33,9 +33,7 @@ namespace IxreLio.Models
             try
             {
 
-                var ret = await CloudController.CloudRequest<List<Lessonslog>>(url, HttpMethod.Get);
-
-                return ret;
+                return await CloudController.CloudRequest<List<Lessonslog>>(url, HttpMethod.Get);
             }
             catch
             {

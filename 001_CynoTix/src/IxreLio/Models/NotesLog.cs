@@ -14,9 +14,7 @@ namespace IxreLio.Models
 
             try
             {
-                var ret = await CloudController.CloudRequest<List<NotesLog>>(Globals.ApiUrl + $"Documentsdetailslog/SubjectsLogAppNotes?subjectslogid={subjectslogId}", HttpMethod.Get);
-
-                return ret;
+                return await CloudController.CloudRequest<List<NotesLog>>(Globals.ApiUrl + $"Documentsdetailslog/SubjectsLogAppNotes?subjectslogid={subjectslogId}", HttpMethod.Get);
             }
             catch (Exception ex)
             {

@@ -27,9 +27,7 @@ namespace IxreLio.Models
 
             try
             {
-                var ret = await BelriTro.Services.Cloud.CloudController.CloudRequest<System.Collections.Generic.List<Siteslog>>(url, System.Net.Http.HttpMethod.Get);
-
-                return ret;
+                return await BelriTro.Services.Cloud.CloudController.CloudRequest<System.Collections.Generic.List<Siteslog>>(url, System.Net.Http.HttpMethod.Get);
             }
             catch
             {
@@ -48,9 +46,7 @@ namespace IxreLio.Models
 
             try
             {
-                var ret = await BelriTro.Services.Cloud.CloudController.CloudRequest<Siteslog>(url, System.Net.Http.HttpMethod.Get);
-
-                return ret;
+                return await BelriTro.Services.Cloud.CloudController.CloudRequest<Siteslog>(url, System.Net.Http.HttpMethod.Get);
             }
             catch
             {

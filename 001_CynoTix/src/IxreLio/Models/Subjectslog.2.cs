@@ -441,8 +441,7 @@ namespace IxreLio.Models
         {
             try
             {
-                var result = await CloudController.CloudRequest<ApiResult<System.Guid>>(Globals.ApiUrl + "Subjectslog/Autologin?subjectslogid=" + this.Id, HttpMethod.Get, null);
-                return result;
+                return await CloudController.CloudRequest<ApiResult<System.Guid>>(Globals.ApiUrl + "Subjectslog/Autologin?subjectslogid=" + this.Id, HttpMethod.Get, null);
 
             }
             catch (Exception ex)
@@ -485,8 +484,7 @@ namespace IxreLio.Models
         {
             try
             {
-                var result = await CloudController.CloudRequest<string>(Globals.ApiUrl + "Subjectslogs/MedicalPassport?id=" + Uri.EscapeDataString(this.Id), HttpMethod.Get, null);
-                return result;
+                return await CloudController.CloudRequest<string>(Globals.ApiUrl + "Subjectslogs/MedicalPassport?id=" + Uri.EscapeDataString(this.Id), HttpMethod.Get, null);
             }
             catch (Exception ex)
             {
@@ -543,14 +541,12 @@ namespace IxreLio.Models
         {
             try
             {
-                var result = await CloudController.CloudRequest<bool>(Globals.ApiUrl + "Subjectslog/ValidateApp", HttpMethod.Post,
+                return await CloudController.CloudRequest<bool>(Globals.ApiUrl + "Subjectslog/ValidateApp", HttpMethod.Post,
                     new JObject
                     {
                         { "subjectslogId", Id },
                         { "token", Token },
                     }.ToString());
-
-                return result;
             }
             catch (Exception ex)
             {
@@ -563,9 +559,7 @@ namespace IxreLio.Models
         {
             try
             {
-                var result = await CloudController.CloudRequest<bool>(Globals.ApiUrl + "Subjectslog/SendNewSMSCode?id=" + this.Id + "&newPhone=" + Uri.EscapeDataString(phone), HttpMethod.Get, null);
-
-                return result;
+                return await CloudController.CloudRequest<bool>(Globals.ApiUrl + "Subjectslog/SendNewSMSCode?id=" + this.Id + "&newPhone=" + Uri.EscapeDataString(phone), HttpMethod.Get, null);
             }
             catch (Exception ex)
             {
@@ -586,17 +580,14 @@ namespace IxreLio.Models
             string url = Globals.ApiUrl + "Subjectslog/LoginWeb";
             JObject jsonPayload = JObject.FromObject(loginModel);
 
-            var result = await CloudController.CloudRequest<SubjectsLogResult>(url, HttpMethod.Post, jsonPayload.ToString());
-
-            return result;
+            return await CloudController.CloudRequest<SubjectsLogResult>(url, HttpMethod.Post, jsonPayload.ToString());
         }
 
         public static async Task<bool> PasswordRecovery(string email)
         {
             try
             {
-                var result = await CloudController.CloudRequest<bool>(Globals.ApiUrl + "Subjectslog/PasswordRecovery?email=" + Uri.EscapeDataString(email), HttpMethod.Get, null);
-                return result;
+                return await CloudController.CloudRequest<bool>(Globals.ApiUrl + "Subjectslog/PasswordRecovery?email=" + Uri.EscapeDataString(email), HttpMethod.Get, null);
             }
             catch (Exception ex)
             {
@@ -609,12 +600,11 @@ namespace IxreLio.Models
         {
             try
             {
-                ApiResult result = await CloudController.CloudRequest<ApiResult>(Globals.ApiUrl + "Subjectslog/NewEmailToken", HttpMethod.Post,
+                return await CloudController.CloudRequest<ApiResult>(Globals.ApiUrl + "Subjectslog/NewEmailToken", HttpMethod.Post,
                     new JObject
                     {
                         { "email", email },
                     }.ToString(Newtonsoft.Json.Formatting.None));
-                return result;
             }
             catch (Exception ex)
             {

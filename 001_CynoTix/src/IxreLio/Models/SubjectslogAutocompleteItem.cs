@@ -24,9 +24,7 @@ namespace IxreLio.Models
 
             try
             {
-                var ret = await CloudController.CloudRequest<List<SubjectslogAutocompleteItem>>(url, HttpMethod.Get);
-
-                return ret;
+                return await CloudController.CloudRequest<List<SubjectslogAutocompleteItem>>(url, HttpMethod.Get);
             }
             catch
             {
@@ -45,9 +43,7 @@ namespace IxreLio.Models
 
             try
             {
-                var ret = await CloudController.CloudRequest<List<SubjectslogAutocompleteItem>>(url, HttpMethod.Get);
-
-                return ret;
+                return await CloudController.CloudRequest<List<SubjectslogAutocompleteItem>>(url, HttpMethod.Get);
             }
             catch
             {
