@@ -15,7 +15,7 @@ namespace BelriTro.Helpers
         {
             string fileName = (string)value;
             // A non-string parameter throws InvalidCastException here instead of being ignored.
-            string defaultResource = parameter == null ? null : (string)parameter;
+            string defaultResource = (string)parameter;
 
             return DirectoryHelper.GetImageFromExternalDirectory(fileName, defaultResource);
         }

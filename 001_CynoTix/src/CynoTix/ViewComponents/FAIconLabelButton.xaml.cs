@@ -194,7 +194,7 @@ namespace CynoTix.ViewComponents
         private static void ButtonCommandParameterPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var control = (FAIconLabelButton)bindable;
-            control.TapGestureRecognizer.CommandParameter = (object)newValue;
+            control.TapGestureRecognizer.CommandParameter = newValue;
         }
 
         private static void IconColorPropertyChanged(BindableObject bindable, object oldValue, object newValue)

@@ -37,8 +37,7 @@ namespace CynoTix.ViewComponents
 
         private void Entry_TextChanged(object sender, TextChangedEventArgs e)
         {
-            var text = e.NewTextValue;
-            SearchSiteslogs(text);
+            SearchSiteslogs(e.NewTextValue);
         }
 
         private void ListView_ItemTapped(object sender, ItemTappedEventArgs e)

@@ -321,7 +321,7 @@ namespace CynoTix.ViewModels
                 WorkoutsLog workoutsLog = new WorkoutsLog
                 {
                     Id = Guid.NewGuid(),
-                    Source = (int)Source.Remote,
+                    Source = (byte)Source.Remote,
                     StartDate = dateTime,
                     WorkoutsId = 11,
                     SubjectslogId2 = Subjectslog.Id2,

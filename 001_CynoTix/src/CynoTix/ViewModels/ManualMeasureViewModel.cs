@@ -174,7 +174,7 @@ namespace CynoTix.ViewModels
 
             // Only measures that have a configured basal range are range-checked and sent over
             // SignalR. Every measure is stored either way.
-            if (_rangeValues.ContainsKey((short)measuresLog.MeasuresId))
+            if (_rangeValues.ContainsKey(measuresLog.MeasuresId))
             {
                 measuresLog.CheckOverRange(_rangeValues);
                 await Globals.SignalR.NotificateMeasureRead(measuresLog, Subjectslog.Id, Subjectslog.GetDoctor(), SignalREventType.MeasureRead);

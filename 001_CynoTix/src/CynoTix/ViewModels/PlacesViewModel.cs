@@ -90,7 +90,7 @@ namespace CynoTix.ViewModels
         {
             // Reads the logged user's last stored measure of type 104. Value1 and Value2 are then
             // used as latitude and longitude, in that order.
-            var lastLocation = await BelriTro.Models.MeasuresLog.GetLast((await IxreLio.Models.Subjectslog.FindLoggedUser()).Id2, null, (byte)104);
+            var lastLocation = await BelriTro.Models.MeasuresLog.GetLast((await IxreLio.Models.Subjectslog.FindLoggedUser()).Id2, null, 104);
             if (lastLocation != null)
             {
                 Location = new Location(lastLocation.Value1, lastLocation.Value2);

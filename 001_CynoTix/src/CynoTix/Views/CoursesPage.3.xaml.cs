@@ -30,13 +30,13 @@ namespace CynoTix.Views
         // "PrimaryTextColor".
         productsLabel.SetDynamicResource(Label.TextColorProperty, "PrimaryTextColor");
         productsLabel.FontSize = 10.0;
-        container.Children.Add((View) productsLabel);
+        container.Children.Add(productsLabel);
 
         Label operatorFullNameLabel = new Label();
         operatorFullNameLabel.SetBinding(Label.TextProperty, "BindingContext.DisplayOperatorFullName");
         operatorFullNameLabel.SetDynamicResource(Label.TextColorProperty, "PrimaryTextColor");
         operatorFullNameLabel.FontSize = 10.0;
-        container.Children.Add((View) operatorFullNameLabel);
+        container.Children.Add(operatorFullNameLabel);
 
         // Spacing 0 keeps the parentheses flush against the count, reading as "(n)".
         StackLayout detailsRow = new StackLayout()
@@ -50,21 +50,21 @@ namespace CynoTix.Views
         openParenthesisLabel.FontSize = 10.0;
         openParenthesisLabel.Text = "(";
         openParenthesisLabel.SetDynamicResource(Label.TextColorProperty, "PrimaryTextColor");
-        detailsRow.Children.Add((View) openParenthesisLabel);
+        detailsRow.Children.Add(openParenthesisLabel);
 
         Label participantCountLabel = new Label();
         participantCountLabel.VerticalOptions = LayoutOptions.Center;
         participantCountLabel.FontSize = 10.0;
         participantCountLabel.SetBinding(Label.TextProperty, "BindingContext.AvailableParticipantCount");
         participantCountLabel.SetDynamicResource(Label.TextColorProperty, "PrimaryTextColor");
-        detailsRow.Children.Add((View) participantCountLabel);
+        detailsRow.Children.Add(participantCountLabel);
 
         Label closeParenthesisLabel = new Label();
         closeParenthesisLabel.VerticalOptions = LayoutOptions.Center;
         closeParenthesisLabel.FontSize = 10.0;
         closeParenthesisLabel.Text = ")";
         closeParenthesisLabel.SetDynamicResource(Label.TextColorProperty, "PrimaryTextColor");
-        detailsRow.Children.Add((View) closeParenthesisLabel);
+        detailsRow.Children.Add(closeParenthesisLabel);
 
         Label operatorNameLabel = new Label();
         operatorNameLabel.VerticalOptions = LayoutOptions.Center;
@@ -75,10 +75,10 @@ namespace CynoTix.Views
         // row itself adds no spacing.
         operatorNameLabel.Margin = new Thickness(5.0, 0.0, 0.0, 0.0);
         operatorNameLabel.HorizontalOptions = LayoutOptions.StartAndExpand;
-        detailsRow.Children.Add((View) operatorNameLabel);
+        detailsRow.Children.Add(operatorNameLabel);
 
-        container.Children.Add((View) detailsRow);
-        return (object) container;
+        container.Children.Add(detailsRow);
+        return container;
       }
     }
   }

@@ -52,7 +52,7 @@ namespace CynoTix.Views
                 // Setting DocumentLog also shows the overlay, since its IsVisible is bound to
                 // DocumentLog being non-null.
                 DocumentsLog documentLog = ((DocumentsViewModel) BindingContext).DocumentLog;
-                ((DocumentViewModel) ((ContentView) FrmDocument).Content.BindingContext).DocumentsLog = documentLog;
+                ((DocumentViewModel) FrmDocument.Content.BindingContext).DocumentsLog = documentLog;
             }
             else if (e.PropertyName.Equals("NavigateClosePopup"))
             {

@@ -53,7 +53,7 @@ namespace CynoTix.Views
             {
                 // A non-null Meal shows the overlay; the panel gets the same meal.
                 Meal meal = ((FoodsViewModel)BindingContext).Meal;
-                ((FoodViewModel)((ContentView)FrmFood).Content.BindingContext).Meal = meal;
+                ((FoodViewModel)FrmFood.Content.BindingContext).Meal = meal;
             }
             else if (e.PropertyName.Equals("NavigateClosePopup"))
             {

@@ -131,7 +131,7 @@ namespace CynoTix.Views
 
             // The sender is the row's StackLayout from the item template, whose BindingContext is
             // the Pharmacy shown.
-            _currentSelectedViewCell = (StackLayout)((StackLayout)sender);
+            _currentSelectedViewCell = (StackLayout)sender;
             _currentSelectedViewCell.BackgroundColor = Color.LightGray;
 
             Pharmacy pharmacySelected = (Pharmacy)_currentSelectedViewCell.BindingContext;

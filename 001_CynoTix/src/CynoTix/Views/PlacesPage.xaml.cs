@@ -176,22 +176,19 @@ namespace CynoTix.Views
             // Each action button inherits the row's PlacesLog as BindingContext. The buttons are
             // only visible when their field is non-empty.
             var _selectedPlace = (PlacesLog)((Button)sender).BindingContext;
-            var _phone = _selectedPlace.PhoneNumber;
-            ExternalAppLink.OpenTelephoneLink(_phone);
+            ExternalAppLink.OpenTelephoneLink(_selectedPlace.PhoneNumber);
         }
 
         private void Email_Clicked(object sender, EventArgs e)
         {
             var _selectedPlace = (PlacesLog)((Button)sender).BindingContext;
-            var _mail = _selectedPlace.Email;
-            ExternalAppLink.OpenEmailLink(_mail, "", "");
+            ExternalAppLink.OpenEmailLink(_selectedPlace.Email, "", "");
         }
         
         private void Navigate_Clicked(object sender, EventArgs e)
         {
             var _selectedPlace = (PlacesLog)((Button)sender).BindingContext;
-            var _address = _selectedPlace.FormattedAddress;
-            ExternalAppLink.OpenDirectionsLink(_address);
+            ExternalAppLink.OpenDirectionsLink(_selectedPlace.FormattedAddress);
         }
     }
 }

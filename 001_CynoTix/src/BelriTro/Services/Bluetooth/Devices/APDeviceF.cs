@@ -228,7 +228,7 @@ namespace BelriTro.Services.Bluetooth.Devices
         /// Measuring is set before connecting and is cleared on connect failure or exception. A
         /// failed listener start returns false and leaves Measuring true.
         /// </summary>
-        public async override Task<bool> WorkoutStartAsync(byte workoutId = (byte) 0)
+        public async override Task<bool> WorkoutStartAsync(byte workoutId = 0)
         {
             Measuring = true;
 
@@ -266,7 +266,7 @@ namespace BelriTro.Services.Bluetooth.Devices
         /// The stop command is written before the streaming listener is removed. A listener failure
         /// returns false even when the write succeeded.
         /// </summary>
-        public async override Task<bool> WorkoutStopAsync(byte workoutId = (byte) 0)
+        public async override Task<bool> WorkoutStopAsync(byte workoutId = 0)
         {
             Measuring = false;
 
@@ -1166,7 +1166,7 @@ namespace BelriTro.Services.Bluetooth.Devices
                     // Tenths are rounded to a whole number. Example: raw 785 gives 78.5, which
                     // rounds to 78 under banker's rounding. It is stored only if strictly between
                     // 60 and 100.
-                    var valueMslRi = (double)Math.Round((double)(value / 10f), 0);
+                    var valueMslRi = Math.Round(value / 10f, 0);
 
                     if (valueMslRi > 60 && valueMslRi < 100)
                     {

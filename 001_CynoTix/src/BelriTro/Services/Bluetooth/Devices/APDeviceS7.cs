@@ -614,7 +614,7 @@ namespace BelriTro.Services.Bluetooth.Devices
             switch (_singleMeasureCurrentMeasure)
             {
                 case (byte)Measure.Temperature:
-                    _queueBLECommands.Enqueue(new byte[] { 0x3F, (byte)0x01, (byte)0x01 });
+                    _queueBLECommands.Enqueue(new byte[] { 0x3F, 0x01, 0x01 });
                     break;
                 case (byte)Measure.HR:
                     _queueBLECommands.Enqueue(new byte[] { 0x56, 0x02 });
@@ -841,7 +841,7 @@ namespace BelriTro.Services.Bluetooth.Devices
             try
             {
                 _singleMeasureCurrentMeasure = (byte)Measure.Temperature;
-                byte[] data = new byte[] { 0x3F, (byte)0x01, (byte)0x01 };
+                byte[] data = new byte[] { 0x3F, 0x01, 0x01 };
                 var characteristicNotify = await GetWriteCharacteristic();
                 return await WriteDataAsync(characteristicNotify, data);
             }
@@ -1244,7 +1244,7 @@ namespace BelriTro.Services.Bluetooth.Devices
             }
 
             Globals.Logger.Log($"BLE READ [{DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")}] (0x) {string.Join("-", tmp)}","sync");
-            var regularCommand = (byte)(messages[0] - ((byte)0x80));
+            var regularCommand = (byte)(messages[0] - 0x80);
             switch (regularCommand)
             {
                 // DATI LIVE
@@ -1603,7 +1603,7 @@ namespace BelriTro.Services.Bluetooth.Devices
         }
         async private Task ParseBPControlMessage(byte[] messages)
         {
-            if (messages[1] == (byte)0x00)
+            if (messages[1] == 0x00)
             {
                 await CalibrationEnd(messages);
                 return;
@@ -1612,7 +1612,7 @@ namespace BelriTro.Services.Bluetooth.Devices
             {
                 return;
             }
-            if (messages[1] == (byte)0x01)
+            if (messages[1] == 0x01)
             {
                 var spP = messages[2];
                 var dpP = messages[3];
