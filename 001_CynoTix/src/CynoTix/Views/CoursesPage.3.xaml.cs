@@ -5,9 +5,9 @@ namespace CynoTix.Views
 {
   public partial class CoursesPage : ContentPage
   {
-    private object LoadAppointmentTemplate() => new qm().LoadDataTemplate();
+    private object LoadAppointmentTemplate() => new AppointmentTemplateLoader().LoadDataTemplate();
 
-    private sealed partial class qm
+    private sealed partial class AppointmentTemplateLoader
     {
       /// <summary>
       /// Builds the visual tree for one course card; the returned StackLayout is the template root,
