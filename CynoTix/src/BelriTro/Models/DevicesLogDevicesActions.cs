@@ -64,15 +64,10 @@ namespace BelriTro.Models
             await devicesLogAction.Create();
             await DevicesLogDevicesActions.SyncRemote();
         }
-        public static async Task SetNeedSyncFalse()
+        public static async Task SetNeedSyncFalse(List<DevicesLogDevicesActions> synced)
         {
             SQLiteAsyncConnection conn = await GetConnection();
-            // Clears every pending row, including any added after FindToSync read the list.
-            await conn.ExecuteAsync("UPDATE DevicesLogDevicesActions SET NeedSync = false WHERE NeedSync = true;");
-        }
-        private static async Task SetNeedSyncFalse(List<DevicesLogDevicesActions> synced)
-        {
-            SQLiteAsyncConnection conn = await GetConnection();
+            // Clears only the rows sent, so rows added after FindToSync read the list stay pending.
             foreach (var action in synced)
                 await conn.ExecuteAsync("UPDATE DevicesLogDevicesActions SET NeedSync = false WHERE Id = ?;", action.Id);
         }

@@ -90,10 +90,12 @@ namespace BelriTro.Models
             var conn = await Globals.Db.GetConnection();
             return await conn.Table<DocumentsLog>().Where(x => x.NeedSync == true).ToListAsync();
         }
-        public static async Task SetNeedSyncFalse()
+        public static async Task SetNeedSyncFalse(List<DocumentsLog> synced)
         {
             var conn = await Globals.Db.GetConnection();
-            await conn.ExecuteAsync("UPDATE DocumentsLog SET NeedSync = false WHERE NeedSync = true;");
+            // Clears only the rows sent, so rows added during the upload stay pending.
+            foreach (var documentsLog in synced)
+                await conn.ExecuteAsync("UPDATE DocumentsLog SET NeedSync = false WHERE Id = ?;", documentsLog.Id);
         }
         public static async Task<List<DocumentsLog>> GetCertificatesRemote(Guid subjectslogId2)
         {
@@ -115,12 +117,7 @@ namespace BelriTro.Models
                         // whole batch is posted again on the next sync.
                         await CloudController.UploadFileAsync<bool>(Globals.ApiUrl + "DocumentsLogs/File?id=" + documentsLog.Id.ToString(), documentsLog.FilePath);
                     }
-                    // Clears only the rows sent in this batch, so rows added during the upload stay pending.
-                    var conn = await Globals.Db.GetConnection();
-                    foreach (var documentsLog in documentsLogs)
-                    {
-                        await conn.ExecuteAsync("UPDATE DocumentsLog SET NeedSync = false WHERE Id = ?;", documentsLog.Id);
-                    }
+                    await SetNeedSyncFalse(documentsLogs);
                 }
             }
             catch (Exception e)
