@@ -113,7 +113,8 @@ namespace CynoTix.ViewModels
         /// </summary>
         public void DropVideoCall()
         {
-            Globals.SignalR.DropVideoCall(_videoCallInfo.CallId);
+            if (_videoCallInfo != null)
+                Globals.SignalR.DropVideoCall(_videoCallInfo.CallId);
             DroppedVideoCall();
         }
 
@@ -306,16 +307,17 @@ namespace CynoTix.ViewModels
       
         /// <summary>
         /// Accepts an incoming call on the server and uses the call info the server returns. A null
-        /// reply leaves the call unjoined, and the ringing has already been stopped.
+        /// reply leaves the call unjoined and its info as it was, and the ringing has already been stopped.
         /// </summary>
         private async Task AcceptVideoCall()
         {
             Ringing = false;
             AudioPlayerService.StopAudio();
 
-            _videoCallInfo = await Globals.SignalR.AcceptVideoCall(_videoCallInfo.CallId);
-            if (_videoCallInfo == null)
+            VideoCallInfo acceptedInfo = await Globals.SignalR.AcceptVideoCall(_videoCallInfo.CallId);
+            if (acceptedInfo == null)
                 return;
+            _videoCallInfo = acceptedInfo;
 
             if (_videoCallInfo.WithMonitor)
             {
