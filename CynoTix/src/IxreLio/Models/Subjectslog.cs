@@ -204,10 +204,9 @@ namespace IxreLio.Models
         public double GetAgeInDecimal()
         {
             if (!Birthdate.HasValue) return 0;
-            // Yields whole years only: (Month - 1) / 12 is integer division and always 0 for
-            // months 1 to 12, so the month terms drop out. Born in November 1990, checked in March
-            // 2024, gives 34, not about 33.3.
-            return DateTime.Now.Year + ((DateTime.Now.Month - 1) / 12) - (Birthdate.Value.Year + ((Birthdate.Value.Month - 1) / 12));
+            // Each month adds a twelfth of a year: born in November 1990, checked in March 2024,
+            // gives about 33.3.
+            return DateTime.Now.Year + ((DateTime.Now.Month - 1) / 12.0) - (Birthdate.Value.Year + ((Birthdate.Value.Month - 1) / 12.0));
         }
 
         public bool IsIncomplete()
@@ -363,6 +362,7 @@ namespace IxreLio.Models
             Residencepayload = string.IsNullOrEmpty(ResidencepayloadString) ? null : JArray.Parse(ResidencepayloadString);
             Companypayload = string.IsNullOrEmpty(CompanypayloadString) ? null : JArray.Parse(CompanypayloadString);
             Menupayload = string.IsNullOrEmpty(MenupayloadString) ? null : JObject.Parse(MenupayloadString);
+            Dashboardpayload = string.IsNullOrEmpty(DashboardpayloadString) ? null : JObject.Parse(DashboardpayloadString);
             Administrativepayload = string.IsNullOrEmpty(AdministrativepayloadString) ? null : JObject.Parse(AdministrativepayloadString);
             Rolespayload = string.IsNullOrEmpty(RolespayloadString) ? null : JArray.Parse(RolespayloadString);
             Rulespayload = string.IsNullOrEmpty(RulespayloadString) ? null : JObject.Parse(RulespayloadString);
@@ -385,13 +385,12 @@ namespace IxreLio.Models
 
         public static Subjectslog FromJsonPayload(JObject jsonPayload)
         {
-            // Reads "BirthDate" with a capital D, whereas ToJsonPayload writes "Birthdate", so a
-            // payload made by ToJsonPayload comes back with no birthdate.
+            // Reads the keys ToJsonPayload writes.
             return new Subjectslog()
             {
                 Name1 = jsonPayload.ContainsKey("Name1") ? jsonPayload.Value<string>("Name1") : null,
                 Name2 = jsonPayload.ContainsKey("Name2") ? jsonPayload.Value<string>("Name2") : null,
-                Birthdate = jsonPayload.ContainsKey("BirthDate") ? jsonPayload.Value<DateTime>("BirthDate") : (DateTime?)null,
+                Birthdate = jsonPayload.ContainsKey("Birthdate") ? jsonPayload.Value<DateTime>("Birthdate") : (DateTime?)null,
                 Gender = jsonPayload.ContainsKey("Gender") ? jsonPayload.Value<string>("Gender") : null,
             };
         }
@@ -708,12 +707,7 @@ namespace IxreLio.Models
         {
             try
             {
-                // This list is loaded before the server copies are saved, so the bulk upload below
-                // sends the local state as it was before the merge, including rows just replaced
-                // by newer server data.
-                List<Subjectslog> subjectsFromLocal = await GetAll();
-                // This second load gives separate instances that are walked for the per-subject
-                // merge.
+                // This load gives the instances that are walked for the per-subject merge.
                 List<Subjectslog> subjectslogcol = await Subjectslog.GetAll();
 
                 foreach (var subjectLocal in subjectslogcol)
@@ -736,6 +730,9 @@ namespace IxreLio.Models
                 // Saved rows may include the logged user, so the cache is cleared to force a
                 // reload from the database.
                 ResetLoggedUser();
+                // Loaded after the merge, so the bulk upload below sends the newer server copies
+                // just saved, not the local rows they replaced.
+                List<Subjectslog> subjectsFromLocal = await GetAll();
                 //update from local
                 await CloudController.CloudRequest<System.Net.HttpStatusCode>(Globals.ApiUrl + "Subjectslog/Multiple", HttpMethod.Post, JArray.FromObject(subjectsFromLocal).ToString());
 
