@@ -10,7 +10,7 @@ namespace BelriTro.Models
     /// Catalogue of device models, stored locally and fetchable one at a time from the cloud.
     /// </summary>
     [Table("Devices")]
-    public class Devices : BaseModelCynoTix
+    public class Devices : BaseModelBle
     {
         public const byte DEVICE_IOS = 1;
         public const byte DEVICE_ANDROID = 2;
