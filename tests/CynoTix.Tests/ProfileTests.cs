@@ -118,10 +118,13 @@ namespace CynoTix.Tests
         [Fact]
         public void SavingTheProfileFromTheUserMenuStoresItAndGoesBackToTheMenu()
         {
+            Subject["Dashboardpayload"] = new JObject { { "Layout", "compact" } };
             Assert.Contains("(button) Delete user", OpenProfileFromUserMenu());
             Type("(entry) Enter the mobile number", "3330000001");
             Assert.Contains("== UserMenuPage", Tap("(button) Salva"));
             Assert.Equal("3330000001", Subject["Referencepayload"].First(r => (int)r["OntologiesId"] == 912)["Value"].ToString());
+            // The saves keep the dashboard the subject was stored with.
+            Assert.Equal("compact", (string)Subject["Dashboardpayload"]?["Layout"]);
         }
 
         [Fact]

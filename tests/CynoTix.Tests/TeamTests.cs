@@ -25,6 +25,9 @@ namespace CynoTix.Tests
             return hub;
         }
 
+        /// <summary>The team row's label of the demo patient, "ROSSI MARIO (age)".</summary>
+        string PatientRow() => System.Text.RegularExpressions.Regex.Match(Screen, @"ROSSI MARIO \([^)\n]*\)").Value;
+
         [Fact]
         public void TheDoctorSeesTheirPatientsLastMeasuresAndOnlineStateAndOpensAPatientsMeasures()
         {
@@ -33,6 +36,9 @@ namespace CynoTix.Tests
                 { "SubjectslogId2", "6f1c2a34-5b6d-4e7f-8a9b-0c1d2e3f4a5b" }, { "MeasuresId", 4 }, { "TimeStampId", DateTime.UtcNow.ToString("s") },
                 { "Value1", 77 }, { "Value2", 0 }, { "OverRange", false }, { "Updatedate", DateTime.UtcNow.ToString("s") }
             });
+            // Born on the first of the month six months on, 47 years back: the birthday is half a year away.
+            DateTime birth = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(6).AddYears(-47);
+            Cloud.Store.Subject(Demo)["Birthdate"] = birth.ToString("s");
             HubConnection patient = Other(Demo, Doctor).GetAwaiter().GetResult();
             SignInToHome("doctor@cynotix.test", "Doctor2026!");
 
@@ -41,8 +47,10 @@ namespace CynoTix.Tests
             Assert.Contains("ROSSI MARIO (", screen);
             Assert.DoesNotContain("VERDI LAURA", screen);
             Assert.Contains("   77\n", screen);
+            double age = double.Parse(PatientRow().Substring("ROSSI MARIO (".Length).TrimEnd(')'));
+            Assert.InRange(age, (DateTime.Now - birth).TotalDays / 365.2425 - 0.1, (DateTime.Now - birth).TotalDays / 365.2425 + 0.1);
 
-            screen = TapTile("ROSSI MARIO (" + (DateTime.Now.Year - 1980) + ")");
+            screen = TapTile(PatientRow());
             Assert.Contains("== MeasuresPage", screen);
             Assert.Contains(" ROSSI MARIO\n", screen);
             patient.DisposeAsync().AsTask().Wait();
@@ -56,7 +64,7 @@ namespace CynoTix.Tests
             TapTile("TEAM");
             WaitFor(Online);
 
-            string screen = Do("hold " + Tile("ROSSI MARIO (" + (DateTime.Now.Year - 1980) + ")"));
+            string screen = Do("hold " + Tile(PatientRow()));
             string videoCall = System.Text.RegularExpressions.Regex.Match(screen, @"\[(\d+)\] \(item\)\n +Avvia video chiamata").Groups[1].Value;
             Do("tap " + videoCall);
 
@@ -151,6 +159,22 @@ namespace CynoTix.Tests
             Tap("<icon f095>");
             for (int i = 0; i < 50 && accepted == null; i++) Do("wait 0.1");
             Assert.Equal((string)call["CallId"], (string)accepted?["Payload"]?["CallId"]);
+            doctor.DisposeAsync().AsTask().Wait();
+        }
+
+        /// <summary>An accepted call that the cloud no longer holds (its answer is null) still ends from the call page.</summary>
+        [Fact]
+        public void AnAcceptedCallTheCloudNoLongerHoldsStillEnds()
+        {
+            SignInToHome();
+            HubConnection doctor = Other(Doctor).GetAwaiter().GetResult();
+            doctor.InvokeAsync<JObject>("StartVideoCall", 0, Demo, 1, Doctor).GetAwaiter().GetResult();
+            WaitFor("Videochiamata in entrata...");
+            Cloud.Store.VideoCalls.Clear();
+
+            Tap("<icon f095>");
+            Do("wait 0.5");
+            Assert.Contains("== MainPage", Tap("<icon f3dd>"));
             doctor.DisposeAsync().AsTask().Wait();
         }
 
