@@ -48,7 +48,8 @@ namespace CynoTix.Tests
             Assert.DoesNotContain("VERDI LAURA", screen);
             Assert.Contains("   77\n", screen);
             double age = double.Parse(PatientRow().Substring("ROSSI MARIO (".Length).TrimEnd(')'));
-            Assert.InRange(age, (DateTime.Now - birth).TotalDays / 365.2425 - 0.1, (DateTime.Now - birth).TotalDays / 365.2425 + 0.1);
+            double years = (DateTime.Now - birth).TotalDays / 365.2425;
+            Assert.InRange(age, years - 0.1, years + 0.1);
 
             screen = TapTile(PatientRow());
             Assert.Contains("== MeasuresPage", screen);

@@ -109,7 +109,8 @@ namespace CynoTix.ViewModels
         }
 
         /// <summary>
-        /// Signals the hang-up to the other side first, then tears down locally.
+        /// Signals the hang-up to the other side first, when the call's info is known, then tears
+        /// down locally.
         /// </summary>
         public void DropVideoCall()
         {
